@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AdColonyRemoveForAmazon : MonoBehaviour
+{
+	void Awake ()
+	{
+	}
+}

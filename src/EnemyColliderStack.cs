@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type: EnemyHitByNonExploding checks for it to treat darts hits differently.
+/// </summary>
+public class EnemyColliderStack : EnemyCollider {
+}

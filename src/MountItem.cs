@@ -1,0 +1,5 @@
+using UnityEngine;
+public class MountItem : ConsumableItem
+{
+	public UpgradeItem mountUpgrade;
+}

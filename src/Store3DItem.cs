@@ -1,0 +1,5 @@
+using UnityEngine;
+public abstract class Store3DItem : EquipableItem
+{
+	public string objectName;
+}
