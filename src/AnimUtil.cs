@@ -23,7 +23,7 @@ public class AnimUtil
 	/// <summary>
 	/// Picks the second clip at random only after the wait, not at the start.
 	/// </summary>
-	public static IEnumerator Anim1ThenAnim2(Animation anim, string[] animToPlay1, string[] animToPlay2, float waitBeforeIdle)
+	public static IEnumerator Anim1ThenAnim2(Animation anim, string[] animToPlay1, string[] animToPlay2, float waitBeforeIdle = 0f)
 	{
 		yield return new WaitForSeconds(PlayAnimation(anim, animToPlay1) + waitBeforeIdle);
 		PlayAnimation(anim, animToPlay2);

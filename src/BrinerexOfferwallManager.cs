@@ -74,7 +74,7 @@ public class BrinerexOfferwallManager : MonoBehaviour
 		var originalOrder = pads.GetListSetting<string>(    new List<string>{ NameTapjoy, NameSponsorpay, NameAarki },
 		                                                    "OfferwallSettings", "Order" );
 
-		var performRoundRobin = pads.GetSetting<bool>( true, "OfferwallSettings", "Order" );
+		var performRoundRobin = pads.GetSetting<bool>( true, "OfferwallSettings", "RoundRobin" );
 
 		var lastNetwork = PlayerPrefs.GetString( LastShownPrefsKey );
 		var ordered = BrinerexAdLibUtil.GetOrder( originalOrder, performRoundRobin, lastNetwork );

@@ -42,7 +42,7 @@ public class BuyWeaponPanelNew : InventoryListener
 	{
 		UpdatePriceLabelColors();
 	}
-	public void UpdateWeapon(GrenadeManager.GrenadeType weapon, InventoryManager.ComsumableType consumableType, Action onBuyCallback)
+	public void UpdateWeapon(GrenadeManager.GrenadeType weapon, InventoryManager.ComsumableType consumableType, Action onBuyCallback = null)
 	{
 		// don't do anything if it's the same weapon
 		if (currentWeapon.HasValue && (currentWeapon.Value == weapon))

@@ -697,8 +697,8 @@ public class CoinGoblin : MonoBehaviour
     public void OnNapalm(BurnNearObjects.BurnData burnData)
     {
         if(burnData.isNapalm)
-            lastHitWith = GrenadeManager.GrenadeType.Napalm;
-        else lastHitWith = GrenadeManager.GrenadeType.Fire;
+            lastHitWith = GrenadeManager.GrenadeType.Molotov;
+        else lastHitWith = GrenadeManager.GrenadeType.FlameBale;
         
         // Do damage per explosion (unless the guy is already dead)
         if(burnData.isNapalm && hitPoints > 0) {
@@ -740,7 +740,7 @@ public class CoinGoblin : MonoBehaviour
             cumulativeDmg += dps* Time.fixedDeltaTime;
             if((int)cumulativeDmg > 5) {
                 if(isBeingBurnedByNapalm)
-                    lastHitWith = GrenadeManager.GrenadeType.Napalm;
+                    lastHitWith = GrenadeManager.GrenadeType.Molotov;
                 else lastHitWith = GrenadeManager.GrenadeType.Molotov;
                 
                 // Damage is taken only in whole chunks above 5, so burn with a low DPS accumulates

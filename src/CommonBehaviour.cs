@@ -19,7 +19,7 @@ public class CommonBehaviour : MonoBehaviour
 			// Frame 1 skips PrintDebug itself, so the trace points at the caller.
 			StackTrace stackTrace = new StackTrace(new StackFrame(1, true));
 
-			Debug.Log(
+			UnityEngine.Debug.Log(
 					Time.frameCount.ToString()
 					+ '/' + this.GetType()
 					+ '[' + this.name + "]: "

@@ -16,7 +16,7 @@ public class CrateItemPopup : MonoBehaviour {
 	public GameObject spriteVisuals;
 	
 	bool waitingForClick;
-	Spin crateSpin;
+	SpinXTimes crateSpin;
 
   public void PlayAmmoSound()
   {
@@ -145,7 +145,7 @@ public class CrateItemPopup : MonoBehaviour {
 		
 		grenadeObj.StartFuse();
 		
-		Spin weaponSpin = grenadeObj.gameObject.AddComponent<Spin>();
+		SpinXTimes weaponSpin = grenadeObj.gameObject.AddComponent<SpinXTimes>();
 		weaponSpin.doSpin = true;
 		weaponSpin.rotationsPerSecond = new Vector3(0f, 0.65f, 0f);
 		
@@ -210,7 +210,7 @@ public class CrateItemPopup : MonoBehaviour {
 		// Adds the components that Tween3DObjIntoPosition looks up, so they must be added first.
 		TweenPosition tweenPos = grenadeObj.gameObject.AddComponent<TweenPosition>();
 		TweenScale tweenScale = grenadeObj.gameObject.AddComponent<TweenScale>();
-		Spin weaponSpin = grenadeObj.gameObject.AddComponent<Spin>();
+		SpinXTimes weaponSpin = grenadeObj.gameObject.AddComponent<SpinXTimes>();
 		
 		float dur = Tween3DObjIntoPosition(grenadeObj.transform, grenadeObj.transform.localPosition);
 		
@@ -282,7 +282,7 @@ public class CrateItemPopup : MonoBehaviour {
 		
 		TweenPosition tweenPos = PopupCrate.instance.gameObject.GetComponent<TweenPosition>();
 		TweenScale tweenScale = PopupCrate.instance.gameObject.GetComponent<TweenScale>();
-		crateSpin = PopupCrate.instance.gameObject.GetComponent<Spin>();
+		crateSpin = PopupCrate.instance.gameObject.GetComponent<SpinXTimes>();
 		crateSpin.doSpin = true;
 		
 		tweenPos.duration = 0.8f;	
@@ -311,7 +311,7 @@ public class CrateItemPopup : MonoBehaviour {
 		
 		TweenPosition tweenPos = obj.GetComponent<TweenPosition>();
 		TweenScale tweenScale = obj.GetComponent<TweenScale>();
-		obj.GetComponent<Spin>().doSpin = true;
+		obj.GetComponent<SpinXTimes>().doSpin = true;
 		
 		tweenPos.duration = 0.8f;	
 		tweenPos.from = obj.localPosition;

@@ -209,7 +209,7 @@ public class Enemy : MonoBehaviour {
 		//Add healthbar to main enemy character
 		if (useHealthBar) {
 			var unitHUD = gameObject.AddComponent<AddUnitHUD>();
-			unitHUD.Init(healthbarPrefab);
+			unitHUD.Init(healthbarPrefab, true);
 		}
 		
 		//register sound source with sound manager so we can kill bear sounds on level complete
@@ -284,7 +284,7 @@ public class Enemy : MonoBehaviour {
 			myEnemyVehicle.enemyObject = this;
 		} catch(System.Exception e) {
 			if((int)GameParameters.enabledNullRefLogging == 1)
-				PushError.instance.PushErrorMessage(e.Message + " /Stack:" + e.StackTrace + "/Data:" + e.Data + "/Source:" + e.Source);
+				PushError.instance.PushErrorMessage(e.Message + " /Stack:" + e.StackTrace + "/Data:" + e.Data + "/Source:" + e.Source, false);
 		}
 		
 		enemySpawnProg = 3;
@@ -406,7 +406,7 @@ public class Enemy : MonoBehaviour {
 			}
 		} catch(System.Exception e) {
 			if((int)GameParameters.enabledNullRefLogging == 1)
-				PushError.instance.PushErrorMessage(e.Message + " /Stack:" + e.StackTrace + "/Data:" + e.Data + "/Source:" + e.Source);
+				PushError.instance.PushErrorMessage(e.Message + " /Stack:" + e.StackTrace + "/Data:" + e.Data + "/Source:" + e.Source, false);
 		}
 		enemySpawnProg = 9;
 		
@@ -1138,8 +1138,8 @@ public class Enemy : MonoBehaviour {
 		}
 		
 		if(isOnFinalApproach || isJumping || reachedTruck){
-			ApplySimpleDamage(realNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.OilPool, 1, false, 0, false);
-			MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", realNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.OilPool);
+			ApplySimpleDamage(realNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.OilBarrel, 1, false, 0, false);
+			MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", realNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.OilBarrel);
 		} else {
 			// 75% skid out and die after a random delay of up to 2 s. The other 25% turn off the
 			// road at 65–75° or 105–115°, then explode.
@@ -1147,9 +1147,9 @@ public class Enemy : MonoBehaviour {
 				speed *= Random.Range(5, 9) / 10f;
 				yield return new WaitForSeconds(Random.value * 2f); //wait before actually dying
 
-				MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", realNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.OilPool, SendMessageOptions.DontRequireReceiver);
+				MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", realNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.OilBarrel, SendMessageOptions.DontRequireReceiver);
 
-				SwerveAndDie(realNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.OilPool);
+				SwerveAndDie(realNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.OilBarrel);
 			}else{
 				isSwervingOffRoad = true;
 				yield return new WaitForSeconds(Random.value * 2f); //wait before actually dying
@@ -1162,8 +1162,8 @@ public class Enemy : MonoBehaviour {
 				
 				float swerveTime = RandomUtil.Rnd(1.4f, 1.7f);
 								
-				MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", realNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.OilPool, SendMessageOptions.DontRequireReceiver);
-				SwerveAndDie(realNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.OilPool, swerveTime);
+				MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", realNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.OilBarrel, SendMessageOptions.DontRequireReceiver);
+				SwerveAndDie(realNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.OilBarrel, swerveTime);
 
 				
 				yield return new WaitForSeconds(swerveTime);

@@ -309,7 +309,7 @@ public class EnemyCharacter  : EnemyPart {
         burnTime = burnData.BurnTime;
         if (!isBurning) {
             // Only one damage coroutine runs per bear; later hits only update the burn fields.
-            StartCoroutine(FireDamageOverTime((burnData.isNapalm ? GrenadeManager.GrenadeType.Napalm : GrenadeManager.GrenadeType.Flames), dmgOverTime));
+            StartCoroutine(FireDamageOverTime((burnData.isNapalm ? GrenadeManager.GrenadeType.Molotov : GrenadeManager.GrenadeType.FlameBale), dmgOverTime));
         }
         burnFromNapalm = burnData.isNapalm;
         // Start straight off at a random frame of the flail animation
@@ -362,8 +362,8 @@ public class EnemyCharacter  : EnemyPart {
         if (partRenderer == null) {
             return;
         }
-        if (state == Enemy.DamageState.Unscathed) {
-            // Unscathed clears the scorch lightmap; every other state uses it.
+        if (state == Enemy.DamageState.HEALTHY) {
+            // HEALTHY clears the scorch lightmap; every other state uses it.
             partRenderer.material.SetTexture("_LightmapTex", null);            
         } else {
             partRenderer.material.SetTexture("_LightmapTex", scorchLightmap);
@@ -434,7 +434,7 @@ public class EnemyCharacter  : EnemyPart {
             iFailStep = 10;
             // Only accessories other than None are taken from the pool; a null result leaves that
             // slot empty.
-            if (myOutfit.leftShoulderAccessory != BearOutfits.Accessory.None) 
+            if (myOutfit.leftShoulderAccessory != HatPool.HatType.None) 
             {
                 iFailStep = 101;
                 myLeftShoulder = hatPool.GetSpecificHat(myOutfit.leftShoulderAccessory);
@@ -451,7 +451,7 @@ public class EnemyCharacter  : EnemyPart {
                 iFailStep = 12;
             }
             iFailStep = 13;
-            if (myOutfit.rightShoulderAccessory != BearOutfits.Accessory.None) 
+            if (myOutfit.rightShoulderAccessory != HatPool.HatType.None) 
             {
                 iFailStep = 14;
                 myRightShoulder = hatPool.GetSpecificHat(myOutfit.rightShoulderAccessory);
@@ -467,7 +467,7 @@ public class EnemyCharacter  : EnemyPart {
                 iFailStep = 15;
             }
             iFailStep = 16;
-            if (myOutfit.leftHandAccessory != BearOutfits.Accessory.None) 
+            if (myOutfit.leftHandAccessory != HatPool.HatType.None) 
             {
                 iFailStep = 17;
                 myLeftHand = hatPool.GetSpecificHat(myOutfit.leftHandAccessory);
@@ -484,7 +484,7 @@ public class EnemyCharacter  : EnemyPart {
             }
             
             iFailStep = 19;
-            if (myOutfit.rightHandAccessory != BearOutfits.Accessory.None) 
+            if (myOutfit.rightHandAccessory != HatPool.HatType.None) 
             {
                 iFailStep = 20;
                 myRightHand = hatPool.GetSpecificHat(myOutfit.rightHandAccessory);
@@ -500,7 +500,7 @@ public class EnemyCharacter  : EnemyPart {
             }
 
             iFailStep = 22;
-            if (myOutfit.neckAccessory != BearOutfits.Accessory.None) 
+            if (myOutfit.neckAccessory != HatPool.HatType.None) 
             {
                 iFailStep = 23;
                 myNeck = hatPool.GetSpecificHat(myOutfit.neckAccessory);

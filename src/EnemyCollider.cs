@@ -26,7 +26,7 @@ public class EnemyCollider : MonoBehaviour {
                 enemyObject.ApplySimpleDamage(nonExplodeInfo.grenadeType, 100, false);
                 MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", nonExplodeInfo.grenadeType, SendMessageOptions.DontRequireReceiver);
                 return;
-            } else if (nonExplodeInfo.grenadeType == GrenadeManager.GrenadeType.Default && UnityEngine.Random.value < 0.9f) {
+            } else if (nonExplodeInfo.grenadeType == GrenadeManager.GrenadeType.Rock && UnityEngine.Random.value < 0.9f) {
                 foreach (ContactPoint contact in nonExplodeInfo.contacts) {
                     if (contact.otherCollider == enemyObject.headCollider) {
                         //Wow, it's a headshot!
@@ -77,7 +77,7 @@ public class EnemyCollider : MonoBehaviour {
             } else {
                 enemyObject.SwerveAndLive(grenade.weaponType, false);
             }
-        } else if (grenade.weaponType == GrenadeManager.GrenadeType.Default || grenade.weaponType == GrenadeManager.GrenadeType.Plunger) {
+        } else if (grenade.weaponType == GrenadeManager.GrenadeType.Rock || grenade.weaponType == GrenadeManager.GrenadeType.Plunger) {
             // One more than a default hit's damage on the bear.
             int dmg = (int)GameParameters.bearStartHealth / (int)GameParameters.hitsToKillBear + 1;
 

@@ -340,6 +340,21 @@ public class FBGiftingPanel : MonoBehaviour
         
     }
 
+    public void Show()
+    {
+        NGUITools.SetActive(gameObject, true);
+    }
+
+    public bool IsShowing()
+    {
+        return gameObject.activeInHierarchy;
+    }
+
+    public void CloseOnBack()
+    {
+        NGUITools.SetActive(gameObject, false);
+    }
+
     public void DownArrow()
     {
         SelectNext(null);

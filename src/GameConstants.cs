@@ -23,6 +23,9 @@ public static class GameConstants
 	public static string EVER_FB_CONNECT_PARAM = "EverFbConnected";
 	public static string FB_KEY = "YOUR_FACEBOOK_APP_ID";
 	public static string FB_SECRET = "YOUR_FACEBOOK_APP_SECRET";
+	public static string SETTINGS_URL = "YOUR_SETTINGS_URL";
+	public static string PRICES_URL = "YOUR_PRICES_URL";
+	public static string TIME_URL = "YOUR_TIME_URL";
 	public static string KITTEN_SHARE_MESSAGE = "Come help Kitten Assassin sharp shoot his way to toppling the evil nation of Dogma!";
 	public static string KITTEN_ASSASSIN_URL = "http://kittenassassin.example/fb";
 	public static string KITTEN_ASSASSIN_FB_URL = "http://kittenassassin.example/fb";

@@ -88,7 +88,7 @@ public class GameDropItem : MonoBehaviour {
 		myTransform.parent = null;
 		collider.enabled = true;
 		rigidbody.isKinematic = false;
-		Vector3 force = new Vector3(xForce, RandomUtil.Rnd<float>(yForces), RandomUtil.Rnd<float>(zForces));
+		Vector3 force = new Vector3(xForce, RandomUtil.Rnd(yForces), RandomUtil.Rnd(zForces));
 		// One random delay of 0 to 0.3 s is shared by force and torque, so items dropped together
 		// do not all launch on the same frame.
 		float delay = Random.value * 0.3f;

@@ -221,6 +221,9 @@ public class GameParameters
 	
 	public static CloudSetting<int> earnCoinsButton = new CloudSetting<int>(0, "earnCoinsButton");
 	public static CloudSetting<int> offersOverrideIAP = new CloudSetting<int>(0, "offersOverrideIAP");
+	// Named values of offersOverrideIAP: 0 buys coins through IAP, 1 sends the player to the offers.
+	public enum OffersOverrideIAP { No = 0 }
+	public enum BucksSrc { IAP = 0, OFFERS_CHEAP = 1 }
 	
 	/// <summary>
 	/// Pipe-separated list of GPU names.

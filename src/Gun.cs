@@ -452,7 +452,7 @@ public class Gun : MonoBehaviour {
 	/// </summary>
 	private IEnumerator Reload(float shotDur) {
 		yield return new WaitForSeconds(equippedGun.waitToReloadTime);
-		if(equippedGun.reloadStyle == GunEquippable.ReloadType.Single && SoundManager.instance != null) {
+		if(equippedGun.reloadStyle == GunEquippable.ReloadType.Manual && SoundManager.instance != null) {
 			SoundManager.instance.PlaySoundFromResources(equippedGun.reloadSoundPath, true, 0.2f);
 		}
 		yield return StartCoroutine(reloadProgress.EmptyAndRefillRoutine(equippedGun.reloadTime));

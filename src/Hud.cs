@@ -123,7 +123,7 @@ public class Hud : MonoBehaviour {
 	
 	public void ShootGameOverSign() {
 		SoundManager.instance.PlaySoundFromResources("Sounds/GUI/SndGUI_start", false);
-		gameOverTween.GetComponent<SlowingSpin>().StartSpin();
+		gameOverTween.GetComponent<SpinXTimes>().StartSpin();
 	}
 
 	public void HideHudBottom() {

@@ -401,7 +401,7 @@ public class IAPPanel : MenuModalDialog
 		
 		foreach(StoreItem item in storeItems)
 		{
-			if(item.myCategory == StoreItem.Category.InAppPurchase && item.subCategory == subcategory)
+			if(item.myCategory == StoreManager.CategoryType.InAppCurrency && item.subCategory == subcategory)
 			{
 				// The earn-coins product is skipped when ShowEarnCoins is true or when running on
 				// Amazon.

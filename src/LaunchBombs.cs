@@ -353,7 +353,7 @@ public class LaunchBombs : MonoBehaviour
 		float pfy = Mathf.Clamp(able.y, minYForce, maxYForce);
 		float pfz = able.x;
 
-        if (currentGrenade.weaponType == GrenadeManager.GrenadeType.BaseBomb ||
+        if (currentGrenade.weaponType == GrenadeManager.GrenadeType.Haybale ||
             currentGrenade.weaponType == GrenadeManager.GrenadeType.FlameBale ||
             currentGrenade.weaponType == GrenadeManager.GrenadeType.Rock ||
             currentGrenade.weaponType == GrenadeManager.GrenadeType.NinjaStar ||

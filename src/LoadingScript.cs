@@ -91,7 +91,7 @@ public class LoadingScript : Singleton<LoadingScript>
 
 		NGUITools.SetActive(gameObject, true);
 
-		loadingPanel.ChangeStyle( useAdsStyle ? LoadingPanel.Style.GemRenewal : LoadingPanel.Style.LoadingSpinner);
+		loadingPanel.ChangeStyle( useAdsStyle ? LoadingPanel.Style.Ads : LoadingPanel.Style.Splash);
 
 		//passes off history to be run first. this way ad messages are highest priority.
 		if (YerdyHandler.Instance.IsMessageAvailable())

@@ -23,7 +23,7 @@ public class Menu : MonoBehaviour {
 	public WeaponLevelDialog weaponLevelDialog;
 	public PlayerLevelDialog playerlevelDialog;
     public OptionsPanel optionsPanel;
-	public RubyGiftingPanel giftingPanel;
+	public FBGiftingPanel giftingPanel;
 	public FBGiftingPanel fbGiftingPanel;
 
     #endregion
@@ -66,7 +66,7 @@ public class Menu : MonoBehaviour {
 
     public UIPanel fpsPanel;
 
-    public SlowingSpin startButtonSpin;
+    public SpinXTimes startButtonSpin;
 	public TweenPosition startButtonTween;
 
     // mission stuff
@@ -642,12 +642,12 @@ public class Menu : MonoBehaviour {
 	
 	public void DoPlayAfterAd()
 	{
-		DoPlay(false);
+		DoPlay(true);
 	}
 
     public void DoPlay()
     {
-		DoPlay(true);
+		DoPlay(false);
 	}
 	
 	public void DoPlay(bool alreadyPlayedAd)

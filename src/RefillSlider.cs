@@ -30,7 +30,7 @@ public class RefillSlider : MonoBehaviour
         StartCoroutine(EmptyAndRefillRoutine(refillTime, fillTo));
     }
 
-    public IEnumerator EmptyAndRefillRoutine(float refillTime, float fillTo)
+    public IEnumerator EmptyAndRefillRoutine(float refillTime, float fillTo = 1f)
     {
         // empty!
         slider.sliderValue = 0f;

@@ -61,9 +61,9 @@ public class RhinoCollider : MonoBehaviour
 			if (grenade.shouldBounceOfBikes)
 			{
 				if (grenade.weaponType == GrenadeManager.GrenadeType.Rock)
-					grenade.rigidbody.AddForce(3.5f, 2.5f, RandomUtil.Rnd(-2.5f, -1.5f, 1.5f, 2.5f), ForceMode.Impulse);
+					grenade.rigidbody.AddForce(3.5f, 2.5f, (Random.value < 0.5f ? RandomUtil.Rnd(-2.5f, -1.5f) : RandomUtil.Rnd(1.5f, 2.5f)), ForceMode.Impulse);
 				else
-					col.rigidbody.AddForce(xForceToGrenade, yForceToGrenade, RandomUtil.Rnd(-4.0f, -3.0f, 3.0f, 4.0f), ForceMode.Impulse);
+					col.rigidbody.AddForce(xForceToGrenade, yForceToGrenade, (Random.value < 0.5f ? RandomUtil.Rnd(-4.0f, -3.0f) : RandomUtil.Rnd(3.0f, 4.0f)), ForceMode.Impulse);
 
 				// A grenade is returned only when it was deflected; a grenade that does not bounce
 				// off bikes gets the flag and hit sound but no force, and yields null.

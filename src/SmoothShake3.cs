@@ -26,6 +26,8 @@ public class SmoothShake3 : MonoBehaviour
     public float maxRestTime = 1f;
     public bool useNegPosPositionAmountOnly = false;
     public float waitSecondsAfterUnpause = 0f;
+    // The truck model's bump animation; Truck.SetupTruckModel hands it over.
+    public Animation bumpAnim;
     private float timeOfLastUnpause = 0f;
 
     private Hashtable propRotate;

@@ -80,13 +80,13 @@ public class SoundList : MonoBehaviour
     {
         if( objId != 0 ) instance.cancelRepeatOnObjects.Add( objId );
         // This overload passes a fixed 2 rather than vol.
-        return SoundManager.instance.PlaySoundFromResources( soundName, false, 2, randomness:randomness );
+        return SoundManager.instance.PlaySoundFromResources( soundName, false, 2, addRandomness:randomness );
     }
 
     public static float PlaySound( string[] soundNames, float vol = 1, bool randomness = false, int objId=0 )
     {
         if( objId != 0 ) instance.cancelRepeatOnObjects.Add( objId );
-        return SoundManager.instance.PlaySoundFromResources( soundNames, false, vol, randomness:randomness );
+        return SoundManager.instance.PlaySoundFromResources( soundNames, false, vol, addRandomness:randomness );
     }
 
     public static void PlaySoundDelayed( string[] soundNames, float wait, float vol = 1, bool randomness = false, int objId=0 )

@@ -366,7 +366,7 @@ public abstract class StoreManager : MonoBehaviour {
 			if (item is UpgradeItem) {
 				var ui = (UpgradeItem)item;
 				if (priceList[item.productKey].levelAmounts != null) {
-					ui.levelBoosts = (int[])priceList[item.productKey].levelAmounts;
+					ui.levelBoosts = (float[])priceList[item.productKey].levelAmounts;
 				}
 				ui.defaultBoost = priceList[item.productKey].defaultAmount;
 				if (priceList[item.productKey].levelDescriptions != null) {
@@ -384,7 +384,7 @@ public abstract class StoreManager : MonoBehaviour {
 					ui.levelCosts = (int[])priceList[item.productKey].levelPrices;
 				}
 				if (priceList[item.productKey].levelCurrencies != null) {
-					ui.levelCurrency = (string[])priceList[item.productKey].levelCurrencies;
+					ui.levelCurrency = (InventoryManager.ComsumableType[])priceList[item.productKey].levelCurrencies;
 				}
 			}
 			else {

@@ -15,7 +15,7 @@ public class Truck : MonoBehaviour
 	public bool takesGrenadeDamage = false;
 	
 	public static Truck instance;
-	SmoothShake2[] cameraTweens;
+	SmoothShake3[] cameraTweens;
 	
 	/// <summary>
 	/// Set in Update to the position from before that frame's move, so readers see the truck one
@@ -65,7 +65,7 @@ public class Truck : MonoBehaviour
 		
 		Menu.OnUnPauseListener += UnPauseListener;
 		
-		cameraTweens = GetComponentsInChildren<SmoothShake2>();
+		cameraTweens = GetComponentsInChildren<SmoothShake3>();
 	}
 	
 	void Start()
@@ -216,7 +216,7 @@ public class Truck : MonoBehaviour
 		
 		SoundManager.instance.PlaySoundFromResources("Sounds/Game/SndGame_nuke_explode", false, 1f, true);
 		LaunchBombs.instance.RemoveWeapon();
-		foreach(SmoothShake2 tween in cameraTweens)
+		foreach(SmoothShake3 tween in cameraTweens)
 			tween.TweenedReset();
 		
         deathExplosion.ActivateAndPlay(null, 10);
@@ -364,7 +364,7 @@ public class Truck : MonoBehaviour
 		float pwr = Mathf.Sqrt(1 / dist);
 	
 		TakeDamage((int)(pwr * explosionInfo.power));
-		transform.GetComponentInChildren<SmoothShake>().OverrideShake(10f);
+		transform.GetComponentInChildren<SmoothShake3>().OverrideShake(10f);
 	}
 
     public Transform GetTailGateObject()
@@ -413,7 +413,7 @@ public class Truck : MonoBehaviour
 
         truckModelParent = newTruckModelParent;
         truckRenderer = newTruckModelParent.GetComponent<TruckModelPrefab>().truckRenderer;
-        tailGate.GetComponent<SmoothShake>().bumpAnim = newTruckModelParent.animation;
+        tailGate.GetComponent<SmoothShake3>().bumpAnim = newTruckModelParent.animation;
 
         
         

@@ -100,6 +100,9 @@ public class TurningManager : MonoBehaviour
   FetchSettings.SettingsChangedEvent -= UpdateShader;
  }
 
+ // The parameterless form is the one SettingsChangedEvent (an Action) calls.
+ void UpdateShader() { UpdateShader(null); }
+
  /// <summary>
  /// Each NeedSurfaceShader entry is matched case-insensitively as a substring of the device model.
  /// A null material switches every BendMaterials entry.

@@ -15,8 +15,8 @@ public class WeaponLevelDialog : Dialog
 	
 	public ParticleHelper levelUpParticles;
 	public ParticleHelper levelUpParticles2;
-	public Spin raysSpin1;
-	public Spin raysSpin2;
+	public SpinXTimes raysSpin1;
+	public SpinXTimes raysSpin2;
 	
 	public bool isActive = false;
 	

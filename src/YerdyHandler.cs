@@ -33,7 +33,7 @@ public class YerdyHandler : MonoBehaviour
 	// Methods
 	// ===========================================================================
 	
-	public static Dictionary<string, int> CurrencyDict(int bucks, int coins)
+	public static Dictionary<string, int> CurrencyDict(int bucks, int coins = 0)
 	{
 		Dictionary<string, int> dict = new Dictionary<string, int>();
 		dict.Add(BUCKS_NAME, bucks);

@@ -1,0 +1,79 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+namespace GameStart
+{
+	/// <summary>
+	/// Does the host's part, as Unity would: builds the scenes, loads the splash scene and runs frames,
+	/// taking one player action per line of standard input. End of input quits the game.
+	/// </summary>
+	public static class Program
+	{
+		const int FramesAfterAction = 10;
+
+		public static int Main(string[] args)
+		{
+			string game = args.Length > 0 ? args[0] : "ChaseScene";
+			Scenes.Start(game);
+			string line;
+			while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+				{
+					continue;
+				}
+				Console.WriteLine("> " + line);
+				if (!Run(line))
+				{
+					Console.WriteLine("unknown command: " + line);
+				}
+			}
+			if (!EngineHost.QuitRequested)
+			{
+				Application.Quit();
+			}
+			return 0;
+		}
+
+		/// <summary>One player action, then a few frames so the game answers it.</summary>
+		public static bool Run(string line)
+		{
+			string[] parts = line.Split(new[] { ' ' }, 2);
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "tap":
+					Scenes.Tap();
+					break;
+				case "click":
+					if (!Scenes.Click(arg))
+					{
+						Console.WriteLine("no active object named " + arg);
+					}
+					break;
+				case "key":
+					EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+					break;
+				case "wait":
+					EngineHost.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture));
+					return true;
+				case "pause":
+					EngineHost.Pause(true);
+					break;
+				case "resume":
+					EngineHost.Pause(false);
+					break;
+				case "screen":
+					Console.WriteLine(Scenes.ScreenText());
+					return true;
+				default:
+					return false;
+			}
+			EngineHost.Frames(FramesAfterAction);
+			return true;
+		}
+	}
+}

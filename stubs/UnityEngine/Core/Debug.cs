@@ -1,0 +1,33 @@
+// Stand-in for the Unity engine (UnityEngine): Debug (log lines go to standard output)
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return true; } }
+
+		public static void Log(object message) { Write(null, message); }
+		public static void Log(object message, Object context) { Write(null, message); }
+		public static void LogWarning(object message) { Write("Warning: ", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+		public static void LogError(object message) { EngineHost.ErrorCount++; Write("Error: ", message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception) { EngineHost.ErrorCount++; Write("Exception: ", exception); }
+		public static void LogException(Exception exception, Object context) { LogException(exception); }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+
+		static void Write(string prefix, object message)
+		{
+			if (!EngineHost.LogToConsole) return;
+			string text = message == null ? "Null" : message.ToString();
+			Console.Out.WriteLine(prefix == null ? text : prefix + text);
+		}
+	}
+}
