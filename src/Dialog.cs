@@ -41,8 +41,9 @@ public class Dialog : MonoBehaviour
 
 	protected void Awake()
 	{
-		// Only a plain Dialog can be the main one; the first to wake claims it.
-		if (Instance == null && GetType() == typeof(Dialog))
+		// Only a plain Dialog can be the main one; the first to wake with its scene claims it. One
+		// that first wakes because a Show call activated it (the splash's quit dialog) is separate.
+		if (Instance == null && GetType() == typeof(Dialog) && !showing)
 		{
 			Instance = this;
 			ObjectBroker.Register(this);

@@ -112,7 +112,7 @@ public class KittensGameController : MonoBehaviour
 		if (levelDetails == null) {
 			Debug.LogError("No level details object found, you should add one to this scene");
 		} else {
-			scoreBestEver = KeychainPrefs.GetInt(HIGH_SCORE_PREFIX + levelDetails.levelKey, 0);
+			scoreBestEver = KeychainPrefs.GetInt(HIGH_SCORE_PREFIX + levelDetails.GetLevelKey(false), 0);
 		}
 
 		RefreshDailyReward();

@@ -621,7 +621,7 @@ public class Menu : MonoBehaviour {
 			playButtonEnabled = false;
 			
 			SoundManager.instance.PlaySoundFromResources("Sounds/GUI/SndGUI_start", false);
-			startButtonSpin.StartSpin();
+			startButtonSpin.StartSpin(SpinDone);
         	MissionManager.Singleton.BroadcastMessage("OnGameStart");
 		}
     }

@@ -78,7 +78,10 @@ public class PlayerLevelDialog : Dialog
 			NextUnlockManager.instance.UpdateValues();
 		}
 
-		Menu.instance.PlayerLevelDialogHidden();
+		if (Menu.instance != null)
+		{
+			Menu.instance.PlayerLevelDialogHidden();
+		}
 
 		// Cleared before the call so a new level-up started from the delegate keeps its own one.
 		Action del = okDelegate;

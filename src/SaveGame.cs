@@ -126,6 +126,8 @@ public class SaveGame : MonoBehaviour {
             // finished run is not resumed.
             bool shouldSave = !(Menu.instance.IsFirstStart() || GameController.instance.isGameOverState);
             Save(shouldSave);
+            // A round's KeychainPrefs batch holds the snapshot; it must be stored before the app is killed.
+            KeychainPrefs.Save();
         }
     }
 

@@ -296,9 +296,18 @@ public class SocialManager : MonoBehaviour
 
 	private void PostToFeed(string name, string description)
 	{
+		// The links come from the remote settings when they are there.
+		FetchSettings settings = FetchSettings.GetInstance;
+		string link = GameConfig.GetLink(GameConfig.WEB_LINKS.FACEBOOK);
+		string picture = string.Empty;
+		if (settings != null)
+		{
+			link = settings.GetSetting<string>(link, new string[] { "socialDetails", "fbURL" });
+			picture = settings.GetSetting<string>(picture, new string[] { "socialDetails", "defaultBearImg" });
+		}
+
 		Dictionary<string, string> fbdict = new Dictionary<string, string>();
-		fbdict.Add("link", FetchSettings.GetInstance.GetSetting<string>(GameConfig.GetLink(GameConfig.WEB_LINKS.FACEBOOK), new string[] { "socialDetails", "fbURL" }));
-		string picture = FetchSettings.GetInstance.GetSetting<string>(string.Empty, new string[] { "socialDetails", "defaultBearImg" });
+		fbdict.Add("link", link);
 		if (!string.IsNullOrEmpty(picture))
 		{
 			fbdict.Add("picture", picture);

@@ -504,6 +504,8 @@ public class WeaponSelectDialog : Dialog
             PowerupActive.ActivateAvailButtons();
         }
         Dismiss();
+        // The game was paused when the dialog opened (ShowWeaponSelectDialog); it runs again.
+        GameController.ResetTimeScale();
         Hud.instance.ResetFocus();
     }
 }

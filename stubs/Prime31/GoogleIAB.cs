@@ -3,7 +3,8 @@
 // this process, and every purchase answers "not paid" (purchaseFailedEvent "User canceled") unless a test armed the
 // next one with GoogleIAB.SimulateNextPurchaseSucceeds. With auto-verify on (as src sets it), a purchase only counts
 // when its signature verifies (SHA1withRSA) against the base64 public key passed to init, as Google Play purchases do.
-// Events arrive on the next frame (EngineHost.Post).
+// Events arrive on the next frame (EngineHost.Post), except the answer to init: the real plugin binds the billing
+// service and asks whether billing is supported, which takes a few hundred milliseconds (BindFrames).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -32,6 +33,8 @@ public static class GoogleIAB
 	static string publicKey;
 	static bool bound, autoVerify;
 	static GooglePurchase armed;
+	/// <summary>Frames (1/30 s each) from init to billingSupported: the service bind and the isBillingSupported call.</summary>
+	const int BindFrames = 10;
 
 	/// <summary>Test-only: the next purchaseProduct call succeeds with this signed purchase (productId read from
 	/// originalJson). It still has to pass signature verification against the key given to init.</summary>
@@ -44,7 +47,13 @@ public static class GoogleIAB
 	{
 		GoogleIAB.publicKey = publicKey;
 		bound = true;
-		EngineHost.Post(GoogleIABManager.OnBillingSupported);
+		PostAfter(BindFrames, GoogleIABManager.OnBillingSupported);
+	}
+
+	static void PostAfter(int frames, Action answer)
+	{
+		if (frames <= 1) EngineHost.Post(answer);
+		else EngineHost.Post(() => PostAfter(frames - 1, answer));
 	}
 
 	public static void setAutoVerifySignatures(bool shouldVerify) { autoVerify = shouldVerify; }

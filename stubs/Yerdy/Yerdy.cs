@@ -1,6 +1,6 @@
 // Stand-in for the Yerdy promo-message and analytics SDK (Yerdy incl. AndroidPlatform and LogLevel, YerdyCallbacks,
 // YerdyPurchase, YerdyPurchaseGoogle, YerdyPurchaseAmazon): Init connects (YerdyConnected on the next frame); no
-// message is ever pending; every report (purchases, currency, feature use, ad requests and fills, progression) is
+// message is pending unless a test puts one there (SimulateMessage); every report (purchases, currency, feature use, ad requests and fills, progression) is
 // recorded in public lists. ConfigureGoogleLVL keeps the key but no licence is ever reported valid.
 using System;
 using System.Collections.Generic;
@@ -86,9 +86,32 @@ public static class Yerdy
 
 	public static void SetUserAsPreYerdy(Dictionary<string, int> existingCurrency) { preYerdyCurrency = existingCurrency; }
 
-	public static bool IsMessageAvailable(string placement) { return false; }
+	static string pendingPlacement;
+	static Dictionary<string, int> pendingRewards;
 
-	public static bool ShowMessage(string placement) { return false; }
+	/// <summary>Test-only: a promo message is pending for the placement. Shown, the user takes its offer: the rewards
+	/// (if any) are handed out (HandleRewards), then the message is dismissed (DidDismissMessage), a frame apart.</summary>
+	public static void SimulateMessage(string placement, Dictionary<string, int> rewards)
+	{
+		pendingPlacement = placement;
+		pendingRewards = rewards;
+	}
+
+	public static bool IsMessageAvailable(string placement) { return pendingPlacement != null && pendingPlacement == placement; }
+
+	public static bool ShowMessage(string placement)
+	{
+		if (!IsMessageAvailable(placement)) return false;
+		Dictionary<string, int> rewards = pendingRewards;
+		pendingPlacement = null;
+		pendingRewards = null;
+		EngineHost.Post(() =>
+		{
+			if (rewards != null) YerdyCallbacks.OnRewards(rewards);
+			EngineHost.Post(() => YerdyCallbacks.DidDismissMessage?.Invoke(placement));
+		});
+		return true;
+	}
 
 	public static void PurchasedInApp(YerdyPurchase purchase, Dictionary<string, int> currency)
 	{
@@ -122,4 +145,5 @@ public static class YerdyCallbacks
 	public static event Action<Dictionary<string, int>> HandleRewards;
 
 	internal static void OnConnected() { YerdyConnected?.Invoke(); }
+	internal static void OnRewards(Dictionary<string, int> rewards) { HandleRewards?.Invoke(rewards); }
 }

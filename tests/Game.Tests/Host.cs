@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameStart;
 using UnityEngine;
 using Xunit;
@@ -22,7 +25,66 @@ namespace Game.Tests
 				Directory.CreateDirectory(dir);
 				Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 			}
+			EngineHost.Reset();
+			ForgetLastRun();
+			FreshProcess();
 			Scenes.Start(game);
+		}
+
+		/// <summary>
+		/// Each start is a new run of the app: what a run holds only in memory (the saved-values batch
+		/// that a round opens) does not carry over from the test before.
+		/// </summary>
+		static void FreshProcess()
+		{
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+			typeof(KeychainPrefs).GetField("batchMode", flags).SetValue(null, false);
+			((System.Collections.IDictionary)typeof(KeychainPrefs).GetField("pending", flags).GetValue(null)).Clear();
+		}
+
+		/// <summary>
+		/// Tests share one process, so the statics of the game's code would still point at the last
+		/// run's objects, which a new start of the app would not have: singleton registries, event
+		/// subscribers that are destroyed objects, and KeychainPrefs' held batch.
+		/// </summary>
+		static void ForgetLastRun()
+		{
+			const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			foreach (Type type in typeof(LoadingScript).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters)
+				{
+					continue;
+				}
+				Type baseType = type.BaseType;
+				if (baseType != null && baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(Singleton<>))
+				{
+					((IDictionary)baseType.GetField("instances", statics).GetValue(null)).Clear();
+				}
+				foreach (FieldInfo field in type.GetFields(statics))
+				{
+					if (field.IsInitOnly || field.IsLiteral)
+					{
+						continue;
+					}
+					Delegate handlers = field.GetValue(null) as Delegate;
+					if (handlers != null)
+					{
+						Delegate kept = null;
+						foreach (Delegate d in handlers.GetInvocationList())
+						{
+							UnityEngine.Object target = d.Target as UnityEngine.Object;
+							if (ReferenceEquals(target, null) || target != null)
+							{
+								kept = Delegate.Combine(kept, d);
+							}
+						}
+						field.SetValue(null, kept);
+					}
+				}
+			}
+			typeof(KeychainPrefs).GetField("batchMode", statics).SetValue(null, false);
+			((IDictionary)typeof(KeychainPrefs).GetField("pending", statics).GetValue(null)).Clear();
 		}
 
 		/// <summary>One line of player input, as the start program reads it.</summary>

@@ -11,10 +11,29 @@ namespace Game.Tests
 			Host.Start();
 			Assert.DoesNotContain("Tap to Continue", Host.Screen());
 			Host.Do("wait 1.5");
+			Assert.True(StoreManager.instance != null, "the game scene is loaded behind the splash");
 			Assert.Contains("Tap to Continue", Host.Screen());
 			Host.Do("tap");
 			Assert.True(LoadingScript.GetInstance.continueLoading);
 			Assert.DoesNotContain("Tap to Continue", Host.Screen());
+			Assert.Null(EngineHost.FindAnyByName("SplashTexture", true));
+		}
+
+		[Fact]
+		public void BackKeyOnSplashAsksToQuitAndYesQuits()
+		{
+			Host.Start();
+			Assert.NotNull(LoadingScript.GetInstance);
+			Host.Do("key Escape");
+			Assert.Contains("Quit Game?", Host.Screen());
+
+			Host.Do("click NoButton");
+			Assert.DoesNotContain("Quit Game?", Host.Screen());
+			Assert.False(EngineHost.QuitRequested);
+
+			Host.Do("key Escape");
+			Host.Do("click OkButton");
+			Assert.True(EngineHost.QuitRequested);
 		}
 	}
 }

@@ -19,18 +19,12 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.InternetReachability; } }
 		public static int targetFrameRate { get; set; }
 		public static bool runInBackground { get; set; }
-		public static string unityVersion { get { return "4.6.9f1"; } }
 		public static string version { get { return "1.0"; } }
 		public static string bundleIdentifier { get { return "com.example.game"; } }
-		public static string productName { get { return "Game"; } }
-		public static string companyName { get { return "Company"; } }
 		public static string dataPath { get { return Path.GetFullPath("."); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return persistentDataPath; } }
 		public static string persistentDataPath
 		{
 			get
@@ -44,17 +38,12 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get { return Scenes.loadedName; } }
 		public static int loadedLevel { get { return Scenes.loadedIndex; } }
-		public static int levelCount { get { return Scenes.builders.Count; } }
 		public static bool isLoadingLevel { get { return Scenes.Loading; } }
 
 		public static void LoadLevel(string name) { Scenes.Request(name, false, null); }
 		public static void LoadLevel(int index) { Scenes.Request(Scenes.NameOf(index), false, null); }
 		public static void LoadLevelAdditive(string name) { Scenes.Request(name, true, null); }
-		public static void LoadLevelAdditive(int index) { Scenes.Request(Scenes.NameOf(index), true, null); }
-		public static AsyncOperation LoadLevelAsync(string name) { return Scenes.Async(name, false); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Scenes.Async(Scenes.NameOf(index), false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scenes.Async(name, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Scenes.Async(Scenes.NameOf(index), true); }
 
 		public static void OpenURL(string url)
 		{
@@ -63,7 +52,6 @@ namespace UnityEngine
 		}
 
 		public static void Quit() { EngineHost.Quit(); }
-		public static void CancelQuit() { }
 
 		internal static void Reset() { targetFrameRate = -1; runInBackground = false; }
 	}

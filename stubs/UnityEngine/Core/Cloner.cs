@@ -55,7 +55,6 @@ namespace UnityEngine
 			go.activeSelfField = src.activeSelfField;
 			go.tag = src.tag;
 			go.layer = src.layer;
-			go.isStatic = src.isStatic;
 			Transform t = go.tr, st = src.tr;
 			t.lp = st.lp; t.lr = st.lr; t.ls = st.ls;
 			if (parent != null) { t.parentT = parent; parent.children.Add(t); }
@@ -93,7 +92,7 @@ namespace UnityEngine
 				{
 					if (f.IsLiteral) continue;
 					if (engine) { list.Add(f); continue; }
-					if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !HasSerializeField(f)) continue;
 					if (Serializable(f.FieldType)) list.Add(f);
 				}

@@ -58,6 +58,5 @@ namespace UnityEngine
 			get { return enabledField; }
 			set { if (enabledField == value) return; enabledField = value; Engine.Refresh(this); }
 		}
-		public bool isActiveAndEnabled { get { return live; } }
 	}
 }

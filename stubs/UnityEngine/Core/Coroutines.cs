@@ -41,7 +41,7 @@ namespace UnityEngine
 		internal object wait;
 		internal int kind, yieldFrame, yieldStamp;
 		internal double until;
-		internal bool done;
+		internal bool done, starting;
 		internal List<Coroutine> waiters;
 		internal Coroutine() { }
 	}
@@ -63,7 +63,11 @@ namespace UnityEngine
 			Coroutine co = new Coroutine { owner = owner, name = name };
 			co.stack.Push(routine);
 			running.Add(co);
+			// As in Unity, a coroutine's first step runs before it counts as started, so a
+			// StopCoroutine(name) made during that step stops only the copies already running.
+			co.starting = true;
 			Step(co);
+			co.starting = false;
 			return co;
 		}
 
@@ -185,7 +189,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in running.ToArray())
 			{
-				if (co.done || !ReferenceEquals(co.owner, owner)) continue;
+				if (co.done || co.starting || !ReferenceEquals(co.owner, owner)) continue;
 				if (name != null ? co.name == name : co.stack.Count > 0 && Bottom(co) == routine) Finish(co, false);
 			}
 		}

@@ -31,14 +31,13 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get { return tagField; } set { tagField = value ?? "Untagged"; } }
 		public bool CompareTag(string tag) { return tagField == tag; }
-		public bool isStatic { get; set; }
 
 		public bool activeSelf { get { return activeSelfField; } }
 		public bool activeInHierarchy
 		{
 			get
 			{
-				for (Transform t = tr; t != null; t = t.parentT)
+				for (Transform t = tr; !ReferenceEquals(t, null); t = t.parentT)
 					if (!t.go.activeSelfField || t.go.destroyed) return false;
 				return true;
 			}
@@ -104,7 +103,7 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { Component c = GetComponentInParent(typeof(T)); return c == null ? default(T) : (T)(object)c; }
 		public Component GetComponentInParent(Type type)
 		{
-			for (Transform t = tr; t != null; t = t.parentT)
+			for (Transform t = tr; !ReferenceEquals(t, null); t = t.parentT)
 			{
 				if (!t.go.activeInHierarchy) continue;
 				Component c = t.go.GetComponent(type);
@@ -157,7 +156,6 @@ namespace UnityEngine
 				if (!go.destroyed && go.objName == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag);

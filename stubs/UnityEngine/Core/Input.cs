@@ -63,10 +63,6 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return current[index]; }
 		public static bool multiTouchEnabled { get; set; }
 		public static Vector3 acceleration { get; internal set; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
 
 		internal static void BeginFrame()
 		{

@@ -123,7 +123,7 @@ namespace UnityEngine
 		{
 			if (ReferenceEquals(go, null) || go.destroyed) return;
 			bool any = false;
-			for (Transform t = go.tr; t != null; t = t.parentT)
+			for (Transform t = go.tr; !ReferenceEquals(t, null); t = t.parentT)
 				if (t.go.activeInHierarchy && Deliver(t.go, name, value)) any = true;
 			NoReceiver(any, name, options);
 		}

@@ -52,8 +52,6 @@ namespace UnityEngine
 			return blank;
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			path = Norm(path);

@@ -15,9 +15,6 @@ namespace UnityEngine
 		public static int height { get { return 720; } }
 		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; }
 		public static Resolution currentResolution { get { return new Resolution { width = 1280, height = 720, refreshRate = 60 }; } }
-		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
-		public static void SetResolution(int width, int height, bool fullscreen) { }
 	}
 }

@@ -10,21 +10,17 @@ namespace UnityEngine
 		internal static bool inFixed;
 		static float scale = 1f, fixedStep = 0.02f;
 
-		static Time() { maximumDeltaTime = 1f / 3f; }
-
 		public static float time { get { return (float)(inFixed ? fixedT : t); } }
 		public static float deltaTime { get { return inFixed ? fixedStep : dt; } }
 		public static float smoothDeltaTime { get { return dt; } }
 		public static float fixedTime { get { return (float)fixedT; } }
 		public static float fixedDeltaTime { get { return fixedStep; } set { fixedStep = value; } }
-		public static float maximumDeltaTime { get; set; }
 		public static float timeScale { get { return scale; } set { scale = value < 0f ? 0f : value; } }
 		public static float unscaledDeltaTime { get { return udt; } }
 		public static float unscaledTime { get { return (float)unscaled; } }
 		public static float realtimeSinceStartup { get { return (float)unscaled; } }
 		public static float timeSinceLevelLoad { get { return (float)(t - levelLoad); } }
 		public static int frameCount { get { return frames; } }
-		public static int captureFramerate { get; set; }
 
 		internal static void BeginFrame()
 		{
@@ -43,7 +39,6 @@ namespace UnityEngine
 			inFixed = false;
 			scale = 1f;
 			fixedStep = 0.02f;
-			maximumDeltaTime = 1f / 3f;
 		}
 	}
 }

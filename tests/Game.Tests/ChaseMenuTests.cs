@@ -1,0 +1,592 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The chase game's menus, HUD, dialogs and store (ChaseScene's UI): the jobs A1, A3, A4, A6, A7,
+	/// A9, A10, A14-A20, played through the start program's commands, and the mission rules they
+	/// rest on.
+	/// </summary>
+	public class ChaseMenuTests
+	{
+		// ---- the player's steps ----
+
+		static void ToMainMenu(bool keepSaves = false)
+		{
+			Host.Start(keepSaves: keepSaves);
+			Host.Do("wait 1.5");
+			Host.Do("tap");
+			Host.Do("wait 1");
+		}
+
+		static void Play()
+		{
+			ToMainMenu();
+			Click("PlayButton");
+			Host.Do("wait 3");
+			Assert.True(Menu.instance.isInGame);
+		}
+
+		/// <summary>The round ends: the truck is wrecked (as the bears would do) and the game-over panel comes.</summary>
+		static void GameOver()
+		{
+			Truck.instance.TakeDamage(100000);
+			Host.Do("wait 4");
+			Assert.True(GameController.instance.isGameOverState);
+		}
+
+		static void Click(string name)
+		{
+			Assert.True(EngineHost.FindAnyByName(name, true) != null, "nothing active named " + name + "\n" + Host.Screen());
+			Host.Do("click " + name);
+		}
+
+		static bool Shown(string name)
+		{
+			return EngineHost.FindAnyByName(name, true) != null;
+		}
+
+		static int Count(InventoryManager.ComsumableType type)
+		{
+			return InventoryManager.GetConsumableCount(type);
+		}
+
+		static void Give(InventoryManager.ComsumableType type, int count)
+		{
+			InventoryManager.instance.AddItemCount(type, count, InventoryManager.TransactionType.Earned);
+		}
+
+		const InventoryManager.ComsumableType Coins = InventoryManager.ComsumableType.Coins;
+		const InventoryManager.ComsumableType Rubies = InventoryManager.ComsumableType.Bucks;
+
+		// ---- A1 main menu ----
+
+		[Fact]
+		public void A1_MainMenuShowsAfterTheSplash()
+		{
+			ToMainMenu();
+			string screen = Host.Screen();
+			Assert.Contains("MainMenuRoot", screen);
+			Assert.Contains("[PlayButtonLabel] PLAY", screen);
+			Assert.DoesNotContain("PAUSED", screen);
+			Assert.DoesNotContain("[ScoreLabel]", screen);
+			Assert.False(Menu.instance.isInGame);
+		}
+
+		// ---- A3 pause, resume, restart, quit, back key ----
+
+		[Fact]
+		public void A3_PauseResumeBackKeyRestartAndQuit()
+		{
+			Play();
+			Click("PauseButton");
+			Assert.Contains("PAUSED", Host.Screen());
+			Assert.Equal(0f, Time.timeScale);
+
+			Click("ResumeButton");
+			Host.Do("wait 1");
+			Assert.True(Menu.instance.isInGame);
+			Assert.DoesNotContain("PAUSED", Host.Screen());
+
+			// Back key: in a round it pauses; on the pause menu it resumes.
+			Host.Do("key Escape");
+			Assert.Contains("PAUSED", Host.Screen());
+			Host.Do("wait 1");
+			Host.Do("key Escape");
+			Host.Do("wait 1");
+			Assert.True(Menu.instance.isInGame);
+
+			GameController.instance.ScorePoints(40);
+			Click("PauseButton");
+			Click("RestartButton");
+			Assert.Contains("Restart?", Host.Screen());
+			Click("OkButton");
+			Host.Do("wait 1");
+			Assert.Equal(0, GameController.instance.score);
+			Assert.True(Menu.instance.isInGame);
+
+			// Back key: a panel over the pause menu (the ruby gifts) closes first, then a dialog.
+			Click("PauseButton");
+			Click("GiftsButton");
+			Assert.True(Shown("GiftList"));
+			Host.Do("key Escape");
+			Assert.False(Shown("GiftList"));
+			Assert.Contains("PAUSED", Host.Screen());
+			Host.Do("wait 1");
+			Click("QuitButton");
+			Assert.Contains("Do you really want to save progress and quit?", Host.Screen());
+			Host.Do("key Escape");
+			Assert.False(Dialog.Instance.IsShowing());
+			Host.Do("wait 1");
+			Click("QuitButton");
+			Click("OkButton");
+			Assert.True(EngineHost.QuitRequested);
+			Assert.Equal(1, KeychainPrefs.GetInt("svUse"));
+		}
+
+		// ---- A4 save and resume a run ----
+
+		[Fact]
+		public void A4_RunSavedOnPauseResumesOnTheNextStart()
+		{
+			Play();
+			GameController.instance.ScorePoints(120);
+			GameController.instance.SetDistance(77);
+			Truck.instance.TakeDamage(2);
+			int health = Truck.instance.health;
+			MissionManager.Singleton.ActiveMissions[0].CurAmount = 3;
+			Host.Do("pause");
+			Assert.Equal(1, KeychainPrefs.GetInt("svUse"));
+
+			// The app is killed in the background and started again.
+			ToMainMenu(keepSaves: true);
+			string screen = Host.Screen();
+			Assert.Contains("PAUSED", screen);
+			Assert.Contains("[MenuScoreLabel] 120", screen);
+			Assert.DoesNotContain("MainMenuRoot", screen);
+			Assert.Equal(120, GameController.instance.score);
+			Assert.Equal(77, GameController.instance.distance);
+			Assert.Equal(health, Truck.instance.health);
+			Assert.Equal(3, MissionManager.Singleton.ActiveMissions[0].CurAmount);
+
+			Click("ResumeButton");
+			Host.Do("wait 1");
+			Assert.True(Menu.instance.isInGame);
+			Assert.Equal(120, GameController.instance.score);
+		}
+
+		// ---- A6 choose a weapon ----
+
+		[Fact]
+		public void A6_WeaponChosenInTheSelectionDialogIsEquippedAndRemembered()
+		{
+			Play();
+			Click("WeaponToolbox");
+			Assert.Contains("Weapon Selection", Host.Screen());
+			Assert.Equal(0f, Time.timeScale);
+			Click("RockButton");
+			Host.Do("wait 0.5");
+			Assert.Contains("[WeaponName] ROCK", Host.Screen());
+			Click("SelectWeaponButton");
+			Host.Do("wait 1");
+			Assert.Equal(GrenadeManager.GrenadeType.Rock, GrenadeManager.instance.currentWeapon);
+			Assert.Equal((int)GrenadeManager.GrenadeType.Rock, KeychainPrefs.GetInt("lastWeapKey"));
+			Assert.False(WeaponSelectDialog.WSDInstance.IsShowing());
+			Assert.True(Time.timeScale > 0f);
+
+			// A weapon with none left cannot be selected: no SELECT button.
+			Click("WeaponToolbox");
+			Click("MolotovButton");
+			Host.Do("wait 0.5");
+			Assert.Contains("[WeaponName] MOLOTOV", Host.Screen());
+			Assert.False(Shown("SelectWeaponButton"));
+		}
+
+		// ---- A7 buy weapon ammo ----
+
+		[Fact]
+		public void A7_AmmoBoughtWithCoinsAndTheStoreWhenShort()
+		{
+			Play();
+			Give(Coins, 1000 - Count(Coins));
+			Click("WeaponToolbox");
+			Click("MolotovButton");
+			Host.Do("wait 0.5");
+			Assert.Contains("[BuyQty1] 5", Host.Screen());
+			Click("BuySlot1");
+			Assert.Equal(5, Count(InventoryManager.ComsumableType.Molotovs));
+			Assert.Equal(900, Count(Coins));
+			Assert.True(Shown("SelectWeaponButton"));
+			Click("SelectWeaponButton");
+			Host.Do("wait 1");
+			Assert.Equal(GrenadeManager.GrenadeType.Molotov, GrenadeManager.instance.currentWeapon);
+
+			// Too few coins: the store opens and nothing is bought.
+			Give(Coins, -Count(Coins));
+			Click("WeaponToolbox");
+			Host.Do("wait 0.5");
+			Assert.Contains("[WeaponName] MOLOTOV", Host.Screen());
+			Click("BuySlot3");
+			Assert.True(IAPPanel.instance.IsShowing());
+			Assert.True(Shown("RubyToCoinsButton"));
+			Assert.Equal(5, Count(InventoryManager.ComsumableType.Molotovs));
+		}
+
+		[Fact]
+		public void A7_HudWeaponButtonOpensItsBuyPanelAndBuysAndEquips()
+		{
+			Play();
+			Give(Coins, 1000 - Count(Coins));
+			// The HUD's own weapon buttons open their buy slide-out while the game stands still.
+			Click("WeaponToolbox");
+			Click("HudWrenchButton");
+			Assert.True(Shown("LeftBuyPanel"));
+			Assert.Contains("[HudBuyQty1] 5", Host.Screen());
+			Click("HudBuySlot1");
+			Host.Do("wait 1");
+			Assert.Equal(5, Count(InventoryManager.ComsumableType.Wrenches));
+			Assert.Equal(900, Count(Coins));
+			Assert.Equal(GrenadeManager.GrenadeType.Wrench, GrenadeManager.instance.currentWeapon);
+		}
+
+		// ---- A9 upgrade or unlock a weapon with rubies ----
+
+		[Fact]
+		public void A9_WeaponUpgradedAndUnlockedWithRubies()
+		{
+			Play();
+			Give(Rubies, 30);
+			Click("WeaponToolbox");
+			Host.Do("wait 0.5");
+			Assert.Contains("[WeaponName] TNT", Host.Screen());
+			GrenadeUpgrade tnt = GrenadeUpgradeManager.instance.GetGrenadeUpgrade(GrenadeManager.GrenadeType.TNT);
+			Assert.Equal(0, tnt.GetCurrentLevel());
+			Click("UpgradeWeaponButton");
+			Assert.Contains("Upgrade weapon for 5 rubies?", Host.Screen());
+			Click("OkButton");
+			Host.Do("wait 3");
+			Assert.Equal(1, tnt.GetCurrentLevel());
+			Assert.Equal(25, Count(Rubies));
+
+			Click("DartsButton");
+			Host.Do("wait 0.5");
+			Assert.True(Shown("UnlockWeaponButton"));
+			Click("UnlockWeaponButton");
+			Assert.Contains("Unlock weapon for 20 rubies?", Host.Screen());
+			Click("OkButton");
+			Host.Do("wait 0.5");
+			Assert.Equal(1, KeychainPrefs.GetInt("UnlockDarts"));
+			Assert.Equal(5, Count(Rubies));
+			Assert.False(Shown("UnlockWeaponButton"));
+
+			// Not enough rubies: the store instead of the question.
+			Click("PlungerButton");
+			Host.Do("wait 0.5");
+			Click("UnlockWeaponButton");
+			Assert.True(IAPPanel.rubyInstance.IsShowing());
+			Assert.False(KeychainPrefs.HasKey("UnlockPlunger"));
+		}
+
+		// ---- A10 power-ups ----
+
+		[Fact]
+		public void A10_PowerupsFromThePowerupDialog()
+		{
+			Play();
+			Give(InventoryManager.ComsumableType.Nukes, 1);
+			Give(InventoryManager.ComsumableType.ElecFence, 1);
+			Give(InventoryManager.ComsumableType.Mallets, 1);
+			Click("PowerupToolbox");
+			Assert.Contains("Power-up Selection", Host.Screen());
+
+			Click("ElecFenceButton");
+			Host.Do("wait 0.5");
+			Click("SelectPowerupButton");
+			Host.Do("wait 1");
+			Assert.True(ElectricFence.instance.IsActive());
+
+			Click("PowerupToolbox");
+			Click("MalletButton");
+			Host.Do("wait 0.5");
+			Click("SelectPowerupButton");
+			Host.Do("wait 1");
+			Assert.Equal(Mallet.MalletType.Big, MalletManagerFix.instance.currMalletType);
+
+			// A nuke is armed from the dialog and fired with its HUD button.
+			Click("PowerupToolbox");
+			Click("NukeButton");
+			Host.Do("wait 0.5");
+			Click("SelectPowerupButton");
+			Host.Do("wait 1");
+			Assert.True(Shown("UseNukeButton"));
+			Click("UseNukeButton");
+			Assert.Equal(0, Count(InventoryManager.ComsumableType.Nukes));
+			Assert.False(Shown("UseNukeButton"));
+		}
+
+		// ---- A14 missions, XP, player level ----
+
+		[Fact]
+		public void A14_FinishedMissionsGiveXPAndALevelWithItsCoins()
+		{
+			Play();
+			// Score 25 and Finish a game are the first two starter missions; with the hardcoded
+			// third (take out 10 bears) unfinished, two missions give 2 XP of the 3 for level 2.
+			MissionManager.Singleton.XP = 1;
+			GameController.instance.ScorePoints(30);
+			Assert.True(MissionManager.Singleton.ActiveMissions[0].IsFinished());
+			int coins = Count(Coins);
+			GameOver();
+			Host.Do("wait 6");
+			Assert.Contains("LEVEL 2!", Host.Screen());
+			Assert.Equal(coins + 100, Count(Coins));
+			Click("LevelUpOkButton");
+			Host.Do("wait 4");
+			Assert.Equal(1, KeychainPrefs.GetInt("Mission_Level"));
+			Assert.Contains("[LevelLabel] Level 2", Host.Screen());
+			Assert.DoesNotContain("Score 25 points in one game", Host.Screen());
+		}
+
+		// ---- A15 skip a mission with rubies ----
+
+		[Fact]
+		public void A15_MissionSkippedWithRubiesOnTheGameOverPanel()
+		{
+			Play();
+			GameOver();
+			Host.Do("wait 5");
+			Give(Rubies, 3);
+			string first = MissionManager.Singleton.ActiveMissions[0].Key;
+			Click("SkipMission1");
+			Assert.Contains("Complete mission for 1 ruby?", Host.Screen());
+			Click("OkButton");
+			Host.Do("wait 4");
+			Assert.Equal(2, Count(Rubies));
+			Assert.NotEqual(first, MissionManager.Singleton.ActiveMissions[0].Key);
+			Assert.True(MissionManager.Singleton.XP > 0 || MissionManager.Singleton.DisplayLevel > 1);
+		}
+
+		// ---- A16 unlock the next bear ----
+
+		[Fact]
+		public void A16_NextBearUnlockedWithRubies()
+		{
+			Play();
+			GameOver();
+			Host.Do("wait 5");
+			BearOutfits.OutfitDetails next = NextUnlockManager.instance.GetNextBear();
+			Assert.Contains("[UnlockNowPrice] " + next.rubyPrice, Host.Screen());
+			Click("UnlockNextButton");
+			Assert.True(IAPPanel.rubyInstance.IsShowing());
+			IAPPanel.instance.Dismiss();
+
+			Give(Rubies, next.rubyPrice);
+			Click("UnlockNextButton");
+			Click("OkButton");
+			Assert.True(BearOutfits.IsOutfitPurchased(next));
+			Assert.Equal(0, Count(Rubies));
+			Assert.NotEqual(next, NextUnlockManager.instance.GetNextBear());
+		}
+
+		// ---- A17 world select ----
+
+		[Fact]
+		public void A17_SecondWorldBoughtWithRubiesThenTravelledTo()
+		{
+			Play();
+			GameOver();
+			Host.Do("wait 5");
+			Click("ContinueButton");
+			Assert.True(Shown("EgyptWorldButton"));
+			Click("EgyptWorldButton");
+			Assert.Contains("Unlock Egypt", Host.Screen());
+			Click("OkButton");
+			Assert.True(IAPPanel.rubyInstance.IsShowing());
+			Assert.False(KeychainPrefs.HasKey(WorldSelectPanel.EGYPT_BOUGHT_PARAM));
+			IAPPanel.instance.Dismiss();
+
+			Give(Rubies, 99);
+			Click("EgyptWorldButton");
+			Click("OkButton");
+			Assert.Equal(1, KeychainPrefs.GetInt(WorldSelectPanel.EGYPT_BOUGHT_PARAM));
+			Assert.Equal(0, Count(Rubies));
+			Click("EgyptWorldButton");
+			Host.Do("wait 3");
+			Assert.Equal("egypt", RoadTileManager.instance.currentScene);
+			Assert.True(Menu.instance.isInGame);
+		}
+
+		// ---- A18 rubies to coins ----
+
+		[Fact]
+		public void A18_RubyConvertedToCoinsInTheStore()
+		{
+			Play();
+			Give(Rubies, 2);
+			int coins = Count(Coins);
+			Click("BuyCoinsButton");
+			Assert.True(IAPPanel.instance.IsShowing());
+			Assert.Contains("[RubyToCoinsButtonName] Ruby To Coins", Host.Screen());
+			Click("RubyToCoinsButton");
+			Assert.Equal(coins + 100, Count(Coins));
+			Assert.Equal(1, Count(Rubies));
+			Assert.Equal(1, KeychainPrefs.GetInt("cOin2RubyTx"));
+
+			// No rubies left: the ruby store, no coins.
+			Click("RubyToCoinsButton");
+			Click("RubyToCoinsButton");
+			Assert.Equal(coins + 200, Count(Coins));
+			Assert.Equal(0, Count(Rubies));
+			Assert.True(IAPPanel.rubyInstance.IsShowing());
+		}
+
+		// ---- A19 hints ----
+
+		[Fact]
+		public void A19_SwipeHandAndRunningOutOfTNTAsk()
+		{
+			Play();
+			Host.Do("wait 1");
+			Assert.True(Hud.instance.handSprite.GetComponent<TweenPosition>().tweenFactor > 0f);
+
+			// Until the mallet has hit a bear, a bear attacking the truck shows "TAP!" instead of
+			// hurting it.
+			int health = Truck.instance.health;
+			for (int i = 0; i < 30 && !Host.Screen().Contains("TAP!"); i++)
+			{
+				Host.Do("wait 1");
+			}
+			Assert.Contains("TAP!", Host.Screen());
+			Assert.Equal(health, Truck.instance.health);
+
+			Assert.Equal(GrenadeManager.GrenadeType.TNT, GrenadeManager.instance.currentWeapon);
+			Give(InventoryManager.ComsumableType.TNTs, 1 - Count(InventoryManager.ComsumableType.TNTs));
+			EngineHost.Swipe(new Vector2(640, 100), new Vector2(640, 600), 6);
+			Host.Do("wait 2");
+			Assert.Contains("BUY MORE TNT?", Host.Screen());
+			Click("OkButton");
+			Assert.True(WeaponSelectDialog.WSDInstance.IsShowing());
+			Assert.Contains("[WeaponName] TNT", Host.Screen());
+		}
+
+		// ---- A20 options ----
+
+		[Fact]
+		public void A20_OptionsToggleAndFacebookLogout()
+		{
+			// Music switched off and Facebook connected in an earlier run.
+			ToMainMenu();
+			KeychainPrefs.SetInt(SoundManager.musicParam, 0);
+			KeychainPrefs.SetInt("fbCnctd", 1);
+			KeychainPrefs.Save();
+			ToMainMenu(keepSaves: true);
+			Click("OptionsButton");
+			Assert.Contains("[Title] Options", Host.Screen());
+			ToggleMusic music = EngineHost.FindAnyByName("MusicToggle", true).GetComponent<ToggleMusic>();
+			Assert.True(music.slash.enabled);
+			Click("MusicToggle");
+			Assert.Equal(1, KeychainPrefs.GetInt(SoundManager.musicParam));
+			Assert.False(music.slash.enabled);
+			Click("SoundToggle");
+			Assert.Equal(0, KeychainPrefs.GetInt(SoundManager.soundParam));
+			Assert.False(SoundManager.instance.SoundEnabled());
+			bool vibrate = ToggleMusic.IsVibrateEnabled();
+			Click("VibrateToggle");
+			Assert.Equal(vibrate ? 0 : 1, KeychainPrefs.GetInt("vbrt"));
+			Click("InvertToggle");
+			Assert.Equal(1, KeychainPrefs.GetInt("invrtd"));
+			Click("InvertToggle");
+			Assert.Equal(0, KeychainPrefs.GetInt("invrtd"));
+
+			Click("LogoutButton");
+			Host.Do("wait 3");
+			Assert.False(SocialManager.instance.IsConnectedToFB());
+			Assert.Equal(0, KeychainPrefs.GetInt("fbCnctd"));
+			Assert.False(Shown("LogoutButton"));
+			Host.Do("key Escape");
+			Assert.False(Shown("OptionsCloseButton"));
+			Assert.Contains("MainMenuRoot", Host.Screen());
+		}
+
+		// ---- the rules the missions rest on ----
+
+		public static IEnumerable<object[]> MissionEvents()
+		{
+			// mission, what the game broadcasts, its argument, progress after it
+			yield return new object[] { "Score25SingleEasy", "OnScored", 30, 25 };
+			yield return new object[] { "HitBear10EasySingle", "OnDestroyed", DestroyedMission.EnemyType.Bear, 1 };
+			yield return new object[] { "HitBear10EasySingle", "OnDestroyed", DestroyedMission.EnemyType.Rhino, 0 };
+			yield return new object[] { "TNTKills20Hard", "OnDestroyedWith", GrenadeManager.GrenadeType.TNT, 1 };
+			yield return new object[] { "TNTKills20Hard", "OnDestroyedWith", GrenadeManager.GrenadeType.Molotov, 0 };
+			yield return new object[] { "UseNuke", "OnItemUsed", new ItemUsedMission.ItemUsed { Type = GrenadeManager.GrenadeType.BossNuke, Amount = 1 }, 1 };
+			yield return new object[] { "CollectCoins100EasySingle", "OnCollected", 40, 40 };
+			yield return new object[] { "Travel500Medium", "OnTravelled", 120, 120 };
+			yield return new object[] { "FinishedGames1EasySingle", "OnFinishedGames", null, 1 };
+			yield return new object[] { "CriticalHit1EasySingle", "OnCriticallyHit", null, 1 };
+		}
+
+		[Theory]
+		[MemberData(nameof(MissionEvents))]
+		public void MissionProgressFollowsItsKindOfEvent(string key, string message, object arg, int expected)
+		{
+			ToMainMenu();
+			Mission mission = MissionManager.Singleton.transform.Find(key).GetComponent<Mission>();
+			mission.Reset();
+			mission.gameObject.SetActive(true);
+			if (arg == null)
+			{
+				MissionManager.Singleton.BroadcastMessage(message, SendMessageOptions.DontRequireReceiver);
+			}
+			else
+			{
+				MissionManager.Singleton.BroadcastMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			}
+			Assert.Equal(expected, mission.CurAmount);
+			Assert.Equal(expected == mission.GoalAmount, mission.IsFinished());
+		}
+
+		[Fact]
+		public void PerGameMissionsStartOverEachRoundLifetimeOnesKeepTheirProgress()
+		{
+			ToMainMenu();
+			Mission perGame = MissionManager.Singleton.ActiveMissions[0];
+			Assert.False(perGame.Lifetime);
+			perGame.CurAmount = 10;
+			Mission lifetime = MissionManager.Singleton.transform.Find("HitCrate1EasyLifetime").GetComponent<Mission>();
+			lifetime.gameObject.SetActive(true);
+			lifetime.CurAmount = 1;
+			Click("PlayButton");
+			Host.Do("wait 3");
+			Assert.Equal(0, perGame.CurAmount);
+			Assert.Equal(1, lifetime.CurAmount);
+		}
+
+		[Fact]
+		public void XPPastTheThresholdLevelsUpPaysTheRewardAndCarriesTheRest()
+		{
+			ToMainMenu();
+			Host.Do("wait 6");
+			int coins = Count(Coins);
+			// Level 1 needs 3 XP; 5 XP reach level 2 with 2 over.
+			MissionManager.Singleton.StartCoroutine("IncreaseXP", 5);
+			Host.Do("wait 4");
+			Assert.Contains("LEVEL 2!", Host.Screen());
+			Assert.Contains("You earned 100 coins!", Host.Screen());
+			Assert.Equal(coins + 100, Count(Coins));
+			Click("LevelUpOkButton");
+			Host.Do("wait 4");
+			Assert.False(MissionManager.Singleton.RunningXPAnimation);
+			Assert.Equal(2, MissionManager.Singleton.XP);
+			Assert.Equal(1, KeychainPrefs.GetInt("Mission_Level"));
+			Assert.Equal(2, KeychainPrefs.GetInt("Mission_XP"));
+			Assert.Equal("Level 2", MissionManager.Singleton.LevelLabels[0].text);
+		}
+
+		[Fact]
+		public void MissionProgressXPAndLevelSurviveARestart()
+		{
+			Play();
+			MissionManager.Singleton.MissionLevel = 1;
+			MissionManager.Singleton.XP = 4;
+			GameController.instance.ScorePoints(10);
+			string[] keys = { MissionManager.Singleton.ActiveMissions[0].Key, MissionManager.Singleton.ActiveMissions[1].Key, MissionManager.Singleton.ActiveMissions[2].Key };
+			Click("PauseButton");
+			Click("QuitButton");
+			Click("OkButton");
+
+			ToMainMenu(keepSaves: true);
+			Assert.Equal(1, MissionManager.Singleton.MissionLevel);
+			Assert.Equal(4, MissionManager.Singleton.XP);
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.Equal(keys[i], MissionManager.Singleton.ActiveMissions[i].Key);
+			}
+			Assert.Equal(10, MissionManager.Singleton.ActiveMissions[0].CurAmount);
+			string screen = Host.Screen();
+			Assert.Contains("[Mission1ProgressText] 10 / 25", screen);
+			Assert.Contains("[LevelLabel] Level 2", screen);
+		}
+	}
+}
