@@ -8,7 +8,8 @@ using System.Globalization;
 /// time is asked once from GameConstants.TIME_URL, whose answer is either seconds since 1970 (UTC)
 /// or a date such as 2020-01-31T12:00:00Z; it then runs on with the real time since. TimeLoaded
 /// fires after the attempt, whether it got a time or not. Without a time GetNtpTime gives
-/// DateTime.MinValue.
+/// DateTime.MinValue. Callers read GetNtpTime at once, as from a blocking NTP query, so while the
+/// answer is still on its way GetNtpTime waits for it (up to AnswerWaitSeconds).
 /// </summary>
 public class FetchTime : MonoBehaviour
 {
@@ -16,9 +17,13 @@ public class FetchTime : MonoBehaviour
 
 	private static FetchTime instance;
 
+	private const float AnswerWaitSeconds = 5f;
+
 	private bool hasTime = false;
 	private DateTime fetchedTime;
 	private float fetchedAt;
+	private WWW request;
+	private bool answered;
 
 	/// <summary>
 	/// The scene's FetchTime, or a new one when the scene has none.
@@ -55,18 +60,9 @@ public class FetchTime : MonoBehaviour
 		string url = GameConstants.TIME_URL;
 		if (!string.IsNullOrEmpty(url) && !url.StartsWith("YOUR_"))
 		{
-			WWW www = new WWW(url);
-			yield return www;
-
-			if (string.IsNullOrEmpty(www.error) && Parse(www.text, out fetchedTime))
-			{
-				fetchedAt = Time.realtimeSinceStartup;
-				hasTime = true;
-			}
-			else
-			{
-				UtilScript.LogWarning("FetchTime - no network time: " + (www.error ?? www.text));
-			}
+			request = new WWW(url);
+			yield return request;
+			TakeAnswer();
 		}
 		else
 		{
@@ -84,11 +80,41 @@ public class FetchTime : MonoBehaviour
 	/// </summary>
 	public DateTime GetNtpTime()
 	{
+		if (request != null && !answered)
+		{
+			System.Diagnostics.Stopwatch waited = System.Diagnostics.Stopwatch.StartNew();
+			while (!request.isDone && waited.Elapsed.TotalSeconds < AnswerWaitSeconds)
+			{
+				System.Threading.Thread.Sleep(10);
+			}
+			if (request.isDone)
+			{
+				TakeAnswer();
+			}
+		}
 		if (!hasTime)
 		{
 			return DateTime.MinValue;
 		}
 		return fetchedTime.AddSeconds(Time.realtimeSinceStartup - fetchedAt);
+	}
+
+	private void TakeAnswer()
+	{
+		if (answered)
+		{
+			return;
+		}
+		answered = true;
+		if (string.IsNullOrEmpty(request.error) && Parse(request.text, out fetchedTime))
+		{
+			fetchedAt = Time.realtimeSinceStartup;
+			hasTime = true;
+		}
+		else
+		{
+			UtilScript.LogWarning("FetchTime - no network time: " + (request.error ?? request.text));
+		}
 	}
 
 	private static bool Parse(string text, out DateTime time)

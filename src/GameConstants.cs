@@ -26,7 +26,6 @@ public static class GameConstants
 	public static string SETTINGS_URL = "YOUR_SETTINGS_URL";
 	public static string PRICES_URL = "YOUR_PRICES_URL";
 	public static string TIME_URL = "YOUR_TIME_URL";
-	public static string ERROR_REPORT_URL = "YOUR_ERROR_REPORT_URL"; // the error report service, e.g. http://host/stats/blob.php?fmt=xml
 	public static string KITTEN_SHARE_MESSAGE = "Come help Kitten Assassin sharp shoot his way to toppling the evil nation of Dogma!";
 	public static string KITTEN_ASSASSIN_URL = "http://kittenassassin.example/fb";
 	public static string KITTEN_ASSASSIN_FB_URL = "http://kittenassassin.example/fb";

@@ -3,6 +3,7 @@ using System.Collections;
 
 public class PushError : MonoBehaviour {
 	
+	public static string serviceURL = "http://services.stats.example/stats/blob.php?fmt=xml";
 	static string appVersion = "&app_v=";
 	static string appParam;
 	
@@ -28,7 +29,7 @@ public class PushError : MonoBehaviour {
 		
 		string version = FLU.Platform.getAppVersion();
 		appParam = "&name=" + FLU.Platform.getAppID() + ":" + version;
-		string serviceURLString = GameConstants.ERROR_REPORT_URL + appParam + appVersion + version;
+		string serviceURLString = serviceURL + appParam + appVersion + version;
 		
 		Debug.Log("Testing error reporting with URL: " + serviceURLString);
 

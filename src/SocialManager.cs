@@ -34,6 +34,24 @@ public class SocialManager : MonoBehaviour
 	{
 		instance = this;
 		isConnected = KeychainPrefs.GetInt(FB_CONNECTED_KEY, 0) == 1;
+		FacebookManager.dialogCompletedWithUrlEvent += DialogCompleted;
+	}
+
+	void OnDestroy()
+	{
+		FacebookManager.dialogCompletedWithUrlEvent -= DialogCompleted;
+	}
+
+	/// <summary>
+	/// A dialog finished; when it sent app requests (its url carries the request id), the gifting
+	/// manager consumes the requests it answered. Only the current instance passes it on.
+	/// </summary>
+	private void DialogCompleted(string url)
+	{
+		if (instance == this && url.Contains("request=") && FBGiftingManager.instance != null)
+		{
+			FBGiftingManager.instance.RequestsSent(url);
+		}
 	}
 
 	void Start()

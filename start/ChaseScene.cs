@@ -243,18 +243,38 @@ namespace GameStart
 				{
 					continue;
 				}
-				GrenadeUpgrade upgrade = upgrades.AddComponent<GrenadeUpgrade>();
-				upgrade.grenadeType = w.type;
-				upgrade.grenadeName = w.type.ToString().ToUpper();
-				upgrade.grenadeDescription = "Throw it at the bears.";
-				upgrade.unlockPrice = w.type == GrenadeManager.GrenadeType.Darts || w.type == GrenadeManager.GrenadeType.Plunger ? 20 : 0;
-				upgrade.hasUpgradeLevels = w.type != GrenadeManager.GrenadeType.Nuke && w.type != GrenadeManager.GrenadeType.BossNuke;
-				for (int level = 1; level <= 5; level++)
-				{
-					Set(upgrade, "Level" + level, new GrenadeUpgrade.UpgradeInfo
+				bool levels = w.type != GrenadeManager.GrenadeType.Nuke && w.type != GrenadeManager.GrenadeType.BossNuke;
+				WeaponUpgrade(upgrades, w.type, w.type.ToString().ToUpper(), levels ? "Throw it at the bears." : "Wipes out every bear on the road.", levels,
+					w.type == GrenadeManager.GrenadeType.Darts || w.type == GrenadeManager.GrenadeType.Plunger ? 20 : 0);
+			}
+			// The power-ups that are not thrown: the selection dialog shows and sells them through
+			// their entries, which have no levels.
+			WeaponUpgrade(upgrades, GrenadeManager.GrenadeType.RepairKit, "REPAIR KIT", "Mends the truck.", false, 0);
+			WeaponUpgrade(upgrades, GrenadeManager.GrenadeType.ElecFence, "ELECTRIC FENCE", "Zaps the bears that touch the truck.", false, 0);
+			WeaponUpgrade(upgrades, GrenadeManager.GrenadeType.Mallet, "THOR'S MALLET", "A bigger mallet for the bears on the truck.", false, 0);
+			WeaponUpgrade(upgrades, GrenadeManager.GrenadeType.OilBarrel, "OIL BARREL", "Spills oil behind the truck.", false, 0);
+			chaseUpgrades = upgrades.AddComponent<GrenadeUpgradeManager>();
+		}
+
+		/// <summary>
+		/// A weapon's upgrade entry. One without levels costs nothing to upgrade (its upgrade
+		/// button stays hidden), as kills never level it.
+		/// </summary>
+		static void WeaponUpgrade(GameObject upgrades, GrenadeManager.GrenadeType type, string name, string description, bool levels, int unlockPrice)
+		{
+			GrenadeUpgrade upgrade = upgrades.AddComponent<GrenadeUpgrade>();
+			upgrade.grenadeType = type;
+			upgrade.grenadeName = name;
+			upgrade.grenadeDescription = description;
+			upgrade.unlockPrice = unlockPrice;
+			upgrade.hasUpgradeLevels = levels;
+			for (int level = 1; level <= 5; level++)
+			{
+				Set(upgrade, "Level" + level, levels
+					? new GrenadeUpgrade.UpgradeInfo
 					{
 						killsNeeded = level * 5,
-						extraClusters = w.type == GrenadeManager.GrenadeType.Bomb ? level : 0,
+						extraClusters = type == GrenadeManager.GrenadeType.Bomb ? level : 0,
 						reduceReloadTimeBy = 0.05f * level,
 						critChance = 0.02f * level,
 						dialogDescription = "Level " + (level + 1) + ": bigger blast, faster reload",
@@ -262,10 +282,9 @@ namespace GameStart
 						visualRadiusMultiplier = 1f + 0.1f * level,
 						upgradePriceRubies = 5 * level,
 						pwrMultiplier = 1f + 0.1f * level,
-					});
-				}
+					}
+					: new GrenadeUpgrade.UpgradeInfo { killsNeeded = 1, dialogDescription = "", upgradePriceRubies = 0, radiusMultiplier = 1f, visualRadiusMultiplier = 1f });
 			}
-			chaseUpgrades = upgrades.AddComponent<GrenadeUpgradeManager>();
 		}
 
 		static MissionManager.Level Level(int xp, Mission.DifficultyType s1, Mission.DifficultyType s2, Mission.DifficultyType s3, int reward)
@@ -586,6 +605,17 @@ namespace GameStart
 					go.AddComponent<TruckModelPrefab>().truckRenderer = Make<MeshRenderer>("TruckBody", go);
 				}));
 				Resource("ArmoredTruckPrefabs/CoinGoblinRhinoTruck_" + w, () => Prefab("CoinGoblinRhinoTruck_" + w, go => GoblinShape(go, false)));
+			}
+			// Each world's music (SceneInfo.pathToMusic): SoundManager loads the clips without a type,
+			// which finds no art placeholder, so the clips are registered (blank, as art stands in).
+			foreach (string folder in new[] { "Track1", "Egypt" })
+			{
+				foreach (string clip in new[] { "intro", "loop", "loop2", "outro", "outro2" })
+				{
+					string path = "Sounds/Music/" + folder + "/" + clip;
+					float length = clip.StartsWith("loop") ? 60f : 3f;
+					Resource(path, () => EngineHost.BuildAsset(() => new AudioClip { name = clip, length = length }));
+				}
 			}
 			Resource("Missions/MissionHolder", () => Prefab("MissionHolder", BuildMissionHolder));
 			RegisterChaseProducts();

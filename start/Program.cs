@@ -57,6 +57,16 @@ namespace GameStart
 				case "key":
 					EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 					break;
+				case "swipe":
+					// A finger drawn across the screen in a sixth of a second: x1 y1 x2 y2 in pixels.
+					float[] p = arg.Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+					EngineHost.Swipe(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]), 5);
+					break;
+				case "tilt":
+					// The sniper game aims by tilting the device: the accelerometer's x and y.
+					string[] xy = arg.Split(' ');
+					EngineHost.Acceleration = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), -1f);
+					break;
 				case "wait":
 					EngineHost.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture));
 					return true;

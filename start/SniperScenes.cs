@@ -206,7 +206,10 @@ namespace GameStart
 				daily.birdiePrefab = BirdPrefab();
 				daily.birdieWaypointsPrefab = BirdWaypointsPrefab();
 
-				Obj("SocialManager").AddComponent<SocialManager>();
+				if (SocialManager.instance == null)
+				{
+					Obj("SocialManager").AddComponent<SocialManager>();
+				}
 
 				GameObject root = Obj("MenuRoot");
 				Camera uiCamera = UiCamera("MenuCamera", root);
@@ -222,6 +225,11 @@ namespace GameStart
 				TextButton("ShareButton", menuGo, menuGo, "FBClicked", "Share");
 				TextButton("OfferwallButton", menuGo, menuGo, "OfferWallClicked", "Free Cash");
 				menu.videoButton = TextButton("VideosButton", menuGo, videosGo, "Show", "Videos");
+				GameObject portalGo = Obj("SessionMButton", menuGo);
+				portalGo.AddComponent<BoxCollider>();
+				SessionMButton portal = portalGo.AddComponent<SessionMButton>();
+				portal.badgeSprite = Make<UISprite>("SessionMBadge", portalGo);
+				portal.label = Label("SessionMCount", portalGo);
 
 				BuildWorldMap(root);
 				BuildWorldSelect(root, uiCamera);

@@ -1,12 +1,12 @@
 // Stand-in for the Android local-notification plugin (AndroidNotification, AndroidNotificationBinding): notifications
 // added are held until CommitNotifications schedules them (one per id; a later one with the same id replaces it);
-// PurgeNotifications cancels everything. The scheduled list can be read back.
+// PurgeNotifications cancels everything. The scheduled list can be read back; each one scheduled is logged.
 using System.Collections.Generic;
 
 public class AndroidNotification
 {
 	public int notificationId;
-	/// <summary>Milliseconds from now until the notification fires.</summary>
+	/// <summary>When the notification fires, in milliseconds (LocalNotificationManager gives Unix time).</summary>
 	public long notifyTime;
 	public string title;
 	public string tickerText;
@@ -26,6 +26,7 @@ public static class AndroidNotificationBinding
 		{
 			scheduled.RemoveAll(n => n.notificationId == notification.notificationId);
 			scheduled.Add(notification);
+			UnityEngine.Debug.Log("AndroidNotificationBinding - scheduled #" + notification.notificationId + " for " + notification.notifyTime + " ms: " + notification.alertBody);
 		}
 		added.Clear();
 	}

@@ -1,10 +1,13 @@
 // Stand-in for the Prime31 Social Networking plugin's Facebook side (Facebook graph requests, FacebookAndroid dialogs,
-// Prime31.HTTPVerb). The session is a local test user with no friends, kept in memory for the process: the graph
-// answers "me", "me/friends", "me/apprequests", "me/scores" (GET and POST) and FQL (single or multi-query) from that
-// store; the friend table is empty, so anything selected through it is empty. Results are decoded JSON as
-// Hashtable/ArrayList with long numbers (what FBScoreManager/FBScores parse); FBGiftingManager reads them through
-// SocialManager.ParseOutRoot, which hands back Dictionary<string, object>/List<object>. Answers arrive on the next
-// frame (EngineHost.Post). Dialogs are recorded, not shown.
+// FacebookManager's dialog-completed event, Prime31.HTTPVerb). The session is a local test user with no friends, kept in
+// memory for the process: the graph answers "me", "me/friends", "me/apprequests", "me/scores" (GET and POST), FQL
+// (single or multi-query) from that store, and deletes (POST method=delete) an app request it knows; the friend table
+// is empty, so anything selected through it is empty. Results are decoded JSON as Hashtable/ArrayList with long numbers
+// (what FBScoreManager/FBScores parse); FBGiftingManager reads them through SocialManager.ParseOutRoot, which hands
+// back Dictionary<string, object>/List<object>. Answers arrive on the next frame (EngineHost.Post). Dialogs are
+// recorded and logged, not shown; an app-request dialog addressed to recipients ("to") is sent as a frictionless request would be:
+// the request is kept and dialogCompletedWithUrlEvent reports its id and recipients. A dialog that leaves the choice
+// of friends to the user (no "to") sends nothing, as the user has no friends to choose.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +27,38 @@ public class Facebook
 	public readonly string userName = "Local Test User";
 	/// <summary>The user's score for this app, as posted to me/scores (null until one is posted).</summary>
 	public long? score;
+
+	/// <summary>An app request: sent by the user (through the dialog) or to the user (SimulateIncomingRequest).</summary>
+	public class AppRequest
+	{
+		public string id, senderUid, recipientUid, data;
+		public long createdTime;
+	}
+
+	/// <summary>The app requests that exist, to or from the user; a delete removes one.</summary>
+	public readonly List<AppRequest> requests = new List<AppRequest>();
+	long nextRequestId = 400000000000001;
+
+	internal AppRequest AddRequest(string senderUid, string recipientUid, string data)
+	{
+		AppRequest request = new AppRequest
+		{
+			id = (nextRequestId++).ToString(),
+			senderUid = senderUid,
+			recipientUid = recipientUid,
+			data = data,
+			createdTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+		};
+		requests.Add(request);
+		return request;
+	}
+
+	/// <summary>Test-only: a friend's app request (with the payload the friend's game put in "data") arrives in the
+	/// user's inbox. Returns its request id.</summary>
+	public string SimulateIncomingRequest(string friendUid, string data)
+	{
+		return AddRequest(friendUid, userId, data).id;
+	}
 
 	public void graphRequest(string path, Action<string, object> completionHandler)
 	{
@@ -51,14 +86,23 @@ public class Facebook
 				return true;
 			}
 			if (parameters.ContainsKey("method") && parameters["method"] + string.Empty == "delete")
-				throw new Exception("(#803) Some of the aliases you requested do not exist: " + path);
+			{
+				if (requests.RemoveAll(r => r.id == path && (r.recipientUid == userId || r.senderUid == userId)) == 0)
+					throw new Exception("(#803) Some of the aliases you requested do not exist: " + path);
+				return true;
+			}
 			throw new Exception("(#100) Unsupported post request: " + path);
 		}
 		switch (path)
 		{
 			case "me": return Obj("id", userId, "name", userName);
 			case "me/friends": return Obj("data", new ArrayList());
-			case "me/apprequests": return Obj("data", new ArrayList());
+			case "me/apprequests":
+				ArrayList inbox = new ArrayList();
+				foreach (AppRequest r in requests)
+					if (r.recipientUid == userId)
+						inbox.Add(Obj("id", r.id, "from", Obj("id", r.senderUid), "data", r.data, "created_time", r.createdTime));
+				return Obj("data", inbox);
 			case "me/scores":
 				return Obj("data", score.HasValue ? Arr(Obj("score", score.Value, "user", Obj("id", userId, "name", userName))) : new ArrayList());
 			case "fql":
@@ -86,6 +130,14 @@ public class Facebook
 		{
 			case "user": return Arr(Obj("uid", long.Parse(userId), "name", userName));
 			case "score": return score.HasValue ? Arr(Obj("user_id", userId, "value", score.Value)) : new ArrayList();
+			case "apprequest":
+				// now() comes back in the column FQL names "anon".
+				ArrayList rows = new ArrayList();
+				foreach (AppRequest r in requests)
+					if (r.recipientUid == userId)
+						rows.Add(Obj("anon", DateTimeOffset.UtcNow.ToUnixTimeSeconds(), "recipient_uid", r.recipientUid,
+							"sender_uid", r.senderUid, "data", r.data, "request_id", r.id));
+				return rows;
 			default: return new ArrayList();
 		}
 	}
@@ -109,5 +161,33 @@ public static class FacebookAndroid
 	public static void showDialog(string dialogType, Dictionary<string, string> options)
 	{
 		shownDialogs.Add(new KeyValuePair<string, Dictionary<string, string>>(dialogType, options));
+		Debug.Log("FacebookAndroid - showDialog " + dialogType + (options == null ? string.Empty : ": " + string.Join(", ", options)));
+		string to;
+		if (dialogType != "apprequests" || options == null || !options.TryGetValue("to", out to) || string.IsNullOrEmpty(to))
+			return;
+		string data;
+		options.TryGetValue("data", out data);
+		string[] recipients = to.Split(',');
+		string id = null;
+		foreach (string recipient in recipients)
+		{
+			Facebook.AppRequest request = Facebook.instance.AddRequest(Facebook.instance.userId, recipient, data);
+			if (id == null)
+				id = request.id;
+			else
+				request.id = id;
+		}
+		string url = "fbconnect://success?request=" + id;
+		for (int i = 0; i < recipients.Length; i++)
+			url += "&to%5B" + i + "%5D=" + recipients[i];
+		EngineHost.Post(() => FacebookManager.OnDialogCompletedWithUrl(url));
 	}
+}
+
+public static class FacebookManager
+{
+	/// <summary>A dialog finished; the url carries its result (for an app request: request=ID&amp;to[i]=UID).</summary>
+	public static event Action<string> dialogCompletedWithUrlEvent;
+
+	internal static void OnDialogCompletedWithUrl(string url) { dialogCompletedWithUrlEvent?.Invoke(url); }
 }

@@ -276,13 +276,21 @@ namespace Game.Tests
 		{
 			Play();
 			Give(InventoryManager.ComsumableType.Nukes, 1);
-			Give(InventoryManager.ComsumableType.ElecFence, 1);
 			Give(InventoryManager.ComsumableType.Mallets, 1);
+			Give(Coins, 1000 - Count(Coins));
 			Click("PowerupToolbox");
 			Assert.Contains("Power-up Selection", Host.Screen());
 
+			// A power-up is shown and sold in the dialog (it has no levels: no upgrade button).
 			Click("ElecFenceButton");
 			Host.Do("wait 0.5");
+			string screen = Host.Screen();
+			Assert.Contains("[PowerupName] ELECTRIC FENCE", screen);
+			Assert.Contains("[PowerupBuyQty1] 2", screen);
+			Assert.False(Shown("UpgradePowerupButton"));
+			Click("PowerupBuySlot1");
+			Assert.Equal(2, Count(InventoryManager.ComsumableType.ElecFence));
+			Assert.Equal(850, Count(Coins));
 			Click("SelectPowerupButton");
 			Host.Do("wait 1");
 			Assert.True(ElectricFence.instance.IsActive());
@@ -466,9 +474,19 @@ namespace Game.Tests
 			Assert.Contains("[Title] Options", Host.Screen());
 			ToggleMusic music = EngineHost.FindAnyByName("MusicToggle", true).GetComponent<ToggleMusic>();
 			Assert.True(music.slash.enabled);
+			AudioSource musicSource = SoundManager.instance.musicSource;
+			Assert.False(musicSource.isPlaying);
 			Click("MusicToggle");
 			Assert.Equal(1, KeychainPrefs.GetInt(SoundManager.musicParam));
 			Assert.False(music.slash.enabled);
+			Assert.True(musicSource.isPlaying);
+			Click("MusicToggle");
+			Assert.Equal(0, KeychainPrefs.GetInt(SoundManager.musicParam));
+			Assert.True(music.slash.enabled);
+			Assert.False(musicSource.isPlaying);
+			Click("MusicToggle");
+			Assert.Equal(1, KeychainPrefs.GetInt(SoundManager.musicParam));
+			Assert.True(musicSource.isPlaying);
 			Click("SoundToggle");
 			Assert.Equal(0, KeychainPrefs.GetInt(SoundManager.soundParam));
 			Assert.False(SoundManager.instance.SoundEnabled());

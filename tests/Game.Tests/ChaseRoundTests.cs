@@ -228,6 +228,10 @@ namespace Game.Tests
 		[Fact]
 		public void BossBearSpawnsByDistanceKeepsItsHealthAndPaysARuby()
 		{
+			// The boss comes between waves and waits for its crossroad; a truck worn down by the
+			// first wave's bears could die before then (about 1 run in 40), so the run is fixed and
+			// the player knocks the bears off the truck with the mallet while the boss is due.
+			UnityEngine.Random.seed = 1;
 			Host.Start();
 			Host.Do("wait 2");
 			Host.Do("tap");
@@ -242,7 +246,12 @@ namespace Game.Tests
 			// a boss that escaped keeps its health for next time: here 5% of it, 150 points
 			KeychainPrefs.SetFloat("BossHlthParam", 0.05f);
 			Host.Do("click PlayButton");
-			Assert.True(WaitUntil(() => boss.isActive, 40f), "the boss never came: wave " + EnemyManager.instance.CurrWaveCount + " waiting " + boss.isWaiting + " dying " + Truck.instance.playingDeath + " bears " + string.Join(",", UnityEngine.Object.FindObjectsOfType<Enemy>().Where(e => e.isActive).Select(e => (Truck.instance.transform.position.x - e.transform.position.x).ToString("0") + "/" + e.transform.position.z.ToString("0.0") + (e.reachedTruck ? "T" : "") + (e.isDying ? "D" : ""))));
+			Assert.True(WaitUntil(() =>
+			{
+				Host.Do("click LeftBearTapArea");
+				Host.Do("click RightBearTapArea");
+				return boss.isActive;
+			}, 40f), "the boss never came: wave " + EnemyManager.instance.CurrWaveCount + " waiting " + boss.isWaiting + " dying " + Truck.instance.playingDeath + " bears " + string.Join(",", UnityEngine.Object.FindObjectsOfType<Enemy>().Where(e => e.isActive).Select(e => (Truck.instance.transform.position.x - e.transform.position.x).ToString("0") + "/" + e.transform.position.z.ToString("0.0") + (e.reachedTruck ? "T" : "") + (e.isDying ? "D" : ""))));
 			int coins = Count(InventoryManager.ComsumableType.Coins);
 			int rubies = Count(InventoryManager.ComsumableType.Bucks);
 			// each hit rolls 0 to 2 coins

@@ -32,7 +32,7 @@ namespace Game.Tests
 			GameConstants.SETTINGS_URL = server.Url + "/settings";
 			GameConstants.PRICES_URL = server.Url + "/prices";
 			GameConstants.TIME_URL = server.Url + "/time";
-			GameConstants.ERROR_REPORT_URL = server.Url + "/stats/blob.php?fmt=xml";
+			PushError.serviceURL = server.Url + "/stats/blob.php?fmt=xml";
 			return server;
 		}
 
@@ -41,7 +41,7 @@ namespace Game.Tests
 			GameConstants.SETTINGS_URL = "YOUR_SETTINGS_URL";
 			GameConstants.PRICES_URL = "YOUR_PRICES_URL";
 			GameConstants.TIME_URL = "YOUR_TIME_URL";
-			GameConstants.ERROR_REPORT_URL = "YOUR_ERROR_REPORT_URL";
+			PushError.serviceURL = "http://services.stats.example/stats/blob.php?fmt=xml";
 			if (server != null) server.Dispose();
 		}
 
@@ -161,6 +161,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ServicesOfTheSplashLiveOnWhenTheSniperGameLoadsALevel()
+		{
+			Host.Start("MainMenu");
+			Host.Do("wait 1.5");
+			Host.Do("tap");
+			Host.Do("wait 1");
+			Click("MapButton");
+			Host.Do("wait 1");
+			Click("World1Button");
+			Host.Do("wait 1");
+			Click("MissionW1L1");
+			Click("PlayButton");
+			Host.Do("wait 4");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<MainMenuDemo>());
+			AndroidNotificationBinding.PurgeNotifications();
+			Host.Do("pause");
+			Assert.NotEmpty(AndroidNotificationBinding.scheduled);
+			Assert.True(PushError.instance != null);
+			Assert.True(GamingServicesManager.instance != null);
+		}
+
+		[Fact]
 		public void RemoteSettingsAndPricesAreFetchedAndKept()
 		{
 			Serve(settings: "{\"coinsPerRuby\": 250}",
@@ -251,7 +273,56 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SessionMActionsAreLoggedOnlyWhenTheRemoteSettingEnablesIt()
+		public void RubyGiftsFromFriendsAreAcceptedAndRequestsAnswered()
+		{
+			const string giver = "100000000000002", asker = "100000000000003";
+			Facebook.instance.requests.Clear();
+			string gift = Facebook.instance.SimulateIncomingRequest(giver, "SENT_GEMS," + giver + ",Gina");
+			string ask = Facebook.instance.SimulateIncomingRequest(asker, "REQUEST_GEMS," + asker + ",Artie");
+			Host.Start();
+			Host.Do("wait 1.5");
+			Host.Do("tap");
+			Click("PlayButton");
+			Host.Do("wait 2");
+			Click("PauseButton");
+			Click("FacebookConnectButton"); // log in
+			Click("ResumeButton");
+			Host.Do("wait 1");
+			Click("PauseButton"); // the pause menu checks for requests
+			Assert.Contains("[GiftsCount] 2", Host.Screen());
+
+			Click("GiftsButton");
+			Assert.Contains("Gina gave you a ruby!", Host.Screen());
+			Assert.Contains("Artie asks you for a ruby!", Host.Screen());
+			int rubies = KeychainPrefs.GetInt("Bucks");
+			Host.Do("click " + RowOf("Gina gave you a ruby!"));
+			Click("OkButton");
+			Host.Do("wait 1");
+			Assert.Equal(rubies + 1, KeychainPrefs.GetInt("Bucks"));
+			Assert.DoesNotContain(Facebook.instance.requests, r => r.id == gift);
+			Assert.DoesNotContain("Gina gave you a ruby!", Host.Screen());
+
+			FacebookAndroid.shownDialogs.Clear();
+			Host.Do("click " + RowOf("Artie asks you for a ruby!"));
+			Host.Do("wait 1");
+			Dictionary<string, string> sent = Assert.Single(FacebookAndroid.shownDialogs).Value;
+			Assert.Equal(asker, sent["to"]);
+			Assert.StartsWith("REPLY_GEMS,", sent["data"]);
+			Assert.DoesNotContain(Facebook.instance.requests, r => r.id == ask);
+			Assert.Contains(Facebook.instance.requests, r => r.recipientUid == asker && r.data == sent["data"]);
+			Assert.DoesNotContain("Artie asks you for a ruby!", Host.Screen());
+			Assert.False(Dialog.Instance.IsShowing());
+		}
+
+		/// <summary>The gifting row whose text is shown.</summary>
+		static string RowOf(string text)
+		{
+			UILabel label = UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.gameObject.activeInHierarchy && l.text == text);
+			return label.transform.parent.name;
+		}
+
+		[Fact]
+		public void SessionMActionsAreLoggedAndThePortalOpensOnlyWhenTheRemoteSettingEnablesIt()
 		{
 			Host.Start();
 			SessionM.GetInstance().loggedActions.Clear();
@@ -268,6 +339,14 @@ namespace Game.Tests
 			Assert.Equal(new[] { SessionMHandler.PLAY_LEVEL }, SessionM.GetInstance().loggedActions);
 			SessionMHandler.Instance.LogAction(new SessionMHandler.BatchedAction(SessionMHandler.KILLED_BIRD, 2));
 			Assert.Equal(new[] { SessionMHandler.PLAY_LEVEL, SessionMHandler.KILLED_BIRD }, SessionM.GetInstance().loggedActions);
+
+			Host.Start("MainMenu");
+			WaitReal(0.5f);
+			Host.Do("tap");
+			Host.Do("wait 1");
+			SessionM.GetInstance().presentedActivities.Clear();
+			Host.Do("click SessionMButton");
+			Assert.Contains(ActivityType._PORTAL, SessionM.GetInstance().presentedActivities);
 		}
 
 		/// <summary>The sniper game's main menu, its free-cash dialog open.</summary>

@@ -301,13 +301,14 @@ namespace Game.Tests
 		[Fact]
 		public void DailyKatnipIsGivenOnALaterLaunchOncePerDay()
 		{
-			Task time = StartWithNetworkTime(DateTime.UtcNow);
+			// as on a phone, the menu is up before the time answer is in
+			Task time = StartWithNetworkTime(DateTime.UtcNow, replyAfterMs: 1000);
 			KeychainPrefs.SetInt("1StRuN", 1);
-			AwaitTime(time);
 			TapThroughSplash();
 			Assert.Contains("[Title] Daily Katnip!", Host.Screen());
 			Host.Do("click OkButton");
 			Assert.Equal(2, InventoryManager.GetConsumableCount(InventoryManager.ComsumableType.Focusin));
+			AwaitTime(time);
 			Application.Quit();
 			ResetLaunchStatics();
 			AwaitTime(StartWithNetworkTime(DateTime.UtcNow, keepSaves: true));
@@ -635,9 +636,10 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Starts the game with its network-time address (GameConstants.TIME_URL) pointed at 127.0.0.1,
-		/// which answers once with the given time. The task ends when the answer is sent.
+		/// which answers once with the given time, replyAfterMs after the request came. The task ends
+		/// when the answer is sent.
 		/// </summary>
-		static Task StartWithNetworkTime(DateTime now, bool keepSaves = false)
+		static Task StartWithNetworkTime(DateTime now, bool keepSaves = false, int replyAfterMs = 0)
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -648,6 +650,7 @@ namespace Game.Tests
 				using (NetworkStream stream = client.GetStream())
 				{
 					stream.Read(new byte[4096], 0, 4096);
+					Thread.Sleep(replyAfterMs);
 					string body = ((long)(now - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString();
 					byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
 					stream.Write(reply, 0, reply.Length);

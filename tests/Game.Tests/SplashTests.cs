@@ -5,13 +5,15 @@ namespace Game.Tests
 {
 	public class SplashTests
 	{
-		[Fact]
-		public void SplashShowsTapPromptAfterLoadingThenHidesOnTap()
+		[Theory]
+		[InlineData("ChaseScene", typeof(Menu))]
+		[InlineData("MainMenu", typeof(MainMenuDemo))]
+		public void SplashShowsTapPromptAfterLoadingThenHidesOnTap(string game, System.Type gameMenu)
 		{
-			Host.Start();
+			Host.Start(game);
 			Assert.DoesNotContain("Tap to Continue", Host.Screen());
 			Host.Do("wait 1.5");
-			Assert.True(StoreManager.instance != null, "the game scene is loaded behind the splash");
+			Assert.True(Object.FindObjectOfType(gameMenu) != null, "the game scene is loaded behind the splash");
 			Assert.Contains("Tap to Continue", Host.Screen());
 			Host.Do("tap");
 			Assert.True(LoadingScript.GetInstance.continueLoading);
