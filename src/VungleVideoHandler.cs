@@ -11,21 +11,21 @@ public class VungleVideoHandler : AbstractVideoHandler
 	public delegate void VungleCompletedDelegate(int awarded);
 	public static VungleCompletedDelegate videoCompleted = null;
 
-    public override bool SupportedOnCurrentPlatform
-    {
-        get
-        {
-            return false;
-        }
-    }
+	public override bool SupportedOnCurrentPlatform
+	{
+		get
+		{
+			return false;
+		}
+	}
 
-    public override bool ApiKeysConfigured
-    {
-        get
-        {
-            return !string.IsNullOrEmpty(VUNGLE_APP_ID);
-        }
-    }
+	public override bool ApiKeysConfigured
+	{
+		get
+		{
+			return !string.IsNullOrEmpty(VUNGLE_APP_ID);
+		}
+	}
 
 	void Awake()
 	{
@@ -36,10 +36,10 @@ public class VungleVideoHandler : AbstractVideoHandler
 		}
 	}
 
-    public override void RequestVideo()
-    {
+	public override void RequestVideo()
+	{
 		// nothing to cache without the Vungle plugin
-    }
+	}
 
 	public override bool HasVideos()
 	{

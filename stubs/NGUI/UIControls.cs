@@ -64,11 +64,8 @@ public class UIButton : MonoBehaviour { }
 public class UIButtonKeys : MonoBehaviour
 {
 	public bool startsSelected;
-	public UIButtonKeys selectOnClick;
 	public UIButtonKeys selectOnUp;
 	public UIButtonKeys selectOnDown;
-	public UIButtonKeys selectOnLeft;
-	public UIButtonKeys selectOnRight;
 
 	void OnEnable()
 	{

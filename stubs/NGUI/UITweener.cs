@@ -7,8 +7,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	float mRealDelta;
 	bool mTimeStarted;
 
-	public float realTimeDelta { get { return mRealDelta; } }
-
 	protected virtual void OnEnable()
 	{
 		mTimeStarted = true;
@@ -38,7 +36,6 @@ public abstract class UITweener : IgnoreTimeScale
 	public float duration = 1f;
 	public float delay;
 	public bool ignoreTimeScale = true;
-	public int tweenGroup;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -149,8 +146,6 @@ public abstract class UITweener : IgnoreTimeScale
 
 	/// <summary>Project addition: same as Play(true).</summary>
 	public void Play() { Play(true); }
-
-	public void Toggle() { Play(mSign < 0); }
 
 	/// <summary>Back to the start of the current direction (delay restarts), sampled there.</summary>
 	public void Reset()

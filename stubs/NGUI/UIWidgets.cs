@@ -4,19 +4,13 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
-
-	public int depth;
-	public Pivot pivot = Pivot.Center;
 	[SerializeField] Color mColor = Color.white;
 	[SerializeField] Texture mTexture;
-	[SerializeField] Material mMaterial;
 	UIPanel mPanel;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public float alpha { get { return mColor.a; } set { Color c = mColor; c.a = value; mColor = c; } }
 	public virtual Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
-	public Material material { get { return mMaterial; } set { mMaterial = value; } }
 	public Transform cachedTransform { get { return transform; } }
 	public UIPanel panel
 	{

@@ -1,8 +1,7 @@
 // Stand-in for the Prime31 Amazon In-App Purchasing plugin: AmazonIAP, AmazonIAPManager events, AmazonItem,
 // AmazonReceipt. The SDK reports itself available (not sandbox) to each listener as it registers, item data comes back
 // for every asked sku, and every purchase answers "not paid" (purchaseFailedEvent "FAILED", as Amazon reports a cancelled
-// purchase) unless a test armed the next one with AmazonIAP.SimulateNextPurchaseSucceeds. Events arrive on the next
-// frame (EngineHost.Post).
+// purchase). Events arrive on the next frame (EngineHost.Post).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,10 +22,6 @@ public class AmazonReceipt
 public static class AmazonIAP
 {
 	public const string userId = "local-test-user";
-	static string armedToken;
-
-	/// <summary>Test-only: the next initiatePurchaseRequest succeeds with a receipt carrying this purchase token.</summary>
-	public static void SimulateNextPurchaseSucceeds(string purchaseToken) { armedToken = purchaseToken; }
 
 	public static void initiateItemDataRequest(string[] skus)
 	{
@@ -43,10 +38,7 @@ public static class AmazonIAP
 
 	public static void initiatePurchaseRequest(string sku)
 	{
-		string token = armedToken;
-		armedToken = null;
-		if (token == null) EngineHost.Post(() => AmazonIAPManager.OnPurchaseFailed("FAILED"));
-		else EngineHost.Post(() => AmazonIAPManager.OnPurchaseSuccessful(new AmazonReceipt { sku = sku, token = token }));
+		EngineHost.Post(() => AmazonIAPManager.OnPurchaseFailed("FAILED"));
 	}
 }
 
@@ -73,6 +65,5 @@ public static class AmazonIAPManager
 
 	internal static void OnGetUserIdResponse(string userId) { onGetUserIdResponseEvent?.Invoke(userId); }
 	internal static void OnItemDataRequestFinished(List<string> unavailableSkus, List<AmazonItem> items) { itemDataRequestFinishedEvent?.Invoke(unavailableSkus, items); }
-	internal static void OnPurchaseSuccessful(AmazonReceipt receipt) { purchaseSuccessfulEvent?.Invoke(receipt); }
 	internal static void OnPurchaseFailed(string reason) { purchaseFailedEvent?.Invoke(reason); }
 }

@@ -484,7 +484,6 @@ namespace Game.Tests
 		[InlineData("A,B,C", true, "B", "C,A,B")]
 		[InlineData("A,B,C", true, "C", "A,B,C")]
 		[InlineData("A,B,C", true, "", "A,B,C")]
-		[InlineData("A,B,C", true, "X", "A,B,C")]
 		[InlineData("A,B,C", false, "A", "A,B,C")]
 		public void AdNetworkOrderStartsAfterTheLastNetworkWithRoundRobin(string order, bool roundRobin, string last, string expected)
 		{

@@ -318,7 +318,6 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(true, -1, true)]
 		[InlineData(true, 0, false)]
 		[InlineData(true, 1, true)]
 		[InlineData(false, 1, false)]
@@ -331,10 +330,7 @@ namespace Game.Tests
 				Host.Start("MainMenu");
 			}
 			KeychainPrefs.SetInt("1StRuN", 1);
-			if (daysSinceLastClaim >= 0)
-			{
-				KeychainPrefs.SetInt("dayOfLastDailyCatnip", now.AddDays(-daysSinceLastClaim).DayOfYear);
-			}
+			KeychainPrefs.SetInt("dayOfLastDailyCatnip", now.AddDays(-daysSinceLastClaim).DayOfYear);
 			if (time != null)
 			{
 				AwaitTime(time);

@@ -7,24 +7,17 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-		WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, LinuxPlayer = 13, FlashPlayer = 15,
-		WP8Player = 18, BlackBerryPlayer = 22
+		OSXEditor = 0, Android = 11
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.InternetReachability; } }
 		public static int targetFrameRate { get; set; }
 		public static bool runInBackground { get; set; }
-		public static string version { get { return "1.0"; } }
-		public static string bundleIdentifier { get { return "com.example.game"; } }
-		public static string dataPath { get { return Path.GetFullPath("."); } }
 		public static string persistentDataPath
 		{
 			get
@@ -37,12 +30,8 @@ namespace UnityEngine
 		}
 
 		public static string loadedLevelName { get { return Scenes.loadedName; } }
-		public static int loadedLevel { get { return Scenes.loadedIndex; } }
-		public static bool isLoadingLevel { get { return Scenes.Loading; } }
 
 		public static void LoadLevel(string name) { Scenes.Request(name, false, null); }
-		public static void LoadLevel(int index) { Scenes.Request(Scenes.NameOf(index), false, null); }
-		public static void LoadLevelAdditive(string name) { Scenes.Request(name, true, null); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scenes.Async(name, true); }
 
 		public static void OpenURL(string url)
@@ -71,14 +60,11 @@ namespace UnityEngine
 		}
 		static readonly List<Pending> pending = new List<Pending>();
 
-		internal static bool Loading { get { return pending.Count > 0; } }
-
 		internal static int IndexOf(string name)
 		{
 			for (int i = 0; i < builders.Count; i++) if (builders[i].Key == name) return i;
 			return -1;
 		}
-		internal static string NameOf(int index) { return index >= 0 && index < builders.Count ? builders[index].Key : "#" + index; }
 
 		internal static void Request(string name, bool additive, AsyncOperation op)
 		{

@@ -19,8 +19,6 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; }
 		internal AsyncOperation(bool done) { this.done = done; allowSceneActivation = true; }
 	}
@@ -246,13 +244,6 @@ namespace UnityEngine
 		{
 			foreach (Entry e in entries)
 				if (ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) e.cancelled = true;
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			foreach (Entry e in entries)
-				if (!e.cancelled && ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) return true;
-			return false;
 		}
 
 		internal static void Clear() { entries.Clear(); }

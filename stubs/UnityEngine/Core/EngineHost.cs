@@ -34,7 +34,6 @@ namespace UnityEngine
 		}
 		public static void RegisterResource(string path, Func<Object> make) { Resources.Register(path, make); }
 
-		public static GameObject CreatePrefab(string name) { return BuildAsset(() => new GameObject(name)); }
 		public static T BuildAsset<T>(Func<T> build)
 		{
 			Engine.assetDepth++;
@@ -82,8 +81,6 @@ namespace UnityEngine
 			Engine.SendToAll("OnApplicationQuit", null);
 			PlayerPrefs.Save();
 		}
-
-		public static int FrameCount { get { return Time.frames; } }
 
 		public static IEnumerable<GameObject> SceneObjects
 		{

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -50,14 +48,8 @@ namespace UnityEngine
 		static Input() { Reset(); }
 
 		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 ? mouseHeld : held.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 ? mouseDown : down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return key == KeyCode.Mouse0 ? mouseUp : up.Contains(key); }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-		public static Vector3 mousePosition { get { return mouse; } }
-		public static bool anyKey { get { return held.Count > 0 || mouseHeld; } }
-		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static Touch GetTouch(int index) { return current[index]; }

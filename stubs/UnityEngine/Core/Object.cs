@@ -27,7 +27,6 @@ namespace UnityEngine
 		}
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		internal bool IsAlive { get { return !destroyed; } }
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 		internal void NewId() { id = ++nextId; }
 
@@ -45,9 +44,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity); }
 
 		public static void Destroy(Object obj) { Engine.QueueDestroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); Engine.Compact(); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

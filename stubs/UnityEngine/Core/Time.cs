@@ -12,12 +12,8 @@ namespace UnityEngine
 
 		public static float time { get { return (float)(inFixed ? fixedT : t); } }
 		public static float deltaTime { get { return inFixed ? fixedStep : dt; } }
-		public static float smoothDeltaTime { get { return dt; } }
-		public static float fixedTime { get { return (float)fixedT; } }
 		public static float fixedDeltaTime { get { return fixedStep; } set { fixedStep = value; } }
 		public static float timeScale { get { return scale; } set { scale = value < 0f ? 0f : value; } }
-		public static float unscaledDeltaTime { get { return udt; } }
-		public static float unscaledTime { get { return (float)unscaled; } }
 		public static float realtimeSinceStartup { get { return (float)unscaled; } }
 		public static float timeSinceLevelLoad { get { return (float)(t - levelLoad); } }
 		public static int frameCount { get { return frames; } }

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
+	public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum AnimationBlendMode { Blend = 0 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	// time runs in scaled game time (Time.time) while the state plays
@@ -39,16 +39,13 @@ namespace UnityEngine
 			get { return playing ? timeAtRef + (Time.time - refTime) * speedValue : timeAtRef; }
 			set { timeAtRef = value; refTime = Time.time; }
 		}
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public bool enabled { get { return IsPlaying; } set { if (value) Start(); else Halt(); } }
 		public void AddMixingTransform(Transform mix) { AddMixingTransform(mix, true); }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
-		public void RemoveMixingTransform(Transform mix) { }
 
 		WrapMode Mode { get { return wrapMode != WrapMode.Default ? wrapMode : (owner != null ? owner.wrapMode : WrapMode.Default); } }
 		void Rebase() { timeAtRef = time; refTime = Time.time; }
 		internal void Start() { if (!IsPlaying) { timeAtRef = speedValue < 0f ? length : 0f; refTime = Time.time; } playing = true; }
-		internal void Restart() { timeAtRef = speedValue < 0f ? length : 0f; refTime = Time.time; playing = true; }
 		internal void Halt() { if (playing) Rebase(); playing = false; }
 		// a Once/Default state stops when its clip's length has played
 		internal bool IsPlaying
@@ -74,7 +71,6 @@ namespace UnityEngine
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
 
 		// after Instantiate the copy gets its own states
 		List<AnimationState> States
@@ -107,7 +103,6 @@ namespace UnityEngine
 		}
 		public void RemoveClip(string clipName) { States.RemoveAll(s => s.name == clipName); }
 		public AnimationClip GetClip(string name) { AnimationState s = Find(name); return s != null ? s.clip : null; }
-		public int GetClipCount() { return States.Count; }
 		public AnimationState this[string name] { get { return Find(name); } }
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(States).GetEnumerator(); }
 
@@ -115,7 +110,6 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.IsPlaying; }
 
 		public bool Play() { return clip != null && Play(StateOf(clip).name); }
-		public bool Play(PlayMode mode) { return Play(); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 		public bool Play(string animation, PlayMode mode)
 		{
@@ -128,11 +122,7 @@ namespace UnityEngine
 			return true;
 		}
 		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 		// blending plays the state beside the others
-		public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
-		public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
 		public void Blend(string animation, float targetWeight, float fadeLength)
 		{
 			AnimationState s = Find(animation);
@@ -143,8 +133,6 @@ namespace UnityEngine
 		public void Stop() { foreach (AnimationState s in States) { s.Halt(); s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = Find(name); if (s != null) { s.Halt(); s.time = 0f; } }
 		public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
-		public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
-		public void Sample() { }
 
 		AnimationState StateOf(AnimationClip c)
 		{

@@ -29,28 +29,16 @@ namespace UnityEngine
 				return first;
 			}
 		}
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras
-		{
-			get
-			{
-				var list = new System.Collections.Generic.List<Camera>();
-				foreach (Object o in Object.FindObjectsOfType(typeof(Camera))) { Camera c = o as Camera; if (c != null && c.enabled) list.Add(c); }
-				return list.ToArray();
-			}
-		}
 
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; }
 		public float fieldOfView { get; set; }
 		public float nearClipPlane { get; set; }
 		public float farClipPlane { get; set; }
-		public float depth { get; set; }
 		public int cullingMask { get; set; }
 		public Color backgroundColor { get; set; }
 		public RenderTexture targetTexture { get; set; }
 		public float aspect { get { return pixelHeight > 0f ? pixelWidth / pixelHeight : 1f; } }
-		public Rect rect { get { return viewport; } set { viewport = value; } }
 		public Rect pixelRect
 		{
 			get { return new Rect(viewport.x * Screen.width, viewport.y * Screen.height, viewport.width * Screen.width, viewport.height * Screen.height); }
@@ -70,7 +58,6 @@ namespace UnityEngine
 			set { worldToCamera = value; customWorldToCamera = true; }
 		}
 		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
-		public void ResetWorldToCameraMatrix() { customWorldToCamera = false; }
 		public Matrix4x4 projectionMatrix
 		{
 			get
@@ -123,7 +110,5 @@ namespace UnityEngine
 			return new Ray(near, far - near);
 		}
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-		public void Render() { }
 	}
 }

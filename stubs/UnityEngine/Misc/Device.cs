@@ -5,15 +5,14 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-	public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
+	public enum DeviceType { Handheld = 1 }
+	public enum FullScreenMovieControlMode { Full = 0 }
 
 	public static class Handheld
 	{
 		public static void Vibrate() { }
 		// there is no movie player: the movie counts as shown at once
 		public static bool PlayFullScreenMovie(string path) { return PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full); }
-		public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full); }
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
 		{
 			Debug.Log("Handheld.PlayFullScreenMovie(" + path + "): no movie player on this stand-in");
@@ -28,8 +27,6 @@ namespace UnityEngine
 		public static string deviceName { get { return "StandIn"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static bool supportsVibration { get { return true; } }
-		public static int systemMemorySize { get { return 2048; } }
-		public static string operatingSystem { get { return "Android OS (stand-in)"; } }
 		// stable per machine
 		public static string deviceUniqueIdentifier
 		{
@@ -51,8 +48,6 @@ namespace UnityEngine
 		public static bool enableBinaryLog { get; set; }
 		public static string logFile { get; set; }
 		public static uint usedHeapSize { get { return (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue); } }
-		public static void BeginSample(string name) { }
-		public static void EndSample() { }
 	}
 
 	// calls into Java answer default values and are logged
@@ -64,14 +59,9 @@ namespace UnityEngine
 		internal AndroidJavaObject(string className, bool quiet) { this.className = className; }
 
 		T Answer<T>(string what, string member) { Debug.Log(className + "." + what + "(" + member + "): no Java on this stand-in"); return default(T); }
-		public void Call(string methodName, params object[] args) { Answer<object>("Call", methodName); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>("Call", methodName); }
-		public void CallStatic(string methodName, params object[] args) { Answer<object>("CallStatic", methodName); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>("CallStatic", methodName); }
-		public FieldType Get<FieldType>(string fieldName) { return Answer<FieldType>("Get", fieldName); }
 		public FieldType GetStatic<FieldType>(string fieldName) { return Answer<FieldType>("GetStatic", fieldName); }
-		public void Set<FieldType>(string fieldName, FieldType val) { Answer<object>("Set", fieldName); }
-		public void SetStatic<FieldType>(string fieldName, FieldType val) { Answer<object>("SetStatic", fieldName); }
 		public void Dispose() { }
 	}
 
@@ -83,6 +73,5 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 	}
 }

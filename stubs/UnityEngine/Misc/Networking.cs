@@ -64,7 +64,6 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
-		public float uploadProgress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? failure : null; } }
 		public byte[] bytes { get { return done ? result : new byte[0]; } }
 		public string text { get { return done ? Encoding.UTF8.GetString(result) : ""; } }
@@ -73,7 +72,6 @@ namespace UnityEngine
 		public void Dispose() { if (!done) cancel.Cancel(); }
 
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 	}
 
 	// fields go url-encoded; with binary data the form is sent as multipart/form-data
@@ -84,9 +82,6 @@ namespace UnityEngine
 		const string Boundary = "----StandInFormBoundary";
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { files.Add((fieldName, contents ?? new byte[0], fileName, mimeType)); }
 
 		public Dictionary<string, string> headers
 		{

@@ -30,18 +30,14 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		public bool isStopped { get { return !isPlaying; } }
 
 		ParticleSystem[] Children(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { foreach (ParticleSystem p in Children(withChildren)) { p.playing = true; p.startTime = Time.time; } }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { foreach (ParticleSystem p in Children(withChildren)) p.playing = false; }
-		public void Pause() { Stop(); }
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren) { foreach (ParticleSystem p in Children(withChildren)) p.particleCount = 0; }
-		public void Emit(int count) { particleCount += count; }
-		public bool IsAlive() { return isPlaying; }
 	}
 
 	public class ParticleEmitter : Component
@@ -53,10 +49,7 @@ namespace UnityEngine
 		public float maxSize { get; set; }
 		public float minEnergy { get; set; }
 		public float maxEnergy { get; set; }
-		public float minEmission { get; set; }
-		public float maxEmission { get; set; }
 		public int particleCount { get; private set; }
-		public void Emit() { particleCount++; }
 		public void Emit(int count) { particleCount += count; }
 		public void ClearParticles() { particleCount = 0; }
 	}

@@ -11,8 +11,6 @@ namespace UnityEngine
 		public Collider() { enabled = true; }
 		public bool enabled { get; set; }
 		public bool isTrigger { get; set; }
-		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
 		// the Rigidbody on this object or the nearest parent
 		public Rigidbody attachedRigidbody
 		{
@@ -37,8 +35,6 @@ namespace UnityEngine
 				b.Encapsulate(m.MultiplyPoint3x4(c + Vector3.Scale(s * 0.5f, new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f))));
 			return b;
 		}
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Physics.Hit(this, ray, distance, out hitInfo); }
 		internal bool Live { get { return this != null && enabled && gameObject.activeInHierarchy; } }
 	}
 
@@ -58,39 +54,6 @@ namespace UnityEngine
 		internal override bool LocalBounds(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * radius * 2f; return true; }
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public CapsuleCollider() { radius = 0.5f; height = 2f; direction = 1; }
-		public Vector3 center { get; set; }
-		public float radius { get; set; }
-		public float height { get; set; }
-		public int direction { get; set; }
-		internal override bool LocalBounds(out Vector3 c, out Vector3 s)
-		{
-			c = center; s = Vector3.one * radius * 2f;
-			s[Mathf.Clamp(direction, 0, 2)] = Mathf.Max(height, radius * 2f);
-			return true;
-		}
-	}
-
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
-		internal override bool LocalBounds(out Vector3 c, out Vector3 s)
-		{
-			if (sharedMesh == null || sharedMesh.vertexCount == 0) return base.LocalBounds(out c, out s);
-			Bounds b = sharedMesh.bounds; c = b.center; s = b.size; return true;
-		}
-	}
-
-	public class PhysicMaterial : Object
-	{
-		public float bounciness { get; set; }
-		public float dynamicFriction { get; set; }
-		public float staticFriction { get; set; }
-	}
-
 	public class Rigidbody : Component
 	{
 		public Rigidbody() { mass = 1f; angularDrag = 0.05f; useGravity = true; detectCollisions = true; }
@@ -104,7 +67,6 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 		public bool detectCollisions { get; set; }
 		public bool freezeRotation { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		internal bool sleeping;
 
@@ -113,12 +75,8 @@ namespace UnityEngine
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 		public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) { velocity += Change(force, mode); sleeping = false; } }
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.rotation * force, ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
 		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddTorque(Vector3 torque, ForceMode mode) { if (!isKinematic && !freezeRotation) { angularVelocity += Change(torque, mode); sleeping = false; } }
-		public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.rotation * torque, ForceMode.Force); }
 		Vector3 Change(Vector3 f, ForceMode mode)
 		{
 			float m = mass > 0f ? mass : 1f;
@@ -130,11 +88,7 @@ namespace UnityEngine
 				default: return f / m * Time.fixedDeltaTime;
 			}
 		}
-		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
 
 		internal void Integrate(float dt)
 		{
@@ -161,7 +115,6 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public Rigidbody rigidbody { get; internal set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
 	}
@@ -172,8 +125,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
@@ -189,13 +140,6 @@ namespace UnityEngine
 		static Physics() { EngineHost.Resetting += () => { touching.Clear(); ignored.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }; }
 
 		static (Collider, Collider) Key(Collider a, Collider b) { return a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a); }
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
-		{
-			if (collider1 == null || collider2 == null) return;
-			if (ignore) ignored.Add(Key(collider1, collider2)); else ignored.Remove(Key(collider1, collider2));
-		}
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 
 		static List<Collider> LiveColliders()
 		{
@@ -292,9 +236,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(new Ray(origin, direction), distance, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
@@ -308,14 +250,8 @@ namespace UnityEngine
 			return hits.ToArray();
 		}
 
-		public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray, out h, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(new Ray(origin, direction), out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			RaycastHit[] hits = RaycastAll(ray, distance, layerMask);

@@ -5,36 +5,20 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-		bool isFriend { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		bool underage { get; }
-		IUserProfile[] friends { get; }
 		void Authenticate(Action<bool> callback);
-		void LoadFriends(Action<bool> callback);
 	}
 
 	internal class LocalUser : ILocalUser
 	{
-		public string userName { get { return "Local Player"; } }
-		public string id { get { return "local-player"; } }
-		public bool isFriend { get { return false; } }
 		public bool authenticated { get; internal set; }
-		public bool underage { get { return false; } }
-		public IUserProfile[] friends { get { return new IUserProfile[0]; } }
 		public void Authenticate(Action<bool> callback)
 		{
 			authenticated = true;
 			if (callback != null) EngineHost.Post(() => callback(true));
 		}
-		public void LoadFriends(Action<bool> callback) { if (callback != null) EngineHost.Post(() => callback(true)); }
 	}
 }
 
@@ -54,6 +38,5 @@ namespace UnityEngine
 			if (callback != null) EngineHost.Post(() => callback(true));
 		}
 		public static void ShowLeaderboardUI() { Debug.Log("Social.ShowLeaderboardUI: no leaderboard UI on this stand-in"); }
-		public static void ShowAchievementsUI() { Debug.Log("Social.ShowAchievementsUI: no achievements UI on this stand-in"); }
 	}
 }
