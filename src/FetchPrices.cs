@@ -108,31 +108,7 @@ public class FetchPrices : MonoBehaviour
 			yield break;
 		}
 
-		string url = GameConstants.PRICES_URL;
-		if (string.IsNullOrEmpty(url) || url.StartsWith("YOUR_"))
-		{
-			UtilScript.Log("FetchPrices - no price list address, store defaults stand");
-			yield break;
-		}
-
-		WWW www = new WWW(url);
-		yield return www;
-
-		if (!string.IsNullOrEmpty(www.error))
-		{
-			UtilScript.LogWarning("FetchPrices - fetch failed: " + www.error);
-			yield break;
-		}
-
-		string json = www.text;
-		if (!Apply(json))
-		{
-			UtilScript.LogWarning("FetchPrices - answer is not a price list, ignored");
-			yield break;
-		}
-
-		KeychainPrefs.SetString(SAVED_PRICES_KEY, json);
-		KeychainPrefs.Save();
+		yield return StartCoroutine(FetchSettings.FetchAndKeep("FetchPrices", GameConstants.PRICES_URL, SAVED_PRICES_KEY, Apply, null));
 	}
 
 	private static bool Apply(string json)

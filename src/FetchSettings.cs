@@ -52,10 +52,25 @@ public class FetchSettings : Singleton<FetchSettings>
 			yield break;
 		}
 
-		string url = GameConstants.SETTINGS_URL;
+		yield return StartCoroutine(FetchAndKeep("FetchSettings", GameConstants.SETTINGS_URL, SAVED_SETTINGS_KEY, Apply, delegate
+		{
+			if (SettingsChangedEvent != null)
+			{
+				SettingsChangedEvent();
+			}
+		}));
+	}
+
+	/// <summary>
+	/// Fetches a JSON document from the address; an answer that <paramref name="apply"/> takes is kept
+	/// under <paramref name="savedKey"/> for the next start and reported to <paramref name="applied"/>.
+	/// With no address, a failed fetch or an answer not taken, what was there stands.
+	/// </summary>
+	public static IEnumerator FetchAndKeep(string name, string url, string savedKey, Func<string, bool> apply, Action applied)
+	{
 		if (string.IsNullOrEmpty(url) || url.StartsWith("YOUR_"))
 		{
-			UtilScript.Log("FetchSettings - no settings address, defaults stand");
+			UtilScript.Log(name + " - no address, defaults stand");
 			yield break;
 		}
 
@@ -64,23 +79,23 @@ public class FetchSettings : Singleton<FetchSettings>
 
 		if (!string.IsNullOrEmpty(www.error))
 		{
-			UtilScript.LogWarning("FetchSettings - fetch failed: " + www.error);
+			UtilScript.LogWarning(name + " - fetch failed: " + www.error);
 			yield break;
 		}
 
 		string json = www.text;
-		if (!Apply(json))
+		if (!apply(json))
 		{
-			UtilScript.LogWarning("FetchSettings - answer is not a JSON object, ignored");
+			UtilScript.LogWarning(name + " - answer not taken, ignored");
 			yield break;
 		}
 
-		KeychainPrefs.SetString(SAVED_SETTINGS_KEY, json);
+		KeychainPrefs.SetString(savedKey, json);
 		KeychainPrefs.Save();
 
-		if (SettingsChangedEvent != null)
+		if (applied != null)
 		{
-			SettingsChangedEvent();
+			applied();
 		}
 	}
 
