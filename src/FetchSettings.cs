@@ -26,12 +26,6 @@ public class FetchSettings : Singleton<FetchSettings>
 
 	void Awake()
 	{
-		// A registered instance that has since been destroyed no longer counts.
-		if (GetInstance == null)
-		{
-			instances.Remove(typeof(FetchSettings));
-		}
-
 		if (SingletonFailure())
 		{
 			return;

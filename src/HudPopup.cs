@@ -96,19 +96,10 @@ public class HudPopup : MonoBehaviour
 			tweenPos.Play(true);
 			duration = tweenPos.duration;
 		}
-		if (tweenScale != null)
+		float fade = RestartScaleAndFade();
+		if (duration == 0f)
 		{
-			tweenScale.Reset();
-			tweenScale.Play(true);
-		}
-		foreach (TweenAlpha alphaTween in alphaTweens)
-		{
-			alphaTween.Reset();
-			alphaTween.Play(true);
-			if (duration == 0f)
-			{
-				duration = alphaTween.duration;
-			}
+			duration = fade;
 		}
 
 		StartCoroutine("Cleanup", duration);
@@ -159,18 +150,32 @@ public class HudPopup : MonoBehaviour
 			tweenPos.Reset();
 			tweenPos.Play(true);
 		}
+		RestartScaleAndFade();
+
+		StartCoroutine("Cleanup", duration);
+	}
+
+	/// <summary>
+	/// Restarts the scale and fade tweens; returns the first non-zero fade duration (0 if none).
+	/// </summary>
+	private float RestartScaleAndFade()
+	{
 		if (tweenScale != null)
 		{
 			tweenScale.Reset();
 			tweenScale.Play(true);
 		}
+		float fade = 0f;
 		foreach (TweenAlpha alphaTween in alphaTweens)
 		{
 			alphaTween.Reset();
 			alphaTween.Play(true);
+			if (fade == 0f)
+			{
+				fade = alphaTween.duration;
+			}
 		}
-
-		StartCoroutine("Cleanup", duration);
+		return fade;
 	}
 
 	IEnumerator Cleanup(float wait)

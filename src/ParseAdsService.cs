@@ -12,12 +12,6 @@ public class ParseAdsService : Singleton<ParseAdsService>
 
 	void Awake()
 	{
-		// A registered instance that has since been destroyed no longer counts.
-		if( GetInstance == null )
-		{
-			instances.Remove( typeof( ParseAdsService ) );
-		}
-
 		SingletonFailure();
 	}
 

@@ -40,14 +40,6 @@ namespace GameStart
 
 		// ---- small shapes ----
 
-		static T Tween<T>(GameObject go, float duration = 0.3f) where T : UITweener
-		{
-			T tween = go.AddComponent<T>();
-			tween.duration = duration;
-			tween.enabled = false;
-			return tween;
-		}
-
 		static TweenPosition Slide(GameObject go, Vector3 from, Vector3 to, float duration = 0.3f)
 		{
 			TweenPosition tween = Tween<TweenPosition>(go, duration);

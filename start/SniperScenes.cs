@@ -812,15 +812,6 @@ namespace GameStart
 				return go.AddComponent<RefillSlider>();
 			}
 
-			/// <summary>A tween that waits until a script plays it.</summary>
-			static T Tween<T>(GameObject go, float duration) where T : UITweener
-			{
-				T tween = go.AddComponent<T>();
-				tween.duration = duration;
-				tween.enabled = false;
-				return tween;
-			}
-
 			/// <summary>A looping tutorial animation that runs while its object is shown.</summary>
 			static UITweener LoopTween(GameObject go)
 			{

@@ -24,7 +24,7 @@ namespace Game.Tests
 		static void Play()
 		{
 			ToMainMenu();
-			Click("PlayButton");
+			Host.Click("PlayButton");
 			Host.Do("wait 3");
 			Assert.True(Menu.instance.isInGame);
 		}
@@ -35,12 +35,6 @@ namespace Game.Tests
 			Truck.instance.TakeDamage(100000);
 			Host.Do("wait 4");
 			Assert.True(GameController.instance.isGameOverState);
-		}
-
-		static void Click(string name)
-		{
-			Assert.True(EngineHost.FindAnyByName(name, true) != null, "nothing active named " + name + "\n" + Host.Screen());
-			Host.Do("click " + name);
 		}
 
 		static bool Shown(string name)
@@ -81,11 +75,11 @@ namespace Game.Tests
 		public void A3_PauseResumeBackKeyRestartAndQuit()
 		{
 			Play();
-			Click("PauseButton");
+			Host.Click("PauseButton");
 			Assert.Contains("PAUSED", Host.Screen());
 			Assert.Equal(0f, Time.timeScale);
 
-			Click("ResumeButton");
+			Host.Click("ResumeButton");
 			Host.Do("wait 1");
 			Assert.True(Menu.instance.isInGame);
 			Assert.DoesNotContain("PAUSED", Host.Screen());
@@ -99,29 +93,29 @@ namespace Game.Tests
 			Assert.True(Menu.instance.isInGame);
 
 			GameController.instance.ScorePoints(40);
-			Click("PauseButton");
-			Click("RestartButton");
+			Host.Click("PauseButton");
+			Host.Click("RestartButton");
 			Assert.Contains("Restart?", Host.Screen());
-			Click("OkButton");
+			Host.Click("OkButton");
 			Host.Do("wait 1");
 			Assert.Equal(0, GameController.instance.score);
 			Assert.True(Menu.instance.isInGame);
 
 			// Back key: a panel over the pause menu (the ruby gifts) closes first, then a dialog.
-			Click("PauseButton");
-			Click("GiftsButton");
+			Host.Click("PauseButton");
+			Host.Click("GiftsButton");
 			Assert.True(Shown("GiftList"));
 			Host.Do("key Escape");
 			Assert.False(Shown("GiftList"));
 			Assert.Contains("PAUSED", Host.Screen());
 			Host.Do("wait 1");
-			Click("QuitButton");
+			Host.Click("QuitButton");
 			Assert.Contains("Do you really want to save progress and quit?", Host.Screen());
 			Host.Do("key Escape");
 			Assert.False(Dialog.Instance.IsShowing());
 			Host.Do("wait 1");
-			Click("QuitButton");
-			Click("OkButton");
+			Host.Click("QuitButton");
+			Host.Click("OkButton");
 			Assert.True(EngineHost.QuitRequested);
 			Assert.Equal(1, KeychainPrefs.GetInt("svUse"));
 		}
@@ -151,7 +145,7 @@ namespace Game.Tests
 			Assert.Equal(health, Truck.instance.health);
 			Assert.Equal(3, MissionManager.Singleton.ActiveMissions[0].CurAmount);
 
-			Click("ResumeButton");
+			Host.Click("ResumeButton");
 			Host.Do("wait 1");
 			Assert.True(Menu.instance.isInGame);
 			Assert.Equal(120, GameController.instance.score);
@@ -163,13 +157,13 @@ namespace Game.Tests
 		public void A6_WeaponChosenInTheSelectionDialogIsEquippedAndRemembered()
 		{
 			Play();
-			Click("WeaponToolbox");
+			Host.Click("WeaponToolbox");
 			Assert.Contains("Weapon Selection", Host.Screen());
 			Assert.Equal(0f, Time.timeScale);
-			Click("RockButton");
+			Host.Click("RockButton");
 			Host.Do("wait 0.5");
 			Assert.Contains("[WeaponName] ROCK", Host.Screen());
-			Click("SelectWeaponButton");
+			Host.Click("SelectWeaponButton");
 			Host.Do("wait 1");
 			Assert.Equal(GrenadeManager.GrenadeType.Rock, GrenadeManager.instance.currentWeapon);
 			Assert.Equal((int)GrenadeManager.GrenadeType.Rock, KeychainPrefs.GetInt("lastWeapKey"));
@@ -177,8 +171,8 @@ namespace Game.Tests
 			Assert.True(Time.timeScale > 0f);
 
 			// A weapon with none left cannot be selected: no SELECT button.
-			Click("WeaponToolbox");
-			Click("MolotovButton");
+			Host.Click("WeaponToolbox");
+			Host.Click("MolotovButton");
 			Host.Do("wait 0.5");
 			Assert.Contains("[WeaponName] MOLOTOV", Host.Screen());
 			Assert.False(Shown("SelectWeaponButton"));
@@ -191,24 +185,24 @@ namespace Game.Tests
 		{
 			Play();
 			Give(Coins, 1000 - Count(Coins));
-			Click("WeaponToolbox");
-			Click("MolotovButton");
+			Host.Click("WeaponToolbox");
+			Host.Click("MolotovButton");
 			Host.Do("wait 0.5");
 			Assert.Contains("[BuyQty1] 5", Host.Screen());
-			Click("BuySlot1");
+			Host.Click("BuySlot1");
 			Assert.Equal(5, Count(InventoryManager.ComsumableType.Molotovs));
 			Assert.Equal(900, Count(Coins));
 			Assert.True(Shown("SelectWeaponButton"));
-			Click("SelectWeaponButton");
+			Host.Click("SelectWeaponButton");
 			Host.Do("wait 1");
 			Assert.Equal(GrenadeManager.GrenadeType.Molotov, GrenadeManager.instance.currentWeapon);
 
 			// Too few coins: the store opens and nothing is bought.
 			Give(Coins, -Count(Coins));
-			Click("WeaponToolbox");
+			Host.Click("WeaponToolbox");
 			Host.Do("wait 0.5");
 			Assert.Contains("[WeaponName] MOLOTOV", Host.Screen());
-			Click("BuySlot3");
+			Host.Click("BuySlot3");
 			Assert.True(IAPPanel.instance.IsShowing());
 			Assert.True(Shown("RubyToCoinsButton"));
 			Assert.Equal(5, Count(InventoryManager.ComsumableType.Molotovs));
@@ -220,11 +214,11 @@ namespace Game.Tests
 			Play();
 			Give(Coins, 1000 - Count(Coins));
 			// The HUD's own weapon buttons open their buy slide-out while the game stands still.
-			Click("WeaponToolbox");
-			Click("HudWrenchButton");
+			Host.Click("WeaponToolbox");
+			Host.Click("HudWrenchButton");
 			Assert.True(Shown("LeftBuyPanel"));
 			Assert.Contains("[HudBuyQty1] 5", Host.Screen());
-			Click("HudBuySlot1");
+			Host.Click("HudBuySlot1");
 			Host.Do("wait 1");
 			Assert.Equal(5, Count(InventoryManager.ComsumableType.Wrenches));
 			Assert.Equal(900, Count(Coins));
@@ -238,33 +232,33 @@ namespace Game.Tests
 		{
 			Play();
 			Give(Rubies, 30);
-			Click("WeaponToolbox");
+			Host.Click("WeaponToolbox");
 			Host.Do("wait 0.5");
 			Assert.Contains("[WeaponName] TNT", Host.Screen());
 			GrenadeUpgrade tnt = GrenadeUpgradeManager.instance.GetGrenadeUpgrade(GrenadeManager.GrenadeType.TNT);
 			Assert.Equal(0, tnt.GetCurrentLevel());
-			Click("UpgradeWeaponButton");
+			Host.Click("UpgradeWeaponButton");
 			Assert.Contains("Upgrade weapon for 5 rubies?", Host.Screen());
-			Click("OkButton");
+			Host.Click("OkButton");
 			Host.Do("wait 3");
 			Assert.Equal(1, tnt.GetCurrentLevel());
 			Assert.Equal(25, Count(Rubies));
 
-			Click("DartsButton");
+			Host.Click("DartsButton");
 			Host.Do("wait 0.5");
 			Assert.True(Shown("UnlockWeaponButton"));
-			Click("UnlockWeaponButton");
+			Host.Click("UnlockWeaponButton");
 			Assert.Contains("Unlock weapon for 20 rubies?", Host.Screen());
-			Click("OkButton");
+			Host.Click("OkButton");
 			Host.Do("wait 0.5");
 			Assert.Equal(1, KeychainPrefs.GetInt("UnlockDarts"));
 			Assert.Equal(5, Count(Rubies));
 			Assert.False(Shown("UnlockWeaponButton"));
 
 			// Not enough rubies: the store instead of the question.
-			Click("PlungerButton");
+			Host.Click("PlungerButton");
 			Host.Do("wait 0.5");
-			Click("UnlockWeaponButton");
+			Host.Click("UnlockWeaponButton");
 			Assert.True(IAPPanel.rubyInstance.IsShowing());
 			Assert.False(KeychainPrefs.HasKey("UnlockPlunger"));
 		}
@@ -278,38 +272,38 @@ namespace Game.Tests
 			Give(InventoryManager.ComsumableType.Nukes, 1);
 			Give(InventoryManager.ComsumableType.Mallets, 1);
 			Give(Coins, 1000 - Count(Coins));
-			Click("PowerupToolbox");
+			Host.Click("PowerupToolbox");
 			Assert.Contains("Power-up Selection", Host.Screen());
 
 			// A power-up is shown and sold in the dialog (it has no levels: no upgrade button).
-			Click("ElecFenceButton");
+			Host.Click("ElecFenceButton");
 			Host.Do("wait 0.5");
 			string screen = Host.Screen();
 			Assert.Contains("[PowerupName] ELECTRIC FENCE", screen);
 			Assert.Contains("[PowerupBuyQty1] 2", screen);
 			Assert.False(Shown("UpgradePowerupButton"));
-			Click("PowerupBuySlot1");
+			Host.Click("PowerupBuySlot1");
 			Assert.Equal(2, Count(InventoryManager.ComsumableType.ElecFence));
 			Assert.Equal(850, Count(Coins));
-			Click("SelectPowerupButton");
+			Host.Click("SelectPowerupButton");
 			Host.Do("wait 1");
 			Assert.True(ElectricFence.instance.IsActive());
 
-			Click("PowerupToolbox");
-			Click("MalletButton");
+			Host.Click("PowerupToolbox");
+			Host.Click("MalletButton");
 			Host.Do("wait 0.5");
-			Click("SelectPowerupButton");
+			Host.Click("SelectPowerupButton");
 			Host.Do("wait 1");
 			Assert.Equal(Mallet.MalletType.Big, MalletManagerFix.instance.currMalletType);
 
 			// A nuke is armed from the dialog and fired with its HUD button.
-			Click("PowerupToolbox");
-			Click("NukeButton");
+			Host.Click("PowerupToolbox");
+			Host.Click("NukeButton");
 			Host.Do("wait 0.5");
-			Click("SelectPowerupButton");
+			Host.Click("SelectPowerupButton");
 			Host.Do("wait 1");
 			Assert.True(Shown("UseNukeButton"));
-			Click("UseNukeButton");
+			Host.Click("UseNukeButton");
 			Assert.Equal(0, Count(InventoryManager.ComsumableType.Nukes));
 			Assert.False(Shown("UseNukeButton"));
 		}
@@ -330,7 +324,7 @@ namespace Game.Tests
 			Host.Do("wait 6");
 			Assert.Contains("LEVEL 2!", Host.Screen());
 			Assert.Equal(coins + 100, Count(Coins));
-			Click("LevelUpOkButton");
+			Host.Click("LevelUpOkButton");
 			Host.Do("wait 4");
 			Assert.Equal(1, KeychainPrefs.GetInt("Mission_Level"));
 			Assert.Contains("[LevelLabel] Level 2", Host.Screen());
@@ -347,9 +341,9 @@ namespace Game.Tests
 			Host.Do("wait 5");
 			Give(Rubies, 3);
 			string first = MissionManager.Singleton.ActiveMissions[0].Key;
-			Click("SkipMission1");
+			Host.Click("SkipMission1");
 			Assert.Contains("Complete mission for 1 ruby?", Host.Screen());
-			Click("OkButton");
+			Host.Click("OkButton");
 			Host.Do("wait 4");
 			Assert.Equal(2, Count(Rubies));
 			Assert.NotEqual(first, MissionManager.Singleton.ActiveMissions[0].Key);
@@ -366,13 +360,13 @@ namespace Game.Tests
 			Host.Do("wait 5");
 			BearOutfits.OutfitDetails next = NextUnlockManager.instance.GetNextBear();
 			Assert.Contains("[UnlockNowPrice] " + next.rubyPrice, Host.Screen());
-			Click("UnlockNextButton");
+			Host.Click("UnlockNextButton");
 			Assert.True(IAPPanel.rubyInstance.IsShowing());
 			IAPPanel.instance.Dismiss();
 
 			Give(Rubies, next.rubyPrice);
-			Click("UnlockNextButton");
-			Click("OkButton");
+			Host.Click("UnlockNextButton");
+			Host.Click("OkButton");
 			Assert.True(BearOutfits.IsOutfitPurchased(next));
 			Assert.Equal(0, Count(Rubies));
 			Assert.NotEqual(next, NextUnlockManager.instance.GetNextBear());
@@ -386,21 +380,21 @@ namespace Game.Tests
 			Play();
 			GameOver();
 			Host.Do("wait 5");
-			Click("ContinueButton");
+			Host.Click("ContinueButton");
 			Assert.True(Shown("EgyptWorldButton"));
-			Click("EgyptWorldButton");
+			Host.Click("EgyptWorldButton");
 			Assert.Contains("Unlock Egypt", Host.Screen());
-			Click("OkButton");
+			Host.Click("OkButton");
 			Assert.True(IAPPanel.rubyInstance.IsShowing());
 			Assert.False(KeychainPrefs.HasKey(WorldSelectPanel.EGYPT_BOUGHT_PARAM));
 			IAPPanel.instance.Dismiss();
 
 			Give(Rubies, 99);
-			Click("EgyptWorldButton");
-			Click("OkButton");
+			Host.Click("EgyptWorldButton");
+			Host.Click("OkButton");
 			Assert.Equal(1, KeychainPrefs.GetInt(WorldSelectPanel.EGYPT_BOUGHT_PARAM));
 			Assert.Equal(0, Count(Rubies));
-			Click("EgyptWorldButton");
+			Host.Click("EgyptWorldButton");
 			Host.Do("wait 3");
 			Assert.Equal("egypt", RoadTileManager.instance.currentScene);
 			Assert.True(Menu.instance.isInGame);
@@ -414,17 +408,17 @@ namespace Game.Tests
 			Play();
 			Give(Rubies, 2);
 			int coins = Count(Coins);
-			Click("BuyCoinsButton");
+			Host.Click("BuyCoinsButton");
 			Assert.True(IAPPanel.instance.IsShowing());
 			Assert.Contains("[RubyToCoinsButtonName] Ruby To Coins", Host.Screen());
-			Click("RubyToCoinsButton");
+			Host.Click("RubyToCoinsButton");
 			Assert.Equal(coins + 100, Count(Coins));
 			Assert.Equal(1, Count(Rubies));
 			Assert.Equal(1, KeychainPrefs.GetInt("cOin2RubyTx"));
 
 			// No rubies left: the ruby store, no coins.
-			Click("RubyToCoinsButton");
-			Click("RubyToCoinsButton");
+			Host.Click("RubyToCoinsButton");
+			Host.Click("RubyToCoinsButton");
 			Assert.Equal(coins + 200, Count(Coins));
 			Assert.Equal(0, Count(Rubies));
 			Assert.True(IAPPanel.rubyInstance.IsShowing());
@@ -454,7 +448,7 @@ namespace Game.Tests
 			EngineHost.Swipe(new Vector2(640, 100), new Vector2(640, 600), 6);
 			Host.Do("wait 2");
 			Assert.Contains("BUY MORE TNT?", Host.Screen());
-			Click("OkButton");
+			Host.Click("OkButton");
 			Assert.True(WeaponSelectDialog.WSDInstance.IsShowing());
 			Assert.Contains("[WeaponName] TNT", Host.Screen());
 		}
@@ -470,35 +464,35 @@ namespace Game.Tests
 			KeychainPrefs.SetInt("fbCnctd", 1);
 			KeychainPrefs.Save();
 			ToMainMenu(keepSaves: true);
-			Click("OptionsButton");
+			Host.Click("OptionsButton");
 			Assert.Contains("[Title] Options", Host.Screen());
 			ToggleMusic music = EngineHost.FindAnyByName("MusicToggle", true).GetComponent<ToggleMusic>();
 			Assert.True(music.slash.enabled);
 			AudioSource musicSource = SoundManager.instance.musicSource;
 			Assert.False(musicSource.isPlaying);
-			Click("MusicToggle");
+			Host.Click("MusicToggle");
 			Assert.Equal(1, KeychainPrefs.GetInt(SoundManager.musicParam));
 			Assert.False(music.slash.enabled);
 			Assert.True(musicSource.isPlaying);
-			Click("MusicToggle");
+			Host.Click("MusicToggle");
 			Assert.Equal(0, KeychainPrefs.GetInt(SoundManager.musicParam));
 			Assert.True(music.slash.enabled);
 			Assert.False(musicSource.isPlaying);
-			Click("MusicToggle");
+			Host.Click("MusicToggle");
 			Assert.Equal(1, KeychainPrefs.GetInt(SoundManager.musicParam));
 			Assert.True(musicSource.isPlaying);
-			Click("SoundToggle");
+			Host.Click("SoundToggle");
 			Assert.Equal(0, KeychainPrefs.GetInt(SoundManager.soundParam));
 			Assert.False(SoundManager.instance.SoundEnabled());
 			bool vibrate = ToggleMusic.IsVibrateEnabled();
-			Click("VibrateToggle");
+			Host.Click("VibrateToggle");
 			Assert.Equal(vibrate ? 0 : 1, KeychainPrefs.GetInt("vbrt"));
-			Click("InvertToggle");
+			Host.Click("InvertToggle");
 			Assert.Equal(1, KeychainPrefs.GetInt("invrtd"));
-			Click("InvertToggle");
+			Host.Click("InvertToggle");
 			Assert.Equal(0, KeychainPrefs.GetInt("invrtd"));
 
-			Click("LogoutButton");
+			Host.Click("LogoutButton");
 			Host.Do("wait 3");
 			Assert.False(SocialManager.instance.IsConnectedToFB());
 			Assert.Equal(0, KeychainPrefs.GetInt("fbCnctd"));
@@ -555,7 +549,7 @@ namespace Game.Tests
 			Mission lifetime = MissionManager.Singleton.transform.Find("HitCrate1EasyLifetime").GetComponent<Mission>();
 			lifetime.gameObject.SetActive(true);
 			lifetime.CurAmount = 1;
-			Click("PlayButton");
+			Host.Click("PlayButton");
 			Host.Do("wait 3");
 			Assert.Equal(0, perGame.CurAmount);
 			Assert.Equal(1, lifetime.CurAmount);
@@ -573,7 +567,7 @@ namespace Game.Tests
 			Assert.Contains("LEVEL 2!", Host.Screen());
 			Assert.Contains("You earned 100 coins!", Host.Screen());
 			Assert.Equal(coins + 100, Count(Coins));
-			Click("LevelUpOkButton");
+			Host.Click("LevelUpOkButton");
 			Host.Do("wait 4");
 			Assert.False(MissionManager.Singleton.RunningXPAnimation);
 			Assert.Equal(2, MissionManager.Singleton.XP);
@@ -590,9 +584,9 @@ namespace Game.Tests
 			MissionManager.Singleton.XP = 4;
 			GameController.instance.ScorePoints(10);
 			string[] keys = { MissionManager.Singleton.ActiveMissions[0].Key, MissionManager.Singleton.ActiveMissions[1].Key, MissionManager.Singleton.ActiveMissions[2].Key };
-			Click("PauseButton");
-			Click("QuitButton");
-			Click("OkButton");
+			Host.Click("PauseButton");
+			Host.Click("QuitButton");
+			Host.Click("OkButton");
 
 			ToMainMenu(keepSaves: true);
 			Assert.Equal(1, MissionManager.Singleton.MissionLevel);

@@ -27,19 +27,7 @@ namespace Game.Tests
 			}
 			EngineHost.Reset();
 			ForgetLastRun();
-			FreshProcess();
 			Scenes.Start(game);
-		}
-
-		/// <summary>
-		/// Each start is a new run of the app: what a run holds only in memory (the saved-values batch
-		/// that a round opens) does not carry over from the test before.
-		/// </summary>
-		static void FreshProcess()
-		{
-			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-			typeof(KeychainPrefs).GetField("batchMode", flags).SetValue(null, false);
-			((System.Collections.IDictionary)typeof(KeychainPrefs).GetField("pending", flags).GetValue(null)).Clear();
 		}
 
 		/// <summary>
@@ -91,6 +79,13 @@ namespace Game.Tests
 		public static void Do(string command)
 		{
 			Assert.True(Program.Run(command), "unknown command " + command);
+		}
+
+		/// <summary>A click on a button that must be on screen.</summary>
+		public static void Click(string name)
+		{
+			Assert.True(EngineHost.FindAnyByName(name, true) != null, "nothing active named " + name + "\n" + Screen());
+			Do("click " + name);
 		}
 
 		public static string Screen()

@@ -68,17 +68,10 @@ namespace Game.Tests
 		{
 			Host.Do("wait 1.5");
 			Host.Do("tap");
-			Click("PlayButton");
+			Host.Click("PlayButton");
 			Host.Do("wait 3");
-			Click("BuyCoinsButton");
+			Host.Click("BuyCoinsButton");
 			Assert.Contains("10 Rubies", Host.Screen());
-		}
-
-		/// <summary>A click on a button that must be on screen.</summary>
-		static void Click(string name)
-		{
-			Assert.True(EngineHost.FindAnyByName(name, true) != null, name + " is not on screen");
-			Host.Do("click " + name);
 		}
 
 		static void AssertNoPendingPurchase()
@@ -96,7 +89,7 @@ namespace Game.Tests
 			Host.Start();
 			OpenStore();
 			int coins = Coins();
-			Click("IAPButton1");
+			Host.Click("IAPButton1");
 			Host.Do("wait 1");
 			Assert.Equal(coins, Coins());
 			Assert.Equal(0, KeychainPrefs.GetInt("Bucks"));
@@ -120,7 +113,7 @@ namespace Game.Tests
 					GoogleIAB.SimulateNextPurchaseSucceeds(json, Convert.ToBase64String(signature));
 					FlurryAndroid.loggedEvents.Clear();
 
-					Click("IAPButton1");
+					Host.Click("IAPButton1");
 					Host.Do("wait 2");
 					Assert.Equal(10, KeychainPrefs.GetInt("Bucks"));
 					Assert.Equal(coins, Coins());
@@ -167,12 +160,12 @@ namespace Game.Tests
 			Host.Do("wait 1.5");
 			Host.Do("tap");
 			Host.Do("wait 1");
-			Click("MapButton");
+			Host.Click("MapButton");
 			Host.Do("wait 1");
-			Click("World1Button");
+			Host.Click("World1Button");
 			Host.Do("wait 1");
-			Click("MissionW1L1");
-			Click("PlayButton");
+			Host.Click("MissionW1L1");
+			Host.Click("PlayButton");
 			Host.Do("wait 4");
 			Assert.Null(UnityEngine.Object.FindObjectOfType<MainMenuDemo>());
 			AndroidNotificationBinding.PurgeNotifications();
@@ -214,14 +207,14 @@ namespace Game.Tests
 			WaitReal(0.5f);
 			Host.Do("wait 1");
 			Host.Do("tap");
-			Click("PlayButton");
+			Host.Click("PlayButton");
 			Host.Do("wait 60");
 			Assert.True(GameController.instance.isGameOverState);
 			int shown = MoPubAndroid.interstitialsShown;
 
-			Click("ContinueButton");
+			Host.Click("ContinueButton");
 			Host.Do("wait 1");
-			Click("BigPlayButton");
+			Host.Click("BigPlayButton");
 			Host.Do("wait 1");
 			Assert.Equal(shown + 1, MoPubAndroid.interstitialsShown);
 			Assert.False(GameController.instance.isGameOverState);
@@ -237,14 +230,14 @@ namespace Game.Tests
 				Host.Start();
 				Host.Do("wait 1.5");
 				Host.Do("tap");
-				Click("PlayButton");
+				Host.Click("PlayButton");
 				GameCircle.submittedScores.Clear();
 				Host.Do("wait 60");
 				Assert.True(GameController.instance.isGameOverState);
 				Assert.Single(GameCircle.submittedScores);
 				Assert.Equal(KeychainPrefs.GetInt("scoreBestEverPoints"), GameCircle.submittedScores[0].Value);
 				int overlays = GameCircle.leaderboardsOverlayShown;
-				Click("TrophiesButton");
+				Host.Click("TrophiesButton");
 				Assert.Equal(overlays + 1, GameCircle.leaderboardsOverlayShown);
 			}
 			finally
@@ -259,11 +252,11 @@ namespace Game.Tests
 			Host.Start();
 			Host.Do("wait 1.5");
 			Host.Do("tap");
-			Click("PlayButton");
+			Host.Click("PlayButton");
 			Host.Do("wait 60");
 			FacebookAndroid.shownDialogs.Clear();
 			Facebook.instance.score = null;
-			Click("ShareButton");
+			Host.Click("ShareButton");
 			Host.Do("wait 0.5");
 			Assert.True(SocialManager.instance.IsConnectedToFB());
 			Assert.Equal(1, KeychainPrefs.GetInt("fbCnctd"));
@@ -282,21 +275,21 @@ namespace Game.Tests
 			Host.Start();
 			Host.Do("wait 1.5");
 			Host.Do("tap");
-			Click("PlayButton");
+			Host.Click("PlayButton");
 			Host.Do("wait 2");
-			Click("PauseButton");
-			Click("FacebookConnectButton"); // log in
-			Click("ResumeButton");
+			Host.Click("PauseButton");
+			Host.Click("FacebookConnectButton"); // log in
+			Host.Click("ResumeButton");
 			Host.Do("wait 1");
-			Click("PauseButton"); // the pause menu checks for requests
+			Host.Click("PauseButton"); // the pause menu checks for requests
 			Assert.Contains("[GiftsCount] 2", Host.Screen());
 
-			Click("GiftsButton");
+			Host.Click("GiftsButton");
 			Assert.Contains("Gina gave you a ruby!", Host.Screen());
 			Assert.Contains("Artie asks you for a ruby!", Host.Screen());
 			int rubies = KeychainPrefs.GetInt("Bucks");
 			Host.Do("click " + RowOf("Gina gave you a ruby!"));
-			Click("OkButton");
+			Host.Click("OkButton");
 			Host.Do("wait 1");
 			Assert.Equal(rubies + 1, KeychainPrefs.GetInt("Bucks"));
 			Assert.DoesNotContain(Facebook.instance.requests, r => r.id == gift);
@@ -356,7 +349,7 @@ namespace Game.Tests
 			Host.Do("wait 1.5");
 			Host.Do("tap");
 			Host.Do("wait 1");
-			Click("OfferwallButton");
+			Host.Click("OfferwallButton");
 		}
 
 		[Fact]
@@ -365,7 +358,7 @@ namespace Game.Tests
 			OpenFreeCash();
 			int coins = Coins();
 			Yerdy.featureUses.Clear();
-			Click("OfferwallVideo");
+			Host.Click("OfferwallVideo");
 			Host.Do("wait 1");
 			Assert.Equal(coins + 10, Coins());
 			Assert.Contains("Video Watched", Yerdy.featureUses);
@@ -377,7 +370,7 @@ namespace Game.Tests
 			OpenFreeCash();
 			int coins = Coins();
 			int shown = TapjoyPlugin.offerwallsShown;
-			Click("OfferwallOffers");
+			Host.Click("OfferwallOffers");
 			Host.Do("wait 1");
 			Assert.Equal(shown + 1, TapjoyPlugin.offerwallsShown);
 			Assert.Equal("Tapjoy", PlayerPrefs.GetString("BrinerexOfferwallManager.LastShown"));
