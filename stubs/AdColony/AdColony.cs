@@ -20,7 +20,7 @@ public static class AdColony
 		zones.Clear();
 		zones.AddRange(zoneIds);
 		foreach (string zone in zoneIds)
-			EngineHost.Post(() => EngineHost.Post(() => OnAdAvailabilityChange?.Invoke(true, zone)));
+			EngineHost.Post(() => OnAdAvailabilityChange?.Invoke(true, zone), 2);
 	}
 
 	public static bool IsVideoAvailable(string zoneId) { return zones.Contains(zoneId); }

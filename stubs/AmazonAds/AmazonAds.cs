@@ -10,7 +10,7 @@ public static class AmazonAds
 
 	public static void loadInterstitialAd(int timeoutMillis)
 	{
-		EngineHost.Post(() => EngineHost.Post(() => { loaded = true; AmazonAdListener.OnLoaded("interstitial"); }));
+		EngineHost.Post(() => { loaded = true; AmazonAdListener.OnLoaded("interstitial"); }, 2);
 	}
 
 	public static void showInterstitialAd()

@@ -16,7 +16,7 @@ public static class AppLovin
 
 	public static void PreloadInterstitial()
 	{
-		EngineHost.Post(() => EngineHost.Post(() => { interstitialLoaded = true; Send("LOADEDINTER"); }));
+		EngineHost.Post(() => { interstitialLoaded = true; Send("LOADEDINTER"); }, 2);
 	}
 
 	public static bool HasPreloadedInterstitial() { return interstitialLoaded; }
@@ -30,7 +30,7 @@ public static class AppLovin
 
 	public static void LoadRewardedInterstitial()
 	{
-		EngineHost.Post(() => EngineHost.Post(() => { rewardedLoaded = true; Send("LOADEDREWARDED"); }));
+		EngineHost.Post(() => { rewardedLoaded = true; Send("LOADEDREWARDED"); }, 2);
 	}
 
 	public static void ShowRewardedInterstitial()

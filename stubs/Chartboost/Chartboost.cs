@@ -54,7 +54,7 @@ namespace ChartboostSDK
 
 		public static void cacheInterstitial(CBLocation location)
 		{
-			EngineHost.Post(() => EngineHost.Post(() => { cachedInterstitials.Add(location.ToString()); didCacheInterstitial?.Invoke(location); }));
+			EngineHost.Post(() => { cachedInterstitials.Add(location.ToString()); didCacheInterstitial?.Invoke(location); }, 2);
 		}
 
 		public static void showInterstitial(CBLocation location)
@@ -68,7 +68,7 @@ namespace ChartboostSDK
 
 		public static void cacheRewardedVideo(CBLocation location)
 		{
-			EngineHost.Post(() => EngineHost.Post(() => { cachedVideos.Add(location.ToString()); didCacheRewardedVideo?.Invoke(location); }));
+			EngineHost.Post(() => { cachedVideos.Add(location.ToString()); didCacheRewardedVideo?.Invoke(location); }, 2);
 		}
 
 		public static void showRewardedVideo(CBLocation location)

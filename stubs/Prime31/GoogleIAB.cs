@@ -47,13 +47,7 @@ public static class GoogleIAB
 	{
 		GoogleIAB.publicKey = publicKey;
 		bound = true;
-		PostAfter(BindFrames, GoogleIABManager.OnBillingSupported);
-	}
-
-	static void PostAfter(int frames, Action answer)
-	{
-		if (frames <= 1) EngineHost.Post(answer);
-		else EngineHost.Post(() => PostAfter(frames - 1, answer));
+		EngineHost.Post(GoogleIABManager.OnBillingSupported, BindFrames);
 	}
 
 	public static void setAutoVerifySignatures(bool shouldVerify) { autoVerify = shouldVerify; }

@@ -14,7 +14,7 @@ public static class MoPubAndroid
 	public static void requestInterstitalAd(string adUnitId)
 	{
 		requestedAdUnits.Add(adUnitId);
-		EngineHost.Post(() => EngineHost.Post(() => { loaded = true; MoPubAndroidManager.OnLoaded(); }));
+		EngineHost.Post(() => { loaded = true; MoPubAndroidManager.OnLoaded(); }, 2);
 	}
 
 	public static void showInterstitalAd()

@@ -9,7 +9,8 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-		internal static readonly List<Action> posted = new List<Action>();
+		// Host-posted actions with the frame they are due in.
+		internal static readonly List<KeyValuePair<int, Action>> posted = new List<KeyValuePair<int, Action>>();
 		internal static int assetDepth, deferDepth;
 		static List<Component> deferredList = new List<Component>();
 		static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
@@ -230,8 +231,9 @@ namespace UnityEngine
 		internal static void Frame()
 		{
 			Time.BeginFrame();
-			Action[] actions = posted.ToArray();
-			posted.Clear();
+			List<Action> actions = new List<Action>();
+			foreach (KeyValuePair<int, Action> p in posted) if (p.Key <= Time.frames) actions.Add(p.Value);
+			posted.RemoveAll(p => p.Key <= Time.frames);
 			foreach (Action a in actions) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
 			Input.BeginFrame();
 			RunStarts();

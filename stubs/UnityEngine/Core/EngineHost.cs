@@ -45,7 +45,7 @@ namespace UnityEngine
 		public static void Frame() { Engine.Frame(); }
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
 		public static void RunSeconds(float seconds) { Frames((int)Math.Ceiling(seconds / Time.FrameLength - 1e-3)); }
-		public static void Post(Action action) { Engine.posted.Add(action); }
+		public static void Post(Action action, int frames = 1) { Engine.posted.Add(new KeyValuePair<int, Action>(Time.frames + frames, action)); }
 
 		public static void SetKey(KeyCode key) { Input.pendingKeys.Add(key); }
 		public static void Touch(Vector2 pos)
