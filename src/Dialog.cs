@@ -172,32 +172,32 @@ public class Dialog : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The OK/Yes button. The dialog closes first and then its callback runs, so the callback may
-	/// open the next dialog.
+	/// The OK/Yes button; a disabled one ignores clicks.
 	/// </summary>
 	public void OkClicked()
 	{
-		if (!showing || !canDismiss || !okEnabled)
+		if (okEnabled)
 		{
-			return;
-		}
-
-		Action callback = onOk;
-		Dismiss();
-		if (callback != null)
-		{
-			callback();
+			Answer(onOk);
 		}
 	}
 
 	public void NoClicked()
+	{
+		Answer(onNo);
+	}
+
+	/// <summary>
+	/// The dialog closes first and then the button's callback runs, so the callback may open the
+	/// next dialog.
+	/// </summary>
+	private void Answer(Action callback)
 	{
 		if (!showing || !canDismiss)
 		{
 			return;
 		}
 
-		Action callback = onNo;
 		Dismiss();
 		if (callback != null)
 		{
