@@ -14,8 +14,6 @@ namespace Game.Tests
 	/// </summary>
 	public class ServicesTests : IDisposable
 	{
-		const string LongAbsence = "Think of the kittens waiting for their hero to save them!";
-
 		LocalServer server;
 
 		/// <summary>The game's remote addresses point at a server on this machine with these answers.</summary>
@@ -29,15 +27,18 @@ namespace Game.Tests
 			if (prices != null) answers["/prices"] = prices;
 			if (time != null) answers["/time"] = time;
 			server = new LocalServer(answers);
-			GameConstants.SETTINGS_URL = server.Url + "/settings";
-			GameConstants.PRICES_URL = server.Url + "/prices";
-			GameConstants.TIME_URL = server.Url + "/time";
+			Environment.SetEnvironmentVariable("GAME_SETTINGS_URL", server.Url + "/settings");
+			Environment.SetEnvironmentVariable("GAME_PRICES_URL", server.Url + "/prices");
+			Environment.SetEnvironmentVariable("GAME_TIME_URL", server.Url + "/time");
 			PushError.serviceURL = server.Url + "/stats/blob.php?fmt=xml";
 			return server;
 		}
 
 		public void Dispose()
 		{
+			Environment.SetEnvironmentVariable("GAME_SETTINGS_URL", null);
+			Environment.SetEnvironmentVariable("GAME_PRICES_URL", null);
+			Environment.SetEnvironmentVariable("GAME_TIME_URL", null);
 			GameConstants.SETTINGS_URL = "YOUR_SETTINGS_URL";
 			GameConstants.PRICES_URL = "YOUR_PRICES_URL";
 			GameConstants.TIME_URL = "YOUR_TIME_URL";
@@ -144,18 +145,22 @@ namespace Game.Tests
 		[Fact]
 		public void NotificationsAreScheduledWhenTheAppGoesToTheBackground()
 		{
-			Serve(settings: "{\"LocalNotifications\": {\"longAbsenceMessage\": \"Come back!\"}}",
-				time: DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
+			Serve(settings: "{\"LocalNotifications\": {\"longAbsenceMessage\": \"Come back!\"}}", time: "2026-12-13T12:00:00Z");
 			Host.Start();
 			WaitReal(0.5f);
+			Host.Do("tap");
+			Host.Click("PlayButton");
+			Host.Do("wait 2");
 			AndroidNotificationBinding.PurgeNotifications();
 			Host.Do("pause");
-			Assert.Contains(AndroidNotificationBinding.scheduled, n => n.alertBody == "Come back!");
+			// the long-absence reminder with the remote text, and no test notification
+			Assert.Equal(new[] { "Come back!" }, AndroidNotificationBinding.scheduled.Select(n => n.alertBody));
 		}
 
 		[Fact]
 		public void ServicesOfTheSplashLiveOnWhenTheSniperGameLoadsALevel()
 		{
+			Serve(time: "2026-12-13T12:00:00Z");
 			Host.Start("MainMenu");
 			Host.Do("wait 1.5");
 			Host.Do("tap");

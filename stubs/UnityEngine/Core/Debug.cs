@@ -5,7 +5,8 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
+		// The player runs the shipped, non-debug build; a test that needs the debug path may set it.
+		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object message) { Write(null, message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
