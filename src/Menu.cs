@@ -499,6 +499,7 @@ public class Menu : MonoBehaviour {
         }	
 		else
 		{	
+            NGUITools.SetActive( gameOverSpecificStuff , true );
             NGUITools.SetActive( unlockNextButton , true );
             NGUITools.SetActive( infoButton , true );
 

@@ -504,8 +504,12 @@ public class WeaponSelectDialog : Dialog
             PowerupActive.ActivateAvailButtons();
         }
         Dismiss();
-        // The game was paused when the dialog opened (ShowWeaponSelectDialog); it runs again.
-        GameController.ResetTimeScale();
+        // The game was paused when the dialog opened (ShowWeaponSelectDialog); it runs again when
+        // the dialog closes into the running round, not under the pause menu.
+        if (Menu.instance.isInGame)
+        {
+            GameController.ResetTimeScale();
+        }
         Hud.instance.ResetFocus();
     }
 }

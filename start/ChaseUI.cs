@@ -518,7 +518,7 @@ namespace GameStart
 				GrenadeManager.GrenadeType.Rock, GrenadeManager.GrenadeType.TNT, GrenadeManager.GrenadeType.Molotov,
 				GrenadeManager.GrenadeType.Grenade, GrenadeManager.GrenadeType.Bomb, GrenadeManager.GrenadeType.Wrench,
 				GrenadeManager.GrenadeType.Haybale, GrenadeManager.GrenadeType.Darts, GrenadeManager.GrenadeType.Plunger,
-				GrenadeManager.GrenadeType.NinjaStar });
+				GrenadeManager.GrenadeType.NinjaStar, GrenadeManager.GrenadeType.FlameBale });
 			WeaponSelectDialog powerups = SelectDialog("PowerupSelectDialog", root, "Powerup", new[] {
 				GrenadeManager.GrenadeType.RepairKit, GrenadeManager.GrenadeType.Nuke, GrenadeManager.GrenadeType.BossNuke,
 				GrenadeManager.GrenadeType.ElecFence, GrenadeManager.GrenadeType.Mallet, GrenadeManager.GrenadeType.FlameBale });

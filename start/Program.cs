@@ -57,6 +57,11 @@ namespace GameStart
 				case "key":
 					EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 					break;
+				case "axis":
+					// A gamepad axis (the stick, the d-pad, a trigger) held at a value until set again.
+					string[] axis = arg.Split(' ');
+					EngineHost.SetAxis(axis[0], float.Parse(axis[1], CultureInfo.InvariantCulture));
+					break;
 				case "swipe":
 					// A finger drawn across the screen in a sixth of a second: x1 y1 x2 y2 in pixels.
 					float[] p = arg.Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();

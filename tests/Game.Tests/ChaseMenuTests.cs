@@ -92,6 +92,18 @@ namespace Game.Tests
 			Host.Do("wait 1");
 			Assert.True(Menu.instance.isInGame);
 
+			// Back key over the weapon dialog: the dialog closes and the round stays stopped under PAUSED.
+			Host.Click("WeaponToolbox");
+			Host.Do("key Escape");
+			Host.Do("wait 2");
+			Assert.Contains("PAUSED", Host.Screen());
+			Assert.False(WeaponSelectDialog.WSDInstance.IsShowing());
+			Assert.Equal(0f, Time.timeScale);
+			Host.Click("ResumeButton");
+			Host.Do("wait 1");
+			Assert.True(Menu.instance.isInGame);
+			Assert.True(Time.timeScale > 0f);
+
 			GameController.instance.ScorePoints(40);
 			Host.Click("PauseButton");
 			Host.Click("RestartButton");
@@ -176,6 +188,24 @@ namespace Game.Tests
 			Host.Do("wait 0.5");
 			Assert.Contains("[WeaponName] MOLOTOV", Host.Screen());
 			Assert.False(Shown("SelectWeaponButton"));
+			Host.Click("WeaponCloseButton");
+			Host.Do("wait 1");
+
+			// With the flame bale chosen from the power-ups, the weapon dialog opens on it and TNT can be picked.
+			Give(InventoryManager.ComsumableType.FlameBale, 5);
+			Host.Click("PowerupToolbox");
+			Host.Click("FlameBaleButton");
+			Host.Do("wait 0.5");
+			Host.Click("SelectPowerupButton");
+			Host.Do("wait 1");
+			Assert.Equal(GrenadeManager.GrenadeType.FlameBale, GrenadeManager.instance.currentWeapon);
+			Host.Click("WeaponToolbox");
+			Assert.Contains("[WeaponName] FLAMEBALE", Host.Screen());
+			Host.Click("TNTButton");
+			Host.Do("wait 0.5");
+			Host.Click("SelectWeaponButton");
+			Host.Do("wait 1");
+			Assert.Equal(GrenadeManager.GrenadeType.TNT, GrenadeManager.instance.currentWeapon);
 		}
 
 		// ---- A7 buy weapon ammo ----
@@ -306,6 +336,44 @@ namespace Game.Tests
 			Host.Click("UseNukeButton");
 			Assert.Equal(0, Count(InventoryManager.ComsumableType.Nukes));
 			Assert.False(Shown("UseNukeButton"));
+		}
+
+		// ---- A21 gamepad ----
+
+		[Fact]
+		public void A21_GamepadTapsTheSplashThrowsPausesAndFiresTheNuke()
+		{
+			Host.Start();
+			Host.Do("wait 1.5");
+			Host.Do("key JoystickButton0");
+			Host.Do("wait 1");
+			Assert.Contains("MAIN MENU", Host.Screen());
+			Host.Click("PlayButton");
+			Host.Do("wait 3");
+
+			// A throws the weapon at the stick's aim
+			Host.Do("axis Horizontal 0.6");
+			Host.Do("key JoystickButton0");
+			Assert.Equal(99, Count(InventoryManager.ComsumableType.TNTs));
+			Host.Do("axis Horizontal 0");
+
+			// the d-pad opens the weapon dialog (left) and the power-up dialog (right)
+			Host.Do("axis DpadHorizontal -1");
+			Host.Do("axis DpadHorizontal 0");
+			Assert.True(WeaponSelectDialog.WSDInstance.IsShowing());
+			Host.Do("axis DpadHorizontal 1");
+			Host.Do("axis DpadHorizontal 0");
+			Assert.True(WeaponSelectDialog.PSDInstance.IsShowing());
+			Assert.False(WeaponSelectDialog.WSDInstance.IsShowing());
+			Host.Click("PowerupCloseButton");
+			Host.Do("wait 1");
+
+			// Y fires a nuke in stock; Start pauses
+			Give(InventoryManager.ComsumableType.Nukes, 1);
+			Host.Do("key JoystickButton3");
+			Assert.Equal(0, Count(InventoryManager.ComsumableType.Nukes));
+			Host.Do("key JoystickButton10");
+			Assert.Contains("PAUSED", Host.Screen());
 		}
 
 		// ---- A14 missions, XP, player level ----

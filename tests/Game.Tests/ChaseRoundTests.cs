@@ -71,6 +71,10 @@ namespace Game.Tests
 		{
 			StartRound();
 			Assert.True(Menu.instance.isInGame);
+			// a pause earlier in the round leaves the game-over panel whole
+			Host.Do("click PauseButton");
+			Host.Do("click ResumeButton");
+			Host.Do("wait 1");
 			Assert.True(WaitUntil(() => UnityEngine.Object.FindObjectsOfType<Enemy>().Any(e => e.isActive), 10f), "no bears came");
 			Swipe();
 			Assert.Equal(99, Count(InventoryManager.ComsumableType.TNTs));

@@ -48,6 +48,7 @@ namespace UnityEngine
 		public static void Post(Action action, int frames = 1) { Engine.posted.Add(new KeyValuePair<int, Action>(Time.frames + frames, action)); }
 
 		public static void SetKey(KeyCode key) { Input.pendingKeys.Add(key); }
+		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 		public static void Touch(Vector2 pos)
 		{
 			Input.pendingTouches.Enqueue(new[] { new Touch { position = pos, phase = TouchPhase.Began, tapCount = 1 } });

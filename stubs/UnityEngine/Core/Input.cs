@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input (keys, touches, mouse; set by the host for the next frame)
+// Stand-in for the Unity engine (UnityEngine): Input (keys, touches, mouse, set by the host for the next frame; axes, held at what the host set)
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -40,6 +40,7 @@ namespace UnityEngine
 	{
 		internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
 		internal static readonly Queue<Touch[]> pendingTouches = new Queue<Touch[]>();
+		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static Touch[] current = new Touch[0];
 		static bool mouseHeld, mouseDown, mouseUp;
@@ -48,6 +49,7 @@ namespace UnityEngine
 		static Input() { Reset(); }
 
 		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 ? mouseHeld : held.Contains(key); }
+		public static float GetAxis(string axisName) { float value; return axes.TryGetValue(axisName, out value) ? value : 0f; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 		public static int touchCount { get { return current.Length; } }
@@ -79,6 +81,7 @@ namespace UnityEngine
 		{
 			pendingKeys.Clear();
 			pendingTouches.Clear();
+			axes.Clear();
 			held = new HashSet<KeyCode>();
 			down = new HashSet<KeyCode>();
 			up = new HashSet<KeyCode>();
