@@ -30,16 +30,23 @@ public class SocialManager : MonoBehaviour
 
 	private bool isConnected = false;
 
+	// What runs once the login that is on its way opens the session.
+	private Action pendingLogin;
+
 	void Awake()
 	{
 		instance = this;
 		isConnected = KeychainPrefs.GetInt(FB_CONNECTED_KEY, 0) == 1;
 		FacebookManager.dialogCompletedWithUrlEvent += DialogCompleted;
+		FacebookManager.sessionOpenedEvent += SessionOpened;
+		FacebookManager.loginFailedEvent += LoginFailed;
 	}
 
 	void OnDestroy()
 	{
 		FacebookManager.dialogCompletedWithUrlEvent -= DialogCompleted;
+		FacebookManager.sessionOpenedEvent -= SessionOpened;
+		FacebookManager.loginFailedEvent -= LoginFailed;
 	}
 
 	/// <summary>
@@ -69,7 +76,7 @@ public class SocialManager : MonoBehaviour
 
 	/// <summary>
 	/// onLogin (may be null) runs once the session is open: right away when already connected,
-	/// otherwise a frame later, as the SDK answers.
+	/// otherwise when the SDK answers that it opened the session. A failed login drops it.
 	/// </summary>
 	public void DoFacebookLogin(Action onLogin)
 	{
@@ -83,15 +90,27 @@ public class SocialManager : MonoBehaviour
 		}
 
 		UtilScript.Log("SocialManager.DoFacebookLogin");
+		pendingLogin += onLogin;
+		FacebookAndroid.loginWithReadPermissions(new string[] { "email" });
+	}
+
+	private void LoginFailed(string error)
+	{
+		UtilScript.Log("SocialManager - Facebook login failed: " + error);
+		pendingLogin = null;
+	}
+
+	private void SessionOpened()
+	{
+		if (isConnected)
+		{
+			return;
+		}
 		isConnected = true;
 		KeychainPrefs.SetInt(FB_CONNECTED_KEY, 1);
 		KeychainPrefs.Save();
-		StartCoroutine(FinishLogin(onLogin));
-	}
-
-	private IEnumerator FinishLogin(Action onLogin)
-	{
-		yield return null;
+		Action onLogin = pendingLogin;
+		pendingLogin = null;
 
 		LoadUser();
 		StatsTracking.logEvent("FbConnect", "Connected", "Yes");
@@ -130,6 +149,7 @@ public class SocialManager : MonoBehaviour
 	public void DoFacebookLogout(Action onLogout)
 	{
 		UtilScript.Log("SocialManager.DoFacebookLogout");
+		FacebookAndroid.logout();
 		isConnected = false;
 		myFbID = string.Empty;
 		myFbName = string.Empty;

@@ -17,8 +17,18 @@ public static class StatsTracking
 	/// </summary>
 	public static double[] ratioBuckets = new double[] { 0, 0.1, 0.25, 0.5, 0.75, 1, 1.5, 2, 3, 5 };
 
+	private static bool sessionStarted = false;
+
+	/// <summary>
+	/// The first event starts the analytics session.
+	/// </summary>
 	public static void logEvent(string eventName, Dictionary<string, string> parameters = null)
 	{
+		if (!sessionStarted)
+		{
+			sessionStarted = true;
+			FlurryHelper.initSession();
+		}
 		UtilScript.Log("StatsTracking - " + eventName);
 
 		if (parameters == null)

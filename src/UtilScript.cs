@@ -86,11 +86,19 @@ public static class UtilScript
 	}
 
 	/// <summary>
-	/// True on low-end devices, which get cheaper physics, fewer particles and slower bears. No such
-	/// device is detected here, so the full-quality paths run.
+	/// True on low-end devices, which get cheaper physics, fewer particles and slower bears: those
+	/// whose GPU name holds one of the names in GameParameters.GPUBlacklist.
 	/// </summary>
 	public static bool isShittyDevice()
 	{
+		string gpu = SystemInfo.graphicsDeviceName;
+		foreach (string listed in ((string)GameParameters.GPUBlacklist).Split('|'))
+		{
+			if (listed.Length > 0 && gpu.Contains(listed))
+			{
+				return true;
+			}
+		}
 		return false;
 	}
 }

@@ -10,7 +10,6 @@ public static class AdColony
 	/// <summary>The reward the network gives for one completed V4VC video.</summary>
 	public const int rewardAmount = 10;
 	static readonly List<string> zones = new List<string>();
-	public static int videosShown;
 
 	public static event Action<bool, string> OnAdAvailabilityChange;
 	public static event Action<bool, string, int> OnV4VCResult;
@@ -31,7 +30,6 @@ public static class AdColony
 	{
 		if (zones.Count == 0) { EngineHost.Post(() => OnV4VCResult?.Invoke(false, string.Empty, 0)); return; }
 		string zone = zones[0];
-		videosShown++;
 		EngineHost.Post(() => OnV4VCResult?.Invoke(true, zone, rewardAmount));
 	}
 }

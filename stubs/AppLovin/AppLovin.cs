@@ -3,7 +3,6 @@
 // (loads: two frames). A preload gives LOADEDINTER, a rewarded load LOADEDREWARDED; a shown interstitial gives
 // DISPLAYEDINTER and is hidden at once (HIDDENINTER); a shown rewarded video gives DISPLAYEDINTER, REWARDAPPROVED,
 // REWARDAPPROVEDINFO|amount|Coins with the network's reward (rewardAmount), then HIDDENINTER.
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class AppLovin
@@ -11,8 +10,6 @@ public static class AppLovin
 	/// <summary>The reward the network gives for one completed rewarded video.</summary>
 	public const int rewardAmount = 10;
 	static bool interstitialLoaded, rewardedLoaded;
-	/// <summary>Every event string sent, in order.</summary>
-	public static readonly List<string> sentEvents = new List<string>();
 
 	public static void PreloadInterstitial()
 	{
@@ -51,7 +48,6 @@ public static class AppLovin
 
 	static void Send(string ev)
 	{
-		sentEvents.Add(ev);
 		foreach (GameObject target in EngineHost.SceneObjects)
 			if (target.activeInHierarchy)
 				target.SendMessage("onAppLovinEventReceived", ev, SendMessageOptions.DontRequireReceiver);

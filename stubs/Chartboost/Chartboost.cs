@@ -35,8 +35,6 @@ namespace ChartboostSDK
 		public const int rewardAmount = 10;
 		static readonly HashSet<string> cachedInterstitials = new HashSet<string>();
 		static readonly HashSet<string> cachedVideos = new HashSet<string>();
-		public static readonly List<CBLocation> shownInterstitials = new List<CBLocation>();
-		public static readonly List<CBLocation> shownRewardedVideos = new List<CBLocation>();
 
 		public static event Action<CBLocation> didCacheInterstitial;
 		public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
@@ -60,7 +58,6 @@ namespace ChartboostSDK
 		public static void showInterstitial(CBLocation location)
 		{
 			cachedInterstitials.Remove(location.ToString());
-			shownInterstitials.Add(location);
 			EngineHost.Post(() => didDismissInterstitial?.Invoke(location));
 		}
 
@@ -77,7 +74,6 @@ namespace ChartboostSDK
 				foreach (Func<CBLocation, bool> listener in shouldDisplayRewardedVideo.GetInvocationList())
 					if (!listener(location)) return;
 			cachedVideos.Remove(location.ToString());
-			shownRewardedVideos.Add(location);
 			EngineHost.Post(() =>
 			{
 				didDisplayRewardedVideo?.Invoke(location);

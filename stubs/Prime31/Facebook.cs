@@ -1,5 +1,7 @@
-// Stand-in for the Prime31 Social Networking plugin's Facebook side (Facebook graph requests, FacebookAndroid dialogs,
-// FacebookManager's dialog-completed event, Prime31.HTTPVerb). The session is a local test user with no friends, kept in
+// Stand-in for the Prime31 Social Networking plugin's Facebook side (Facebook graph requests, FacebookAndroid login, logout
+// and dialogs, FacebookManager's session-opened, login-failed and dialog-completed events, Prime31.HTTPVerb). A login opens
+// the session on the next frame, or fails there when the device has no network (EngineHost.InternetReachability).
+// The session is a local test user with no friends, kept in
 // memory for the process: the graph answers "me", "me/friends", "me/apprequests", "me/scores" (GET and POST), FQL
 // (single or multi-query) from that store, and deletes (POST method=delete) an app request it knows; the friend table
 // is empty, so anything selected through it is empty. Results are decoded JSON as Hashtable/ArrayList with long numbers
@@ -155,6 +157,17 @@ public class Facebook
 
 public static class FacebookAndroid
 {
+	public static void loginWithReadPermissions(string[] permissions)
+	{
+		Debug.Log("FacebookAndroid - login asking for " + string.Join(", ", permissions));
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+			EngineHost.Post(() => FacebookManager.OnLoginFailed("network unreachable"));
+		else
+			EngineHost.Post(FacebookManager.OnSessionOpened);
+	}
+
+	public static void logout() { Debug.Log("FacebookAndroid - logout"); }
+
 	/// <summary>Every dialog asked for, in order: its kind ("apprequests", "feed", ...) and its parameters.</summary>
 	public static readonly List<KeyValuePair<string, Dictionary<string, string>>> shownDialogs = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
@@ -186,6 +199,12 @@ public static class FacebookAndroid
 
 public static class FacebookManager
 {
+	public static event Action sessionOpenedEvent;
+	public static event Action<string> loginFailedEvent;
+
+	internal static void OnSessionOpened() { sessionOpenedEvent?.Invoke(); }
+	internal static void OnLoginFailed(string error) { loginFailedEvent?.Invoke(error); }
+
 	/// <summary>A dialog finished; the url carries its result (for an app request: request=ID&amp;to[i]=UID).</summary>
 	public static event Action<string> dialogCompletedWithUrlEvent;
 

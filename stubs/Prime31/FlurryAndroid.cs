@@ -12,9 +12,12 @@ public static class FlurryAndroid
 
 	public static string apiKey;
 	public static readonly List<LoggedEvent> loggedEvents = new List<LoggedEvent>();
-	public static readonly List<string> endedTimedEvents = new List<string>();
 
-	public static void onStartSession(string apiKey, bool initializeAppCircle, bool enableAds) { FlurryAndroid.apiKey = apiKey; }
+	public static void onStartSession(string apiKey, bool initializeAppCircle, bool enableAds)
+	{
+		FlurryAndroid.apiKey = apiKey;
+		UnityEngine.Debug.Log("FlurryAndroid - session started");
+	}
 
 	public static void logEvent(string eventName, bool isTimed = false) { logEvent(eventName, null, isTimed); }
 
@@ -23,5 +26,5 @@ public static class FlurryAndroid
 		loggedEvents.Add(new LoggedEvent { name = eventName, parameters = parameters, timed = isTimed });
 	}
 
-	public static void endTimedEvent(string eventName) { endedTimedEvents.Add(eventName); }
+	public static void endTimedEvent(string eventName) { }
 }

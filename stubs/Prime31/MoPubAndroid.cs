@@ -2,18 +2,15 @@
 // loads an ad (loaded event two frames later); showing it sends shown, then dismissed a frame later (the user closes
 // it at once).
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class MoPubAndroid
 {
-	public static readonly List<string> requestedAdUnits = new List<string>();
 	public static int interstitialsShown;
 	static bool loaded;
 
 	public static void requestInterstitalAd(string adUnitId)
 	{
-		requestedAdUnits.Add(adUnitId);
 		EngineHost.Post(() => { loaded = true; MoPubAndroidManager.OnLoaded(); }, 2);
 	}
 

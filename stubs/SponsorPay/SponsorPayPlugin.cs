@@ -14,7 +14,6 @@ namespace SponsorPay
 	public class SponsorPayPlugin
 	{
 		public string appId, userId, securityToken;
-		public int offerWallsLaunched;
 
 		public event Action<string> OnNativeExceptionReceived;
 		public event Action<string> OnOfferWallResultReceived;
@@ -30,7 +29,6 @@ namespace SponsorPay
 
 		public void LaunchOfferWall(string currencyId)
 		{
-			offerWallsLaunched++;
 			EngineHost.Post(() => OnOfferWallResultReceived?.Invoke("CLOSED"));
 		}
 

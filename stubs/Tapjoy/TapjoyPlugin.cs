@@ -1,8 +1,7 @@
 // Stand-in for the Tapjoy Unity plugin (TapjoyPlugin events, TapjoyViewType): connect succeeds; the offerwall opens
 // and is closed with nothing earned (viewClosed on the next frame); the account balance starts at 0 and only changes
-// by spending; completed actions are recorded. Answers arrive on the next frame.
+// by spending. Answers arrive on the next frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public enum TapjoyViewType { OFFERWALL }
@@ -12,7 +11,6 @@ public static class TapjoyPlugin
 	/// <summary>Currency on the user's Tapjoy account.</summary>
 	public static int tapPoints { get; private set; }
 	public static int offerwallsShown;
-	public static readonly List<string> completedActions = new List<string>();
 
 	public static event Action connectCallSucceeded;
 	public static event Action connectCallFailed;
@@ -49,5 +47,5 @@ public static class TapjoyPlugin
 		EngineHost.Post(() => spendTapPointsSucceeded?.Invoke(remaining));
 	}
 
-	public static void ActionComplete(string actionId) { completedActions.Add(actionId); }
+	public static void ActionComplete(string actionId) { }
 }

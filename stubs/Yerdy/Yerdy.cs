@@ -1,45 +1,24 @@
 // Stand-in for the Yerdy promo-message and analytics SDK (Yerdy incl. AndroidPlatform and LogLevel, YerdyCallbacks,
 // YerdyPurchase, YerdyPurchaseGoogle, YerdyPurchaseAmazon): Init connects (YerdyConnected on the next frame); no
-// message is pending unless a test puts one there (SimulateMessage); every report (purchases, currency, feature use, ad requests and fills, progression) is
-// recorded in public lists. ConfigureGoogleLVL keeps the key but no licence is ever reported valid.
+// message is pending unless a test puts one there (SimulateMessage); feature uses are recorded, the other reports
+// (purchases, currency, ad requests and fills, progression) are taken and dropped. ConfigureGoogleLVL takes the key
+// and does nothing with it: no licence answer ever comes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public class YerdyPurchase
 {
-	public readonly string productIdentifier, price, receipt;
-	public readonly bool sandbox;
-
-	protected YerdyPurchase(string productIdentifier, string price, string receipt, bool sandbox)
-	{
-		this.productIdentifier = productIdentifier;
-		this.price = price;
-		this.receipt = receipt;
-		this.sandbox = sandbox;
-	}
 }
 
 public class YerdyPurchaseGoogle : YerdyPurchase
 {
-	public readonly string signature;
-
-	public YerdyPurchaseGoogle(string productIdentifier, string price, string receipt, string signature, bool sandbox)
-		: base(productIdentifier, price, receipt, sandbox)
-	{
-		this.signature = signature;
-	}
+	public YerdyPurchaseGoogle(string productIdentifier, string price, string receipt, string signature, bool sandbox) { }
 }
 
 public class YerdyPurchaseAmazon : YerdyPurchase
 {
-	public readonly string user;
-
-	public YerdyPurchaseAmazon(string productIdentifier, string price, string receipt, string user, bool sandbox)
-		: base(productIdentifier, price, receipt, sandbox)
-	{
-		this.user = user;
-	}
+	public YerdyPurchaseAmazon(string productIdentifier, string price, string receipt, string user, bool sandbox) { }
 }
 
 public static class Yerdy
@@ -47,44 +26,22 @@ public static class Yerdy
 	public enum AndroidPlatform { AUTO, GOOGLE, AMAZON }
 	public enum LogLevel { DEBUG }
 
-	public class ItemPurchase
-	{
-		public string item;
-		public Dictionary<string, int> price;
-		public bool onSale;
-	}
-
 	public static bool ShouldShowAnotherMessageAfterUserCancel;
-	public static string appHandle;
-	public static string[] currencies;
-	public static AndroidPlatform androidPlatform;
-	public static LogLevel logLevel;
-	public static string googleLVLKey;
-	public static Dictionary<string, int> preYerdyCurrency;
-	public static readonly List<KeyValuePair<YerdyPurchase, Dictionary<string, int>>> inAppPurchases = new List<KeyValuePair<YerdyPurchase, Dictionary<string, int>>>();
-	public static readonly List<ItemPurchase> itemPurchases = new List<ItemPurchase>();
-	public static readonly List<Dictionary<string, int>> earnedCurrency = new List<Dictionary<string, int>>();
 	public static readonly List<string> featureUses = new List<string>();
-	public static readonly List<string> adRequests = new List<string>();
-	public static readonly List<string> adFills = new List<string>();
-	/// <summary>Progression reports in order: "start" or "log", category, milestone.</summary>
-	public static readonly List<string[]> playerProgression = new List<string[]>();
 
-	public static void SetAndroidPlatform(AndroidPlatform platform) { androidPlatform = platform; }
+	public static void SetAndroidPlatform(AndroidPlatform platform) { }
 
-	public static void SetLogLevel(LogLevel level) { logLevel = level; }
+	public static void SetLogLevel(LogLevel level) { }
 
-	/// <summary>The Google licence (LVL) check is configured, but the stand-in never reports a licensed user.</summary>
-	public static void ConfigureGoogleLVL(string publicKey) { googleLVLKey = publicKey; }
+	/// <summary>The Google licence (LVL) check: the key is taken and nothing is done with it, so no licence answer comes.</summary>
+	public static void ConfigureGoogleLVL(string publicKey) { }
 
 	public static void Init(string appHandle, string currency1, string currency2, string currency3, string currency4, string currency5, string currency6)
 	{
-		Yerdy.appHandle = appHandle;
-		currencies = new[] { currency1, currency2, currency3, currency4, currency5, currency6 };
 		EngineHost.Post(YerdyCallbacks.OnConnected);
 	}
 
-	public static void SetUserAsPreYerdy(Dictionary<string, int> existingCurrency) { preYerdyCurrency = existingCurrency; }
+	public static void SetUserAsPreYerdy(Dictionary<string, int> existingCurrency) { }
 
 	static string pendingPlacement;
 	static Dictionary<string, int> pendingRewards;
@@ -113,27 +70,21 @@ public static class Yerdy
 		return true;
 	}
 
-	public static void PurchasedInApp(YerdyPurchase purchase, Dictionary<string, int> currency)
-	{
-		inAppPurchases.Add(new KeyValuePair<YerdyPurchase, Dictionary<string, int>>(purchase, currency));
-	}
+	public static void PurchasedInApp(YerdyPurchase purchase, Dictionary<string, int> currency) { }
 
-	public static void PurchasedItem(string item, Dictionary<string, int> price, bool onSale = false)
-	{
-		itemPurchases.Add(new ItemPurchase { item = item, price = price, onSale = onSale });
-	}
+	public static void PurchasedItem(string item, Dictionary<string, int> price, bool onSale = false) { }
 
-	public static void EarnedCurrency(Dictionary<string, int> currency) { earnedCurrency.Add(currency); }
+	public static void EarnedCurrency(Dictionary<string, int> currency) { }
 
 	public static void LogFeatureUse(string feature) { featureUses.Add(feature); }
 
-	public static void LogAdRequest(string adNetworkName) { adRequests.Add(adNetworkName); }
+	public static void LogAdRequest(string adNetworkName) { }
 
-	public static void LogAdFill(string adNetworkName) { adFills.Add(adNetworkName); }
+	public static void LogAdFill(string adNetworkName) { }
 
-	public static void StartPlayerProgression(string category, string milestone) { playerProgression.Add(new[] { "start", category, milestone }); }
+	public static void StartPlayerProgression(string category, string milestone) { }
 
-	public static void LogPlayerProgression(string category, string milestone) { playerProgression.Add(new[] { "log", category, milestone }); }
+	public static void LogPlayerProgression(string category, string milestone) { }
 }
 
 public static class YerdyCallbacks

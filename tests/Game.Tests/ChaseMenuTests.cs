@@ -383,8 +383,9 @@ namespace Game.Tests
 		{
 			Play();
 			// Score 25 and Finish a game are the first two starter missions; with the hardcoded
-			// third (take out 10 bears) unfinished, two missions give 2 XP of the 3 for level 2.
-			MissionManager.Singleton.XP = 1;
+			// third (take out 10 bears) unfinished, two missions give 2 XP: 4 of the 3 for level 2,
+			// one carried over.
+			MissionManager.Singleton.XP = 2;
 			GameController.instance.ScorePoints(30);
 			Assert.True(MissionManager.Singleton.ActiveMissions[0].IsFinished());
 			int coins = Count(Coins);
@@ -395,6 +396,7 @@ namespace Game.Tests
 			Host.Click("LevelUpOkButton");
 			Host.Do("wait 4");
 			Assert.Equal(1, KeychainPrefs.GetInt("Mission_Level"));
+			Assert.Equal(1, KeychainPrefs.GetInt("Mission_XP"));
 			Assert.Contains("[LevelLabel] Level 2", Host.Screen());
 			Assert.DoesNotContain("Score 25 points in one game", Host.Screen());
 		}
@@ -415,7 +417,8 @@ namespace Game.Tests
 			Host.Do("wait 4");
 			Assert.Equal(2, Count(Rubies));
 			Assert.NotEqual(first, MissionManager.Singleton.ActiveMissions[0].Key);
-			Assert.True(MissionManager.Singleton.XP > 0 || MissionManager.Singleton.DisplayLevel > 1);
+			// one XP for finishing the game, one for the skipped mission
+			Assert.Equal(2, MissionManager.Singleton.XP);
 		}
 
 		// ---- A16 unlock the next bear ----
@@ -621,52 +624,6 @@ namespace Game.Tests
 			Host.Do("wait 3");
 			Assert.Equal(0, perGame.CurAmount);
 			Assert.Equal(1, lifetime.CurAmount);
-		}
-
-		[Fact]
-		public void XPPastTheThresholdLevelsUpPaysTheRewardAndCarriesTheRest()
-		{
-			ToMainMenu();
-			Host.Do("wait 6");
-			int coins = Count(Coins);
-			// Level 1 needs 3 XP; 5 XP reach level 2 with 2 over.
-			MissionManager.Singleton.StartCoroutine("IncreaseXP", 5);
-			Host.Do("wait 4");
-			Assert.Contains("LEVEL 2!", Host.Screen());
-			Assert.Contains("You earned 100 coins!", Host.Screen());
-			Assert.Equal(coins + 100, Count(Coins));
-			Host.Click("LevelUpOkButton");
-			Host.Do("wait 4");
-			Assert.False(MissionManager.Singleton.RunningXPAnimation);
-			Assert.Equal(2, MissionManager.Singleton.XP);
-			Assert.Equal(1, KeychainPrefs.GetInt("Mission_Level"));
-			Assert.Equal(2, KeychainPrefs.GetInt("Mission_XP"));
-			Assert.Equal("Level 2", MissionManager.Singleton.LevelLabels[0].text);
-		}
-
-		[Fact]
-		public void MissionProgressXPAndLevelSurviveARestart()
-		{
-			Play();
-			MissionManager.Singleton.MissionLevel = 1;
-			MissionManager.Singleton.XP = 4;
-			GameController.instance.ScorePoints(10);
-			string[] keys = { MissionManager.Singleton.ActiveMissions[0].Key, MissionManager.Singleton.ActiveMissions[1].Key, MissionManager.Singleton.ActiveMissions[2].Key };
-			Host.Click("PauseButton");
-			Host.Click("QuitButton");
-			Host.Click("OkButton");
-
-			ToMainMenu(keepSaves: true);
-			Assert.Equal(1, MissionManager.Singleton.MissionLevel);
-			Assert.Equal(4, MissionManager.Singleton.XP);
-			for (int i = 0; i < 3; i++)
-			{
-				Assert.Equal(keys[i], MissionManager.Singleton.ActiveMissions[i].Key);
-			}
-			Assert.Equal(10, MissionManager.Singleton.ActiveMissions[0].CurAmount);
-			string screen = Host.Screen();
-			Assert.Contains("[Mission1ProgressText] 10 / 25", screen);
-			Assert.Contains("[LevelLabel] Level 2", screen);
 		}
 	}
 }

@@ -108,6 +108,25 @@ namespace Game.Tests
 			Assert.Contains("BEST SCORE  [FFEE00]1000", Host.Screen());
 		}
 
+		[Theory]
+		[InlineData("Adreno 220", true)]
+		[InlineData("Adreno 320", false)]
+		public void AGpuOnTheBlacklistGetsTheLowEndPaths(string gpu, bool lowEnd)
+		{
+			SystemInfo.graphicsDeviceName = gpu;
+			try
+			{
+				Host.Start();
+				Host.Do("wait 1");
+				Assert.Equal(lowEnd ? QualitySet.QualityLevel.LOW : QualitySet.QualityLevel.HIGH, QualitySet.currentQuality);
+				Assert.Equal(lowEnd ? 0.03f : 0.02f, Time.fixedDeltaTime);
+			}
+			finally
+			{
+				SystemInfo.graphicsDeviceName = "StandIn GPU";
+			}
+		}
+
 		[Fact]
 		public void ThrownWeaponReloadsForTheNextSwipe()
 		{

@@ -33,7 +33,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Tests share one process, so the statics of the game's code would still point at the last
 		/// run's objects, which a new start of the app would not have: singleton registries, event
-		/// subscribers that are destroyed objects, and KeychainPrefs' held batch.
+		/// subscribers that are destroyed objects, KeychainPrefs' held batch and the analytics session.
 		/// </summary>
 		static void ForgetLastRun()
 		{
@@ -73,6 +73,7 @@ namespace Game.Tests
 			}
 			typeof(KeychainPrefs).GetField("batchMode", statics).SetValue(null, false);
 			((IDictionary)typeof(KeychainPrefs).GetField("pending", statics).GetValue(null)).Clear();
+			typeof(StatsTracking).GetField("sessionStarted", statics).SetValue(null, false);
 		}
 
 		/// <summary>One line of player input, as the start program reads it.</summary>

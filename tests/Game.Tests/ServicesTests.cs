@@ -193,6 +193,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnalyticsSessionStartsWithTheFirstEvent()
+		{
+			FlurryAndroid.apiKey = null;
+			FlurryAndroid.loggedEvents.Clear();
+			Host.Start();
+			Host.Do("wait 1.5");
+			Host.Do("tap");
+			Host.Click("PlayButton");
+			Host.Do("wait 2");
+			Truck.instance.TakeDamage(100000);
+			Host.Do("wait 4");
+			Assert.NotEmpty(FlurryAndroid.loggedEvents);
+			Assert.Equal(GameConstants.FLURRY_KEY(), FlurryAndroid.apiKey);
+		}
+
+		[Fact]
 		public void ErrorReportIsPostedToTheReportService()
 		{
 			LocalServer reports = Serve();
@@ -261,6 +277,16 @@ namespace Game.Tests
 			Host.Do("wait 60");
 			FacebookAndroid.shownDialogs.Clear();
 			Facebook.instance.score = null;
+
+			// with no network the login fails: not connected, nothing shared
+			EngineHost.InternetReachability = NetworkReachability.NotReachable;
+			Host.Click("ShareButton");
+			Host.Do("wait 0.5");
+			Assert.False(SocialManager.instance.IsConnectedToFB());
+			Assert.Equal(0, KeychainPrefs.GetInt("fbCnctd", 0));
+			Assert.Empty(FacebookAndroid.shownDialogs);
+
+			EngineHost.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Host.Click("ShareButton");
 			Host.Do("wait 0.5");
 			Assert.True(SocialManager.instance.IsConnectedToFB());

@@ -1,9 +1,6 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
+using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -31,8 +28,12 @@ namespace Game.Tests
 			LoadNextLevel.lvlsPlayedSinceAd = 0;
 		}
 
+		readonly List<LocalServer> servers = new List<LocalServer>();
+
 		public void Dispose()
 		{
+			servers.ForEach(server => server.Dispose());
+			Environment.SetEnvironmentVariable("GAME_TIME_URL", null);
 			GameConstants.TIME_URL = "YOUR_TIME_URL";
 			EngineHost.Acceleration = new Vector3(0f, 0f, -1f);
 		}
@@ -137,10 +138,16 @@ namespace Game.Tests
 		{
 			StartMenu();
 			KeychainPrefs.SetInt("Stars4LvlW1L1", 3);
-			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Coins, 5000, InventoryManager.TransactionType.Earned);
 			OpenWorld1();
 			Host.Do("click MissionW1L2");
 			Assert.Contains("[GunPrice] 3000", Host.Screen());
+
+			// short of cash: the panel offers the purchase instead
+			Host.Do("click BuyGunCoins");
+			Assert.Contains("[Title] Need more cash!", Host.Screen());
+			Host.Click("NoButton");
+			Assert.Equal(0, KeychainPrefs.GetInt("SilencedSniper", 0));
+			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Coins, 5000, InventoryManager.TransactionType.Earned);
 
 			Host.Do("click BuyGunIap");
 			Host.Do("wait 1");
@@ -154,18 +161,6 @@ namespace Game.Tests
 			Assert.Contains("[InfoTarget] Colonel Fang", Host.Screen());
 			Play();
 			Assert.Contains("[LevelName] Colonel Fang", Host.Screen());
-		}
-
-		[Fact]
-		public void ShortOfCashTheGunPanelOffersThePurchaseInstead()
-		{
-			StartMenu();
-			KeychainPrefs.SetInt("Stars4LvlW1L1", 1);
-			OpenWorld1();
-			Host.Do("click MissionW1L2");
-			Host.Do("click BuyGunCoins");
-			Assert.Contains("[Title] Need more cash!", Host.Screen());
-			Assert.Equal(0, KeychainPrefs.GetInt("SilencedSniper", 0));
 		}
 
 		// ---- B4 play a level ----
@@ -275,7 +270,7 @@ namespace Game.Tests
 		public void DailyBirdOnTheDaysLevelPaysItsCash()
 		{
 			DateTime today = DateTime.UtcNow;
-			Task time = StartWithNetworkTime(today);
+			LocalServer time = StartWithNetworkTime(today);
 			KeychainPrefs.SetInt("Stars4LvlW1L1", 1);
 			AwaitTime(time);
 			TapThroughSplash();
@@ -302,7 +297,7 @@ namespace Game.Tests
 		public void DailyKatnipIsGivenOnALaterLaunchOncePerDay()
 		{
 			// as on a phone, the menu is up before the time answer is in
-			Task time = StartWithNetworkTime(DateTime.UtcNow, replyAfterMs: 1000);
+			LocalServer time = StartWithNetworkTime(DateTime.UtcNow, replyAfterMs: 1000);
 			KeychainPrefs.SetInt("1StRuN", 1);
 			TapThroughSplash();
 			Assert.Contains("[Title] Daily Katnip!", Host.Screen());
@@ -324,7 +319,7 @@ namespace Game.Tests
 		public void DailyRewardsFollowTheNetworkDay(bool networkTime, int daysSinceLastClaim, bool offered)
 		{
 			DateTime now = DateTime.UtcNow;
-			Task time = networkTime ? StartWithNetworkTime(now) : null;
+			LocalServer time = networkTime ? StartWithNetworkTime(now) : null;
 			if (!networkTime)
 			{
 				Host.Start("MainMenu");
@@ -631,36 +626,27 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Starts the game with its network-time address (GameConstants.TIME_URL) pointed at 127.0.0.1,
-		/// which answers once with the given time, replyAfterMs after the request came. The task ends
-		/// when the answer is sent.
+		/// Starts the game with its network-time address (GAME_TIME_URL) pointed at a server on
+		/// 127.0.0.1 that answers with the given time, replyAfterMs after the request came.
 		/// </summary>
-		static Task StartWithNetworkTime(DateTime now, bool keepSaves = false, int replyAfterMs = 0)
+		LocalServer StartWithNetworkTime(DateTime now, bool keepSaves = false, int replyAfterMs = 0)
 		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			GameConstants.TIME_URL = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/time";
-			Task serve = Task.Run(() =>
-			{
-				using (TcpClient client = listener.AcceptTcpClient())
-				using (NetworkStream stream = client.GetStream())
-				{
-					stream.Read(new byte[4096], 0, 4096);
-					Thread.Sleep(replyAfterMs);
-					string body = ((long)(now - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString();
-					byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
-					stream.Write(reply, 0, reply.Length);
-				}
-				listener.Stop();
-			});
+			string seconds = ((long)(now - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds).ToString();
+			LocalServer server = new LocalServer(new Dictionary<string, string> { { "/time", seconds } }, replyAfterMs);
+			servers.Add(server);
+			Environment.SetEnvironmentVariable("GAME_TIME_URL", server.Url + "/time");
 			Host.Start("MainMenu", keepSaves);
-			return serve;
+			return server;
 		}
 
 		/// <summary>The phone has the network time before the menu opens (the request went out in the splash's first frame).</summary>
-		static void AwaitTime(Task serve)
+		static void AwaitTime(LocalServer server)
 		{
-			Assert.True(serve.Wait(5000), "no time request");
+			for (int i = 0; i < 500 && server.Answered == 0; i++)
+			{
+				Thread.Sleep(10);
+			}
+			Assert.True(server.Answered > 0, "no time request");
 			Thread.Sleep(500);
 		}
 	}

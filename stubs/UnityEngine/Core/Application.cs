@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static NetworkReachability internetReachability { get { return EngineHost.InternetReachability; } }
 		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
 		public static string persistentDataPath
 		{
 			get
@@ -42,7 +41,7 @@ namespace UnityEngine
 
 		public static void Quit() { EngineHost.Quit(); }
 
-		internal static void Reset() { targetFrameRate = -1; runInBackground = false; }
+		internal static void Reset() { targetFrameRate = -1; }
 	}
 
 	internal static class Scenes

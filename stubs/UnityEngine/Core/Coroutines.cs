@@ -19,8 +19,7 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public bool allowSceneActivation { get; set; }
-		internal AsyncOperation(bool done) { this.done = done; allowSceneActivation = true; }
+		internal AsyncOperation(bool done) { this.done = done; }
 	}
 
 	public abstract class CustomYieldInstruction : IEnumerator

@@ -55,7 +55,6 @@ namespace UnityEngine
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static Touch GetTouch(int index) { return current[index]; }
-		public static bool multiTouchEnabled { get; set; }
 		public static Vector3 acceleration { get; internal set; }
 
 		internal static void BeginFrame()
@@ -88,7 +87,6 @@ namespace UnityEngine
 			current = new Touch[0];
 			mouseHeld = mouseDown = mouseUp = false;
 			mouse = Vector3.zero;
-			multiTouchEnabled = true;
 			acceleration = new Vector3(0f, 0f, -1f);
 		}
 	}

@@ -27,6 +27,8 @@ namespace UnityEngine
 		public static string deviceName { get { return "StandIn"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static bool supportsVibration { get { return true; } }
+		// a test may name another GPU
+		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
 		// stable per machine
 		public static string deviceUniqueIdentifier
 		{

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): WWW and WWWForm — real HTTP through one shared HttpClient
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -78,41 +77,20 @@ namespace UnityEngine
 	public class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		readonly List<(string name, byte[] data, string file, string type)> files = new List<(string, byte[], string, string)>();
-		const string Boundary = "----StandInFormBoundary";
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 
 		public Dictionary<string, string> headers
 		{
-			get
-			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=" + Boundary;
-				return h;
-			}
+			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
 		}
 		public byte[] data
 		{
 			get
 			{
-				if (files.Count == 0)
-				{
-					List<string> parts = new List<string>();
-					foreach (var f in fields) parts.Add(WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value));
-					return Encoding.UTF8.GetBytes(string.Join("&", parts));
-				}
-				MemoryStream ms = new MemoryStream();
-				void Write(string s) { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
-				foreach (var f in fields) Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
-				foreach (var f in files)
-				{
-					Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"; filename=\"" + f.file + "\"\r\nContent-Type: " + f.type + "\r\n\r\n");
-					ms.Write(f.data, 0, f.data.Length);
-					Write("\r\n");
-				}
-				Write("--" + Boundary + "--\r\n");
-				return ms.ToArray();
+				List<string> parts = new List<string>();
+				foreach (var f in fields) parts.Add(WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value));
+				return Encoding.UTF8.GetBytes(string.Join("&", parts));
 			}
 		}
 	}
