@@ -269,7 +269,8 @@ public class CoinGoblin : MonoBehaviour
             pastTruckTargetPoint = pastTruckTargetPoint2;
         }
 
-        spawnPoint = UnityEngine.Random.value < 0.5f ? spawnPoint1 + spawnOffset : spawnPoint2 + spawnOffset;
+        if (RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.LEFT_ONLY && RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.RIGHT_ONLY)
+            spawnPoint = UnityEngine.Random.value < 0.5f ? spawnPoint1 + spawnOffset : spawnPoint2 + spawnOffset;
         speed = (float)GameParameters.truckSpeed + speedDiff;
         hitPoints = startHitPoints;
 
@@ -298,9 +299,9 @@ public class CoinGoblin : MonoBehaviour
         while (intersection.startPoint.transform.position.x > spawnPoint.x + Truck.instance.transform.position.x - 18f) {
             yield return new WaitForEndOfFrame();
         }
-        // The side is picked again here, so the earlier pick in Spawn and the terrain-origin
-        // choice do not decide where it appears.
-        spawnPoint = UnityEngine.Random.value < 0.5f ? spawnPoint1 + spawnOffset : spawnPoint2 + spawnOffset;
+        // The side is picked again here when the terrain allows both sides.
+        if (RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.LEFT_ONLY && RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.RIGHT_ONLY)
+            spawnPoint = UnityEngine.Random.value < 0.5f ? spawnPoint1 + spawnOffset : spawnPoint2 + spawnOffset;
         isWaiting = false;
         isHovering = false;
         isDoneHovering = false;
@@ -745,6 +746,7 @@ public class CoinGoblin : MonoBehaviour
                 
                 // Damage is taken only in whole chunks above 5, so burn with a low DPS accumulates
                 // silently for several fixed steps before anything is subtracted.
+                if(isDead || !isActive) break;
                 hitPoints -= (int)cumulativeDmg;
                 cumulativeDmg = 0f;
                 // cumulativeDmg is already zero here, so the kill check runs with zero damage and
@@ -969,9 +971,9 @@ public class CoinGoblin : MonoBehaviour
 			foreach (ModelExploder rhinoExploder in rhinoExploders) rhinoExploder.Explode ();
 		}
 
-        // timeBeforeCleanup is read before the null check, so truckExploder must be assigned. The
+        // Without a truckExploder there is no extra cleanup wait. The
         // boss does not blow apart its truck model or sink out of view.
-        float timeForCleanup = truckExploder.timeBeforeCleanup;
+        float timeForCleanup = truckExploder ? truckExploder.timeBeforeCleanup : 0f;
         if(truckExploder && activeInstance != bossInstance) {
 		    timeForCleanup = truckExploder.Explode();
 		    // Dropped 20 units so the intact body is out of sight while the pieces fly.
