@@ -17,6 +17,7 @@ public class CoinGoblinBouncer : MonoBehaviour {
 			var enemy = col.gameObject.GetComponent<EnemyCollider>();
 			if (enemy != null) {
 				var enemyObj = enemy.enemyObject;
+				CheckCollisions(enemyObj);
 			}
 		}
 	}
