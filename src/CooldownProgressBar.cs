@@ -32,9 +32,9 @@ public class CooldownProgressBar : IgnoreTimeScale
 			&& timeOfLast > 0 
 			&& (Time.time - timeOfLast) < cooldownPeriod)
 		{
-			if (!gameObject.active)
+			if (!cooldownProgressBar.enabled)
 			{
-				NGUITools.SetActive(gameObject, true);
+				cooldownProgressBar.enabled = true;
 			}
 			
 			// Drains from full to empty; for example 1 second into a 4 second cooldown the fill is
@@ -46,9 +46,9 @@ public class CooldownProgressBar : IgnoreTimeScale
 		}
 		else
 		{
-			if (cooldownProgressBar.gameObject.active)
+			if (cooldownProgressBar.enabled)
 			{
-				NGUITools.SetActive(cooldownProgressBar.gameObject, false);
+				cooldownProgressBar.enabled = false;
 			}
 			isCoolingDown = false;
 		}
