@@ -18,6 +18,7 @@ public class CountDown : MonoBehaviour
 	
 	public void StartCountdown(float seconds)
 	{
+		StopAllCoroutines();
 		label.enabled = true;
 		remaining = seconds;
 		timerDone = false;
