@@ -11,7 +11,7 @@ public class DontDestroy : MonoBehaviour
         // allowDuplicates is never consulted.
         GameObject sameObject = GameObject.Find(this.uniqueName);
         // Make sure there's only one of these objects, if there's one with the same name already, quit
-        if (sameObject != null)
+        if (sameObject != null && sameObject != gameObject)
         {
             GameObject.Destroy(gameObject);
             return;
