@@ -353,6 +353,7 @@ public class EnemyCharacter  : EnemyPart {
                     yield break;
                 }
             }
+            burnTime -= Time.fixedDeltaTime;
             yield return new WaitForFixedUpdate();
         }
         isBurning = false;
