@@ -283,6 +283,10 @@ public class EnemyPart : MonoBehaviour
 			return;
 		}
 		
+		SetEnabled (true);
+		
+		myTransform.parent = null;
+		
 		float xImpulse = maxImpulse * 0.5f;
 		
 		float yImpulse = UnityEngine.Random.Range (minYImpulse, maxYImpulse);
