@@ -139,9 +139,8 @@ public class FBGiftingManager : MonoBehaviour
         if (!socialManager.IsConnectedToFB())
         {
             UtilScript.Log("Facebook session not valid, prompt login with permissions");
-            // If not logged in, this retries RequestGemsFromFriends after login, not the send that
-            // was asked for.
-            socialManager.DoFacebookLogin(RequestGemsFromFriends);
+            // If not logged in, this retries the same send after login.
+            socialManager.DoFacebookLogin(() => SendGemsToFriends(type));
             return;
         }
 
@@ -196,7 +195,7 @@ public class FBGiftingManager : MonoBehaviour
         if (!socialManager.IsConnectedToFB())
         {
             UtilScript.Log("Facebook session not valid, prompt login with permissions");
-            socialManager.DoFacebookLogin( null);
+            socialManager.DoFacebookLogin(() => SendGemToFriendWDialog(type, uid));
             return;
         }
 
