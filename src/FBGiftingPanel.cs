@@ -99,8 +99,9 @@ public class FBGiftingPanel : MonoBehaviour
             // Assigns the name to itself, so nothing changes.
             widget.transform.name = widget.transform.name;
             widget.Init(new FBGiftingManager.RequestDetails(), FBRequestWidget.WidgetType.CONNECT, draggablePanel, this);
-            // AddItem already added this object, so it appears twice in addedWidgets.
-            addedWidgets.Add(widget.gameObject);
+            // AddItem already added this object, so it is only added here if missing.
+            if (!addedWidgets.Contains(widget.gameObject))
+                addedWidgets.Add(widget.gameObject);
         }
         else
         {
@@ -298,17 +299,17 @@ public class FBGiftingPanel : MonoBehaviour
     
     public void SelectNext(GameObject current)
     {
-        // A null current starts at 0, so the widget after index 0 is selected.
-        int widgetIdx = 0;
+        // A null current starts before index 0, so the first widget is selected.
+        int widgetIdx = -1;
         
         if (current != null) 
         {
             widgetIdx = addedWidgets.IndexOf(current);
         }
         
-        // The last widget leads to the logout button. An empty list gives -1 here and goes to the
-        // else branch.
-        if (widgetIdx == addedWidgets.Count - 1)
+        // The last widget leads to the logout button. An empty list gives -1 here and also leads
+        // to the logout button.
+        if (widgetIdx >= addedWidgets.Count - 1)
         {
             logoutButton.ForceSelected();
         }
