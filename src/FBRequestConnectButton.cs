@@ -69,7 +69,7 @@ public class FBRequestConnectButton : MonoBehaviour
                 }
                 messagesCollider.enabled = false;
 
-                if (SocialManager.instance.IsConnectedToFB())
+                if (SocialManager.instance != null && SocialManager.instance.IsConnectedToFB())
                 {
                     connectLabel.text = "Request";
                     foreach (var sp in connectSprites)
