@@ -321,11 +321,11 @@ public class FBTombstoneTracker
                 break;
             }
 
-            // This early exit assumes the list is in descending order; with the ascending list
-            // from the parser, the loop stops at the first scored entry below score.
+            // Entries below score are skipped rather than ending the loop, so the list order is
+            // not relied on.
             if (score > currentScore)
             {
-                break;
+                continue;
             }
         }
 
