@@ -93,8 +93,9 @@ namespace FLU {
 
             // Real time is used, so pausing timeScale does not stretch the timeout.
             float timeoutTime = Time.realtimeSinceStartup + timeout;
+            WWW request = www;
 
-            while (running && !didTimeOut && !www.isDone) {
+            while (running && !didTimeOut && www == request && !www.isDone) {
 
                 didTimeOut = Time.realtimeSinceStartup >= timeoutTime;
 
@@ -116,7 +117,7 @@ namespace FLU {
 
             // After a timeout the result is dropped, so only one of OnData or OnFailed fires per
             // request.
-            if (!didTimeOut) {
+            if (!didTimeOut && this.www == www) {
                 running = false;
 
                 if (www.error != null) {
