@@ -407,7 +407,7 @@ public class Grenade : MonoBehaviour {
 		for (int i = 0; i < count; i++) {
 			float angle = (360f / count) * i * Mathf.Deg2Rad;
 			Vector3 loc = pos + new Vector3(Mathf.Cos(angle) * 1.5f, 1f, Mathf.Sin(angle) * 1.5f);
-			GrenadeManager.instance.DropGrenadeAtLocation(GrenadeManager.GrenadeType.ClusterSplit, loc, i);
+			GrenadeManager.instance.DropGrenadeAtLocation(GrenadeManager.GrenadeType.ClusterSplit, loc, 0);
 		}
 	}
 }

@@ -371,9 +371,11 @@ public class GrenadeManager : MonoBehaviour {
     //drop an available grenade straight at a world location
     public void DropGrenadeAtLocation(GrenadeType type, Vector3 loc, int idx)
     {
-        // Takes the grenade straight from the available list without moving it to in-use; idx must
+        // Takes the grenade from the available list and moves it to in-use; idx must
         // be within that list.
         Grenade grenade = grenadesAvail[type][idx];
+        grenadesInUse[type].Add(grenade);
+        grenadesAvail[type].Remove(grenade);
         grenade.transform.parent = null;
         grenade.transform.position = loc;
         grenade.ArmBomb();
