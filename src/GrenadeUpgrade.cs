@@ -84,7 +84,10 @@ public class GrenadeUpgrade : MonoBehaviour {
 
 	public int KillsNeededToLevel () {
 		UpgradeInfo next = GetUpgradeInfo (currentLevel + 1);
-		// Throws at the top level because there is no next level.
+		// Returns 0 at the top level because there is no next level.
+		if (next == null) {
+			return 0;
+		}
 		return next.killsNeeded - currentLevelKills;
 	}
     public int GetUpgradePriceRubies()
