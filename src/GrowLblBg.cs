@@ -20,9 +20,11 @@ public class GrowLblBg : MonoBehaviour {
 		if(label.relativeSize.x != prevLength){
 			if(string.IsNullOrEmpty(label.text)){
 				sprite.enabled = false;
-				// prevLength is not updated here, so an empty label is checked again every frame.
+				// prevLength is reset here, so an empty label is checked again every frame.
+				prevLength = -1f;
 				return;
 			}
+			sprite.enabled = true;
 			Vector3 newScale = sprite.transform.localScale;
 			newScale.x = (label.relativeSize.x * 34f) + 3f;
 			sprite.transform.localScale = newScale;
