@@ -274,10 +274,10 @@ public class Gun : MonoBehaviour {
             myTransform.position = pos;
 		
 		// Full-auto repeat: the first shot fires in OnPress, later ones each time reloadTime has
-		// elapsed while held.
+		// elapsed and the reload has finished while held.
 		if (triggerPressed) {
 			waitTillNextShot -= Time.deltaTime;
-			if (waitTillNextShot <= 0) {
+			if (waitTillNextShot <= 0 && !isReloading) {
 				waitTillNextShot = equippedGun.reloadTime;
 				DoShot();
 			}
