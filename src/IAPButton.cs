@@ -135,10 +135,10 @@ public class IAPButton : MonoBehaviour
 			productNameLabel.text = "Earn Coins";
 		}				
 		
-		if ( productDescriptionLabel != null )
+		if ( productDescriptionLabel != null && currentStoreItem != null )
 		{
-			// currentStoreItem must be set before this runs; IAPPanel may call it before any
-			// product is set.
+			// The description is only set once a product is known; IAPPanel may call this before
+			// any product is set.
 			productDescriptionLabel.text = currentStoreItem.productDesc;
 		}
 		
