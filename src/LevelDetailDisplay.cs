@@ -174,7 +174,7 @@ public class LevelDetailDisplay : MonoBehaviour {
             yield return null;
         }
 
-        if(ObjectBroker.Get<InGameHud>() != null) {
+        if(ObjectBroker.Get<InGameHud>() != null && loading != null) {
             //In game => Remove the loading icon
             loading.Stop();
         }
