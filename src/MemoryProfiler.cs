@@ -127,12 +127,12 @@ public class MemoryProfiler : MonoBehaviour {
             // go.active and go.renderer are older Unity GameObject accessors.
             if (go.active || !activeOnly) {
                 if (go.renderer != null &&
-                        go.renderer.material != null &&
-                        go.renderer.material.GetTexture("_MainTex") != null) {
+                        go.renderer.sharedMaterial != null &&
+                        go.renderer.sharedMaterial.GetTexture("_MainTex") != null) {
 
                     // Textures are deduplicated by name, so two textures sharing a name count
                     // once.
-                    if (texList.IndexOfKey(go.renderer.material.GetTexture("_MainTex").name) < 0){
+                    if (texList.IndexOfKey(go.renderer.sharedMaterial.GetTexture("_MainTex").name) < 0){
                         // Visibility is counted only for textures seen the first time, before the
                         // activeOnly filter.
                         if (go.renderer.isVisible) {
@@ -143,15 +143,15 @@ public class MemoryProfiler : MonoBehaviour {
                             textureCount++;
 
                             string desc = "" + totalImplicatedBytes + "kb, " +
-                                    go.renderer.material.mainTexture.width + "x" + go.renderer.material.mainTexture.height
-                                    + " - " + go.renderer.material.GetTexture("_MainTex").name +
-                                    ", mat = " + go.renderer.material.name + " (visible=" + go.renderer.isVisible + "), shader: " +
-                                    go.renderer.material.shader.name;
-                            texList.Add(go.renderer.material.GetTexture("_MainTex").name,
-                                        go.renderer.material.GetTexture("_MainTex").name);
+                                    go.renderer.sharedMaterial.mainTexture.width + "x" + go.renderer.sharedMaterial.mainTexture.height
+                                    + " - " + go.renderer.sharedMaterial.GetTexture("_MainTex").name +
+                                    ", mat = " + go.renderer.sharedMaterial.name + " (visible=" + go.renderer.isVisible + "), shader: " +
+                                    go.renderer.sharedMaterial.shader.name;
+                            texList.Add(go.renderer.sharedMaterial.GetTexture("_MainTex").name,
+                                        go.renderer.sharedMaterial.GetTexture("_MainTex").name);
                             itemList.Add(new MemoryItem(totalImplicatedBytes, desc));
                             // Adds pixel count, not bytes; a 512x256 texture adds 131072.
-                            textureTotalBytes += go.renderer.material.mainTexture.width * go.renderer.material.mainTexture.height;
+                            textureTotalBytes += go.renderer.sharedMaterial.mainTexture.width * go.renderer.sharedMaterial.mainTexture.height;
                         }
                     }
                 }
