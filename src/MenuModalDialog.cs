@@ -37,12 +37,14 @@ public abstract class MenuModalDialog : MonoBehaviour
 	/// </summary>
 	public virtual void Show(bool pause = true)
 	{
-		requestedPause = pause;
+		bool wasPausing = showing && requestedPause;
+		requestedPause = pause || wasPausing;
 		
 		showing = true;
 		
 		// The time scale is captured before pausing so that FinalDismiss can put it back.
-		originalTimeScale = Time.timeScale;
+		if(!wasPausing)
+			originalTimeScale = Time.timeScale;
 		
 		if(requestedPause)
 			KittensGameController.PauseTimeScale();
