@@ -15,15 +15,26 @@ public class MeshCombiner : MonoBehaviour
 	
 	public void Combine()
 	{	
-		// Moves the children by the parent's position before zeroing the parent, so they stay
+		// Restores the children's world position and rotation after zeroing the parent, so they stay
 		// where they were in world space.
+		Vector3[] positions = new Vector3[this.transform.childCount];
+		Quaternion[] rotations = new Quaternion[this.transform.childCount];
+		int c = 0;
 		foreach(Transform transform in this.transform)
 		{
-			transform.position += this.transform.position;
+			positions[c] = transform.position;
+			rotations[c++] = transform.rotation;
 		}
 		
 		transform.position = Vector3.zero;
 		transform.rotation = Quaternion.identity;
+		
+		c = 0;
+		foreach(Transform transform in this.transform)
+		{
+			transform.position = positions[c];
+			transform.rotation = rotations[c++];
+		}
 		
 		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
 		// Sized one less than the number of filters, on the assumption that the root's own empty
