@@ -24,7 +24,7 @@ public class MeshManageObject : MonoBehaviour {
 			Debug.Log("Assigning mesh reference for name " + meshName + " to object " + gameObject.name);
 			Mesh referenceMesh = MeshMemManager.instance.GetMeshReference(meshName);
 			if(referenceMesh != null){
-				filter.mesh = referenceMesh;
+				filter.sharedMesh = referenceMesh;
 			}else{
 				Debug.Log("   cached mesh for name " + meshName + " not found");
 			}
