@@ -6,8 +6,7 @@ public class MeshMemManager : MonoBehaviour {
 	public static MeshMemManager instance;
 	
 	/// <summary>
-	/// Maps a mesh name to one cached copy. Only the first object registered under a name is
-	/// tracked.
+	/// Maps a mesh name to one cached copy. Every registered object is tracked with its mesh name.
 	/// </summary>
 	Dictionary<string, Mesh> meshNameToMesh = new Dictionary<string, Mesh>();
 	Dictionary<MeshManageObject, string> gameObjectToMeshName = new Dictionary<MeshManageObject, string>();
@@ -21,8 +20,8 @@ public class MeshMemManager : MonoBehaviour {
 		if(!meshNameToMesh.ContainsKey(filter.mesh.name)){
 			// Caches a clone, so destroying an object's own mesh leaves the cached copy intact.
 			meshNameToMesh.Add(filter.mesh.name, (Mesh)Instantiate(filter.mesh));
-			gameObjectToMeshName.Add(meshObject, filter.mesh.name);
 		}
+		gameObjectToMeshName[meshObject] = filter.mesh.name;
 	}
 	
 	public Mesh GetMeshReference(string meshName){
@@ -36,14 +35,13 @@ public class MeshMemManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The cached copy for the name is dropped even if other objects share that name, so their
-	/// later Activate calls will find nothing.
+	/// The cached copy for the name is dropped only when no other registered object shares that name.
 	/// </summary>
 	public void ClearUnusedMeshes(MeshManageObject objectToRemove){
 		if(gameObjectToMeshName.ContainsKey(objectToRemove)){
 			gameObjectToMeshName.Remove(objectToRemove);
 		}
-		if(meshNameToMesh.ContainsKey(objectToRemove.meshName)){
+		if(meshNameToMesh.ContainsKey(objectToRemove.meshName) && !gameObjectToMeshName.ContainsValue(objectToRemove.meshName)){
 			meshNameToMesh.Remove(objectToRemove.meshName);
 		}
 	}
