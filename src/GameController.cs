@@ -65,7 +65,7 @@ public class GameController : MonoBehaviour {
 		// missions are reset.
 		int missionsFinished = 0;
 		foreach(Mission m in MissionManager.Singleton.ActiveMissions) {
-			if(m.IsFinished()) {
+			if(m != null && m.IsFinished()) {
 				missionsFinished++;
 			}
 		}

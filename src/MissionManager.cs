@@ -140,6 +140,7 @@ public class MissionManager : MonoBehaviour
 	public AchievementBanner banner;
 
 	private bool forcedLevelUp;
+	private bool recyclingMissions;
 	
 	public void Awake()
 	{
@@ -418,7 +419,8 @@ public class MissionManager : MonoBehaviour
 	{
 		foreach (Mission m in ActiveMissions)
 		{
-			m.Save();
+			if (m != null)
+				m.Save();
 		}
 	}
 
@@ -426,7 +428,7 @@ public class MissionManager : MonoBehaviour
 	{
 		foreach (Mission m in ActiveMissions)
 		{
-			if (!m.Lifetime)
+			if (m != null && !m.Lifetime)
 			{
 				m.Reset();
 			}
@@ -606,7 +608,8 @@ public class MissionManager : MonoBehaviour
 	/// <summary>
 	/// Picks a random mission for a slot, at the difficulty that the current level assigns to that
 	/// slot. It excludes missions already active or already completed, types already held by an
-	/// unfinished active mission, and missions whose weapon is locked. Returns null for None.
+	/// unfinished active mission (except on the retry after a recycle), and missions whose weapon
+	/// is locked. Returns null for None.
 	/// </summary>
 	public Mission GetRandomMission(int index)
 	{
@@ -630,7 +633,7 @@ public class MissionManager : MonoBehaviour
 		{
 			if ((activeMission == null)  )
 				continue;
-			if (!activeMission.IsFinished()) {
+			if (!activeMission.IsFinished() && !recyclingMissions) {
 				curMissionTypeNames.Add(activeMission.GetType().ToString());
 			}
 		}
@@ -706,9 +709,6 @@ public class MissionManager : MonoBehaviour
 					e.gameObject.SetActive(false);
 				}
 
-				ActiveMissions[index] = EasyMissionPool[0];
-				ActiveMissions[index].gameObject.SetActive(true);
-				EasyMissionPool.RemoveAt(0);
 				break;
 
 			case Mission.DifficultyType.Medium:
@@ -721,9 +721,6 @@ public class MissionManager : MonoBehaviour
 					e.gameObject.SetActive(false);
 				}
 
-				ActiveMissions[index] = MediumMissionPool[0];
-				ActiveMissions[index].gameObject.SetActive(true);
-				MediumMissionPool.RemoveAt(0);
 				break;
 
 			default:
@@ -736,14 +733,17 @@ public class MissionManager : MonoBehaviour
 					e.gameObject.SetActive(false);
 				}
 
-				ActiveMissions[index] = HardMissionPool[0];
-				ActiveMissions[index].gameObject.SetActive(true);
-				HardMissionPool.RemoveAt(0);
 				break;
 			}
 
-			// The retry can recurse again if every candidate is still filtered out.
-			return GetRandomMission(index);
+			// The retry runs once and ignores the one-per-type rule; if nothing is left even then, no
+			// mission is returned.
+			if (recyclingMissions)
+				return null;
+			recyclingMissions = true;
+			Mission retried = GetRandomMission(index);
+			recyclingMissions = false;
+			return retried;
 		}
 	}
 	
@@ -763,6 +763,8 @@ public class MissionManager : MonoBehaviour
 	{
 		for (int i = 0 ; i < 3 ; i++)
 		{
+			if (ActiveMissions[i] == null)
+				continue;
 			ActiveMissions[i].Reset();
 			ActiveMissions[i].Save();
 		}
@@ -796,6 +798,8 @@ public class MissionManager : MonoBehaviour
 		
 		for (int i = 0 ; i < ActiveMissions.Length ; i++)
 		{
+			if (ActiveMissions[i] == null)
+				continue;
 			switch (ActiveMissions[i].Difficulty)
 			{
 			case Mission.DifficultyType.Easy:
@@ -866,6 +870,8 @@ public class MissionManager : MonoBehaviour
 	{
 		for (int j = 0 ; j < 3 ; j++)
 		{
+			if (ActiveMissions[j] == null)
+				continue;
 			ActiveMissions[j].gameObject.SetActive(false);
 			ActiveMissions[j].Reset();
 			
