@@ -152,6 +152,7 @@ public class ModelExploder : MonoBehaviour
             part.partTransform.parent = null;
 			if (part.rb != null) {
 			    part.rb.isKinematic = false;
+			    part.rb.detectCollisions = true;
                 Vector3 impulse = new Vector3(RandomUtil.Rnd(xForces) * maxXForce * truckSpeedRatio + minxForce, RandomUtil.Rnd(yForces) * maxYForce, RandomUtil.Rnd(zForces) * maxZForce);
                 part.rb.AddForce(impulse, ForceMode.Impulse);
                 // Coroutines cannot start on an inactive object, so torque, solid colliders and
