@@ -65,10 +65,7 @@ public class OptionsPanel : Dialog
 		
 		ShowOk("Options", string.Empty, "Close", null);
 		
-		if( ! SocialManager.instance.IsConnectedToFB())
-		{
-			NGUITools.SetActive(fbLogoutButton, false);
-		}
+		NGUITools.SetActive(fbLogoutButton, SocialManager.instance.IsConnectedToFB());
 	}
 	
 	protected override void OnDismiss()
