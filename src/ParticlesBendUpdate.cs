@@ -113,7 +113,7 @@ public class ParticlesBendUpdate : MonoBehaviour
     {
      // The shift grows with distance from the camera. Example: cStr 0.1, distance 20, modifier 1
      // gives 2 units on Z.
-     localtest = cachePosition + (new Vector3(0.0f, 0.0f, (TurningManager.cStr) * Vector3.Distance(cachePosition, camTransform.position) * modifier));
+     localtest = cachePosition + (new Vector3(0.0f, 0.0f, (TurningManager.cStr) * Vector3.Distance(globalCache, camTransform.position) * modifier));
     }
     else if (TurningManager.action == TurningManager.CurrentAction.Hill)
     {
@@ -122,7 +122,7 @@ public class ParticlesBendUpdate : MonoBehaviour
     }
     else if (TurningManager.action == TurningManager.CurrentAction.TurnAndHill)
     {
-     localtest = cachePosition + (new Vector3(0.0f, (TurningManager.cStr), (TurningManager.cStr)) * Vector3.Distance(cachePosition, camTransform.position) * modifier);
+     localtest = cachePosition + (new Vector3(0.0f, (TurningManager.cStr), (TurningManager.cStr)) * Vector3.Distance(globalCache, camTransform.position) * modifier);
     }
    }
 
