@@ -37,7 +37,7 @@ public class RefillSlider : MonoBehaviour
 
         float refillTimeLeft = refillTime;
         // A refillTime of zero or less skips the loop, so the slider jumps straight from empty to
-        // full.
+        // fillTo.
         while (refillTimeLeft > 0f)
         {
             yield return null;
@@ -47,8 +47,8 @@ public class RefillSlider : MonoBehaviour
             slider.sliderValue = (1f * fillTo) - (refillTimeLeft / refillTime);
         }
 
-        // refill time finished, we're full!
-        slider.sliderValue = 1f;
+        // refill time finished, we're at the requested fill level!
+        slider.sliderValue = fillTo;
     }
 
 
