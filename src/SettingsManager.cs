@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class SettingsManager : MonoBehaviour
 {
@@ -6,6 +7,7 @@ public class SettingsManager : MonoBehaviour
 	public UIPanel settingsPanel;
 	public UILabel labelPrefab;
 	public TweenPosition settingsPanelTween;
+	private List<UILabel> appliedLabels = new List<UILabel>();
 	
 	void Awake()
 	{
@@ -56,12 +58,17 @@ public class SettingsManager : MonoBehaviour
 		// second at 368, the third at 346.
 		float labelY = 390;
 		float labelSpacing = 22;
+		foreach (UILabel oldLabel in appliedLabels)
+			if (oldLabel != null)
+				Destroy(oldLabel.gameObject);
+		appliedLabels.Clear();
 		foreach (SliderWidget slider in GetComponentsInChildren<SliderWidget>())
 		{
 			slider.ApplyChanges();
 			if (settingsPanel != null)
 			{
 				UILabel label = (UILabel)Instantiate(labelPrefab);
+				appliedLabels.Add(label);
 				label.text = slider.settingName + ": " + (slider.useFloats ? slider.currFloatValue.ToString() : slider.currIntValue.ToString());
 				label.transform.parent = settingsPanel.transform;
 				label.transform.localPosition = new Vector3(-40, labelY, 0);
