@@ -61,8 +61,8 @@ public class SmoothShake3 : MonoBehaviour
         // Cleared so the next unpause can start a fresh loop.
         coroutineRunning = false;
         gameObject.transform.localEularAnglesTo(0.7f, initRot.eulerAngles);
-        // Returns to the local origin, not to the position recorded in Awake.
-        gameObject.transform.localPositionTo(0.7f, Vector3.zero);
+        // Returns to the position recorded in Awake.
+        gameObject.transform.localPositionTo(0.7f, initialPosition);
     }
 
     void UnPauseListener()
