@@ -64,10 +64,9 @@ public class SpinXTimes : MonoBehaviour
     {
 
         delta *= 360;
-        // totalDeg counts time times 360, not actual degrees, so the stop angle matches the real
-        // angle only when the largest rotationsPerSecond component is 1. With 0.1 on y and 720,
-        // the object turns 72 degrees.
-        totalDeg += delta;
+        // totalDeg counts the degrees turned about the fastest axis, which is the largest
+        // rotationsPerSecond component times 360 times the elapsed time.
+        totalDeg += delta * Mathf.Max(Mathf.Max(Mathf.Abs(rotationsPerSecond.x), Mathf.Abs(rotationsPerSecond.y)), Mathf.Abs(rotationsPerSecond.z));
 
             Quaternion q = Quaternion.Euler(rotationsPerSecond * delta);
             if( !clockwise ) q = Quaternion.Euler( rotationsPerSecond * -delta);
