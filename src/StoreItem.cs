@@ -95,9 +95,9 @@ public class StoreItem : MonoBehaviour, IComparable
 		}
 		if (currency > -1)
 		{
-			if (!this.isOnSale || this.salePrice >= currency)
+			if (!this.isOnSale || this.salePrice > currency)
 			{
-				if (this.regularPrice >= currency)
+				if (this.regularPrice > currency)
 				{
 					return false;
 				}
@@ -113,7 +113,7 @@ public class StoreItem : MonoBehaviour, IComparable
 			int itemCount = InventoryManager.instance.GetItemCount(upgradeItem.upgradableType);
 			if (currency > -1)
 			{
-				return itemCount < upgradeItem.levelBoosts.Length && upgradeItem.GetCurrentPrice(StoreManager.instance) < currency;
+				return itemCount < upgradeItem.levelBoosts.Length && upgradeItem.GetCurrentPrice(StoreManager.instance) <= currency;
 			}
 			return itemCount < upgradeItem.levelBoosts.Length;
 		}
