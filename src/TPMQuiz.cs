@@ -17,8 +17,7 @@ public class TPMQuiz : MonoBehaviour {
     TPMCharacter character;
     bool answerCorrect;
     /// <summary>
-    /// Any value above zero locks out further answers. It is never reset, so a second InitTpmQuiz
-    /// on this instance ignores clicks.
+    /// Any value above zero locks out further answers. InitTpmQuiz resets it for each new quiz.
     /// </summary>
     int answerClicked = 0;
 
@@ -32,6 +31,9 @@ public class TPMQuiz : MonoBehaviour {
         gameObject.SetActive(true);
         continueButton.SetActive(false);
         result.enabled = false;
+        answerClicked = 0;
+        answerCorrect = false;
+        answer1.enabled = answer2.enabled = answer3.enabled = answer4.enabled = true;
         character = tpmChar;
         question.text = character.question;
         answer1.text = character.answer1;
