@@ -222,9 +222,11 @@ public class Target : MonoBehaviour
 	
 	public void WasKilled(bool headShot = false, EnviroAnimation.EnviroType enviroType = EnviroAnimation.EnviroType.NONE) {
 		float deathDuration = 1.5f; 
+		bool wasAlreadyDead = isDead;
 		
 		if (nonAnimDeath) {
 			targetVisuals.PlayQuickDeath();
+			isDead = true;
 		} else if (targetVisuals.animalType == TargetVisuals.Animal.CAR) {
 			if (!isDead && this) {
 				StopAllCoroutines();
@@ -276,7 +278,7 @@ public class Target : MonoBehaviour
 		}
 		StopAllCoroutines(); // just in case
 		waypointMover.movementEnabled = false;
-		if (controller) controller.ReportDeath(this, headShot, gotSpooked);
+		if (controller && !wasAlreadyDead) controller.ReportDeath(this, headShot, gotSpooked);
 		
 		// start cinematic, with delay
 		if (deathPlaysCinematic > 0) { // this the index number
