@@ -394,6 +394,9 @@ public class TargetVisuals : MonoBehaviour
 		{
 			SwitchToFace(Face.BLINK);
 			yield return new WaitForSeconds(0.2f);
+			if (target == null || target.isDead) {
+				yield break;
+			}
 			SwitchToFace(Face.DEFAULT);
 			yield return new WaitForSeconds(RandomUtil.Rnd(2.0f, 5.0f));
 		}
