@@ -78,6 +78,7 @@ public class ThrobbingIcon : MonoBehaviour {
 		currOscillation = 9999;
 		transform.localScale = startScale;
 		gameObject.tag = myTag;
+		isThrobbing = false;
 	}
 	
 	void DoThrob()
