@@ -332,9 +332,8 @@ public class Truck : MonoBehaviour
 			return;
 		}
 		
-		// Scores at most one increment per 0.1 s tick, so a big jump in distance catches up over
-		// several ticks.
-		if (distance > nextDistanceTarget && !playingDeath)
+		// Scores as many increments per 0.1 s tick as needed to reach the current distance.
+		while (distance > nextDistanceTarget && !playingDeath)
 		{
 			// The first crossing from target 0 gives score but no mission progress.
 			if(nextDistanceTarget != 0)
