@@ -357,7 +357,7 @@ public class TurningManager : MonoBehaviour
   yield return new WaitForSeconds(iTime);
 
   // Unlike normal bends, the return runs as fast as the rise.
-  while (yBend != 0)
+  while (yBend != 0 || xBend != 0)
   {
    xBend = Mathf.MoveTowards(xBend, 0, Mathf.Abs(((str / 2.0f) * Time.deltaTime)));
    yBend = Mathf.MoveTowards(yBend, 0, Mathf.Abs(((str / 2.0f) * Time.deltaTime)));
