@@ -37,6 +37,7 @@ public class TutorialScript : MonoBehaviour
 		chooseLabel.enabled = false;
 		gameObject.SetActive(true);
 		
+		descriptionLabel.enabled = true;
 		descriptionLabel.text = "Tilt Device To Aim";
 		
 		tiltArrowUp.gameObject.SetActive(true);
