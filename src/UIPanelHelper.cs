@@ -31,6 +31,7 @@ public class UIPanelHelper : MonoBehaviour
     /// Time scale saved at Show; Hide restores it, so a Hide with no prior Show sets it back to 1.
     /// </summary>
     private float initialTimeScale = 1f;
+    private bool timeScaleSaved = false;
     private static Action<bool> sl;
 
     public static UIPanelHelper FindMine(GameObject gameObject)
@@ -47,7 +48,10 @@ public class UIPanelHelper : MonoBehaviour
     {
         // Time is restored before the tween out, so play resumes while the panel is still sliding
         // away.
-        if (pauseWhenShown) Time.timeScale = initialTimeScale;
+        if (pauseWhenShown) {
+            Time.timeScale = initialTimeScale;
+            timeScaleSaved = false;
+        }
 
         if (immediate) {
             Deactivate();
@@ -57,9 +61,9 @@ public class UIPanelHelper : MonoBehaviour
             // The wait uses the first tween's duration only; any longer tween may be cut short
             // when the panel deactivates.
             if (bringInTweens != null && bringInTweens.Length > 0)
-                StartCoroutine(DeactivateAfter(bringInTweens[0].duration));
+                StartCoroutine("DeactivateAfter", bringInTweens[0].duration);
             else
-                StartCoroutine(DeactivateAfter(0f));
+                StartCoroutine("DeactivateAfter", 0f);
         }
     }
 
@@ -84,9 +88,13 @@ public class UIPanelHelper : MonoBehaviour
 
     public virtual void Show()
     {
+        StopCoroutine("DeactivateAfter");
         // The current scale is saved before pausing so Hide can restore it rather than forcing 1.
         if (pauseWhenShown) {
-            initialTimeScale = Time.timeScale;
+            if (!timeScaleSaved) {
+                initialTimeScale = Time.timeScale;
+                timeScaleSaved = true;
+            }
             KittensGameController.PauseTimeScale();
         }
         panelVisible = true;
