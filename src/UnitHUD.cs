@@ -50,6 +50,7 @@ public class UnitHUD : MonoBehaviour
         }
         else
         {
+            mVisible = true;
             foreach (UIWidget w in widgets)
             {
                 w.enabled = true;
