@@ -225,7 +225,7 @@ public class WeaponSelectDialog : Dialog
     public void ScrollToObject(GameObject go)
     {
         // if current set alraedy then leave
-        if (currentWeaponButton.gameObject == go && InventoryManager.GetConsumableCount(currentWeaponButton.consumableType) > 0)
+        if (currentWeaponButton != null && currentWeaponButton.gameObject == go && InventoryManager.GetConsumableCount(currentWeaponButton.consumableType) > 0)
         {
             GrenadeManager.instance.SwitchWeapon(currentWeaponButton.grenadeType);
             PlaySlideSound();
