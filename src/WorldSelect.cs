@@ -209,7 +209,7 @@ public class WorldSelect : MonoBehaviour {
 	public void CaptureOffsets(){
 		lastWorld1Offsets = -world1Draggable.transform.localPosition;
 		lastWorld2Offsets = -world2Draggable.transform.localPosition;
-		lastWorld3Offsets = world3Draggable.transform.localPosition;
+		lastWorld3Offsets = -world3Draggable.transform.localPosition;
 	}
 	
 	private UIDraggablePanel CurrentDraggable(){
