@@ -477,6 +477,7 @@ namespace Game.Tests
 		public void A18_RubyConvertedToCoinsInTheStore()
 		{
 			Play();
+			float speed = Time.timeScale;
 			Give(Rubies, 2);
 			int coins = Count(Coins);
 			Host.Click("BuyCoinsButton");
@@ -493,6 +494,11 @@ namespace Game.Tests
 			Assert.Equal(coins + 200, Count(Coins));
 			Assert.Equal(0, Count(Rubies));
 			Assert.True(IAPPanel.rubyInstance.IsShowing());
+			// opened again over itself, the store still gives the round its time back when closed
+			Host.Click("BuyCoinsButton");
+			Host.Click("IAPCloseButton");
+			Assert.False(IAPPanel.instance.IsShowing());
+			Assert.Equal(speed, Time.timeScale);
 		}
 
 		// ---- A19 hints ----
@@ -571,6 +577,11 @@ namespace Game.Tests
 			Host.Do("key Escape");
 			Assert.False(Shown("OptionsCloseButton"));
 			Assert.Contains("MainMenuRoot", Host.Screen());
+			// connected again, the options offer the logout again
+			SocialManager.instance.DoFacebookLogin(null);
+			Host.Do("wait 1");
+			Host.Click("OptionsButton");
+			Assert.True(Shown("LogoutButton"));
 		}
 
 		// ---- the rules the missions rest on ----
@@ -608,6 +619,28 @@ namespace Game.Tests
 			}
 			Assert.Equal(expected, mission.CurAmount);
 			Assert.Equal(expected == mission.GoalAmount, mission.IsFinished());
+		}
+
+		[Fact]
+		public void ASlotIsStillFilledWhenItsPoolIsRecycled()
+		{
+			ToMainMenu();
+			MissionManager manager = MissionManager.Singleton;
+			manager.HardcodedMissions.Clear();
+			manager.MissionLevel = 2;
+			string[] keys = { "UseTNT", "DestroyTruck1EasySingle", "Travel500Medium" };
+			for (int i = 0; i < 3; i++)
+			{
+				manager.ActiveMissions[i].gameObject.SetActive(false);
+				manager.ActiveMissions[i] = manager.transform.Find(keys[i]).GetComponent<Mission>();
+				manager.ActiveMissions[i].gameObject.SetActive(true);
+				manager.ActiveMissions[i].Reset();
+			}
+			// the finished mission is swapped out; the one free mission left is of UseTNT's kind
+			manager.ActiveMissions[1].MakeFinished();
+			manager.completedMissions.Add(manager.ActiveMissions[1]);
+			manager.RequestNewMission(1);
+			Assert.NotNull(manager.ActiveMissions[1]);
 		}
 
 		[Fact]

@@ -75,6 +75,11 @@ namespace Game.Tests
 			Host.Do("click PauseButton");
 			Host.Do("click ResumeButton");
 			Host.Do("wait 1");
+			// the distance scored keeps up with the truck
+			int distance = GameController.instance.distance;
+			float x = Truck.instance.transform.position.x;
+			Host.Do("wait 2");
+			Assert.True(GameController.instance.distance - distance >= Truck.instance.transform.position.x - x - 3f);
 			Assert.True(WaitUntil(() => UnityEngine.Object.FindObjectsOfType<Enemy>().Any(e => e.isActive), 10f), "no bears came");
 			Swipe();
 			Assert.Equal(99, Count(InventoryManager.ComsumableType.TNTs));
@@ -304,6 +309,42 @@ namespace Game.Tests
 			Host.Do("wait 2");
 			Assert.True(Count(InventoryManager.ComsumableType.Coins) > coins, "a hit paid no coins");
 			Assert.False(truck.isDead);
+
+			// set burning, then killed by blasts: the kill scores once
+			QuietRoad();
+			truck.OnNapalm(new BurnNearObjects.BurnData { BurnTime = 5f, DPS = 30f, isNapalm = false });
+			for (int i = 0; i < 10 && !truck.isDead; i++) Blast(truck.transform.position);
+			Assert.True(truck.isDead);
+			int score = GameController.instance.score;
+			Host.Do("wait 3");
+			Assert.Equal(score, GameController.instance.score);
+		}
+
+		[Fact]
+		public void FlamesBurnABearForTheirTimeOnly()
+		{
+			UnityEngine.Random.seed = 3;
+			StartRound();
+			QuietRoad();
+			Enemy bear = SpawnBear(false, 30f, -3f);
+			Host.Do("wait 0.1");
+			bear.myEnemyCharacter.OnNapalm(new BurnNearObjects.BurnData { BurnTime = 5f, DPS = 1f, isNapalm = true });
+			Host.Do("wait 7");
+			Assert.False(bear.myEnemyCharacter.isBurning);
+		}
+
+		[Fact]
+		public void BombSplitsStayWhereTheyDropWhenTheNextBombGoesOff()
+		{
+			StartRound();
+			QuietRoad();
+			Vector3 truck = Truck.instance.transform.position;
+			Blast(truck + new Vector3(-10f, 0f, 0f), GrenadeManager.GrenadeType.Bomb);
+			Grenade[] splits = UnityEngine.Object.FindObjectsOfType<Grenade>().Where(g => g.weaponType == GrenadeManager.GrenadeType.ClusterSplit && g.transform.parent == null).ToArray();
+			Assert.Equal(3, splits.Length);
+			Vector3[] dropped = splits.Select(g => g.transform.position).ToArray();
+			Blast(truck + new Vector3(-30f, 0f, 5f), GrenadeManager.GrenadeType.Bomb);
+			for (int i = 0; i < splits.Length; i++) Assert.True((splits[i].transform.position - dropped[i]).magnitude < 3f);
 		}
 
 		[Fact]
