@@ -341,17 +341,17 @@ public class LaunchBombs : MonoBehaviour
 		
 		// Scales y by (100/y)^0.25, so long swipes are compressed: y=1600 becomes 1600*0.5=800.
 		throwVector.y *= Mathf.Pow(minSwipeDistance / throwVector.y, 0.25f);
-		Vector2 able = throwVector * throwPowerAdjustment;
+		Vector2 throwForce = throwVector * throwPowerAdjustment;
 		
 		//sound
 		SoundManager.instance.PlaySoundFromResources(tossSounds,true);
 		
 		// The x force is the negated y, bounded between -7 and -3.2, so throws always go toward
 		// negative x.
-		float pfx = Mathf.Clamp(-able.y, -maxYForce, -minXForce);
-		// With y=800, able.y=16 and pfy clamps to 7.
-		float pfy = Mathf.Clamp(able.y, minYForce, maxYForce);
-		float pfz = able.x;
+		float pfx = Mathf.Clamp(-throwForce.y, -maxYForce, -minXForce);
+		// With y=800, throwForce.y=16 and pfy clamps to 7.
+		float pfy = Mathf.Clamp(throwForce.y, minYForce, maxYForce);
+		float pfz = throwForce.x;
 
         if (currentGrenade.weaponType == GrenadeManager.GrenadeType.Haybale ||
             currentGrenade.weaponType == GrenadeManager.GrenadeType.FlameBale ||
