@@ -15,7 +15,7 @@ public class TurningManager : MonoBehaviour
  public Material[] BendMaterials;
  public Material[] ExtraOffsetHill;
  List<Material> BendList;
- List<Material> OfferList;
+ List<Material> ExtraOffsetList;
 
  bool canBend;
  /// <summary>
@@ -60,10 +60,10 @@ public class TurningManager : MonoBehaviour
    BendList.Add(mat);
   }
 
-  OfferList = new List<Material>();
+  ExtraOffsetList = new List<Material>();
   foreach (Material mat in ExtraOffsetHill)
   {
-   OfferList.Add(mat);
+   ExtraOffsetList.Add(mat);
   }
 
   teddyShader = Shader.Find("Mobile/Unlit Lightmaped DOF");
@@ -75,9 +75,9 @@ public class TurningManager : MonoBehaviour
   {
    BendList.Add(mat);
   }
-  if (!OfferList.Contains(mat))
+  if (!ExtraOffsetList.Contains(mat))
   {
-   OfferList.Add(mat);
+   ExtraOffsetList.Add(mat);
   }
   // A material added later gets the same device check as those present at start.
   UpdateShader(mat);
@@ -89,9 +89,9 @@ public class TurningManager : MonoBehaviour
   {
    BendList.Remove(mat);
   }
-  if (OfferList.Contains(mat))
+  if (ExtraOffsetList.Contains(mat))
   {
-   OfferList.Remove(mat);
+   ExtraOffsetList.Remove(mat);
   }
  }
 
@@ -437,28 +437,28 @@ public class TurningManager : MonoBehaviour
  }
 
  /// <summary>
- /// Extra lift for OfferList materials. With sign 1, bend 0.3 and extraOffset 0.1, Y becomes 0.4.
+ /// Extra lift for ExtraOffsetList materials. With sign 1, bend 0.3 and extraOffset 0.1, Y becomes 0.4.
  /// With sign 0 the extra is multiplied by zero.
  /// </summary>
  void DoExtraHillOffset(int isign, float bend)
  {
   if (sign == 1)
   {
-   for (int index = 0; index < OfferList.Count; index++)
+   for (int index = 0; index < ExtraOffsetList.Count; index++)
    {
-    if (OfferList[index] != null)
+    if (ExtraOffsetList[index] != null)
     {
-     OfferList[index].SetFloat("_YBend", bend + (extraOffset * sign * isign));
+     ExtraOffsetList[index].SetFloat("_YBend", bend + (extraOffset * sign * isign));
     }
    }
   }
   else
   {
-   for (int index = 0; index < OfferList.Count; index++)
+   for (int index = 0; index < ExtraOffsetList.Count; index++)
    {
-    if (OfferList[index] != null)
+    if (ExtraOffsetList[index] != null)
     {
-     OfferList[index].SetFloat("_YBend", bend + (extraOffsetDowngill * sign * isign));
+     ExtraOffsetList[index].SetFloat("_YBend", bend + (extraOffsetDowngill * sign * isign));
     }
    }
   }
