@@ -553,11 +553,11 @@ public class FBGiftingManager : MonoBehaviour
         // Stored as hours since the Unix epoch. GetRecentUserRequestIds compares against the same
         // unit.
         TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
-        double hoursSinceAi = t.TotalHours;
+        double hoursSinceEpoch = t.TotalHours;
 
 
         // 1.  write out current time to this UID ID so we can track requests from this UID, this will be used on a request from sender to send to a single user
-        KeychainPrefs.SetString(uid + "Rqd", hoursSinceAi.ToString());
+        KeychainPrefs.SetString(uid + "Rqd", hoursSinceEpoch.ToString());
 
         // 2. store comma seperated UID's to make tracking possible later
         List<string> uidList = new List<string>();
@@ -583,7 +583,7 @@ public class FBGiftingManager : MonoBehaviour
             return string.Empty;
 
         TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
-        double hoursSinceAi = t.TotalHours;
+        double hoursSinceEpoch = t.TotalHours;
 
         string[] uids =  KeychainPrefs.GetString("ReqFbList").Split(',');
 
@@ -598,7 +598,7 @@ public class FBGiftingManager : MonoBehaviour
             {
                 double lastRequest = System.Double.Parse(KeychainPrefs.GetString(uid + "Rqd"));
                 //  < 22 hours and the user id needs to be ignored
-                if (hoursSinceAi - lastRequest < 22.0)
+                if (hoursSinceEpoch - lastRequest < 22.0)
                 {
                     goodUids.Add(uid);
                 }
