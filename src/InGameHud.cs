@@ -57,7 +57,6 @@ public class InGameHud : MonoBehaviour
 	private bool				captionVOPlaying = false;
     private bool                playingCinematic = false;
 	
-	private static System.Action sc;
 
     void Awake()
     {

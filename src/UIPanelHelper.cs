@@ -32,7 +32,6 @@ public class UIPanelHelper : MonoBehaviour
     /// </summary>
     private float initialTimeScale = 1f;
     private bool timeScaleSaved = false;
-    private static Action<bool> sl;
 
     public static UIPanelHelper FindMine(GameObject gameObject)
     {
