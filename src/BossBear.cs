@@ -150,14 +150,14 @@ public class BossBear : CoinGoblin {
 		
 		foreach (string animation in taunt_animations) {
 			// Mixing on the spine limits these clips to the upper body, so the legs keep walking.
-			if ((AnimationState)anim[animation] != null) {
+			if (anim[animation] != null) {
 				anim[animation].AddMixingTransform(spineTransform);
 			}
 		}
-		if ((AnimationState)anim["giant_hit1"] != null) {
+		if (anim["giant_hit1"] != null) {
 			anim["giant_hit1"].AddMixingTransform(spineTransform);
 		}
-		if ((AnimationState)anim["giant_sidestep"] != null) {
+		if (anim["giant_sidestep"] != null) {
 			anim["giant_sidestep"].AddMixingTransform(spineTransform);
 		}
 		

@@ -232,7 +232,7 @@ public class Enemy : MonoBehaviour {
 			myEnemyVehicle.modelExploder.StopAllCoroutines();
 		}
 		//remove the mtasurial aswell
-		((MonoBehaviour)Truck.instance).GetComponent<TurningManager>().RemoveBendyMat(myEnemyCharacter.partRenderer.material);
+		Truck.instance.GetComponent<TurningManager>().RemoveBendyMat(myEnemyCharacter.partRenderer.material);
 		
 		SoundManager.instance.UnRegisterSourceForPause(audio);
 		Destroy(gameObject);
@@ -941,7 +941,7 @@ public class Enemy : MonoBehaviour {
 		// enemy dies outright. Crate carriers also die outright at up to 0.1 beyond the swerve-die
 		// band.
 		distanceToExplosion = Vector3.Distance(new Vector3(explosionInfo.x, myTransform.position.y, explosionInfo.z), myTransform.position) - 0.6f;
-		float percentOfRadius = distanceToExplosion / (float)explosionInfo.radius;
+		float percentOfRadius = distanceToExplosion / explosionInfo.radius;
 			
 		if(percentOfRadius <= explosionInfo.radiusPercentExplode || (percentOfRadius <= explosionInfo.radiusPercentSwerveDie+0.1f && isCarryingCrate)){
 			MissionManager.Singleton.BroadcastMessage("OnDestroyedWith", explosionInfo.grenadeType, SendMessageOptions.DontRequireReceiver);

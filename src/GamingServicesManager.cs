@@ -51,6 +51,6 @@ public class GamingServicesManager : MonoBehaviour
     public void ReportLeaderboardScore(int score)
     {
         if (!provider.IsAuthenticated) return;
-        provider.ReportLeaderboardScore((int)score);   
+        provider.ReportLeaderboardScore(score);   
     }
 }

@@ -700,7 +700,7 @@ public class MissionManager : MonoBehaviour
 			switch (type)
 			{
 			case Mission.DifficultyType.Easy:
-				EasyMissionPool.AddRange((IEnumerable<Mission>)UnavailableEasyMissionPool);
+				EasyMissionPool.AddRange(UnavailableEasyMissionPool);
 				UnavailableEasyMissionPool = new List<Mission>();
 				
 				foreach (Mission e in EasyMissionPool)
@@ -788,7 +788,7 @@ public class MissionManager : MonoBehaviour
 			KeychainPrefs.DeleteKey("Hardcoded_Complete_" + s);
 		}
 
-		EasyMissionPool.AddRange((IEnumerable<Mission>)UnavailableEasyMissionPool);
+		EasyMissionPool.AddRange(UnavailableEasyMissionPool);
 		MediumMissionPool.AddRange(UnavailableMediumMissionPool);
 		HardMissionPool.AddRange(UnavailableHardMissionPool);
 		
