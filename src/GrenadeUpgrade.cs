@@ -42,7 +42,7 @@ public class GrenadeUpgrade : MonoBehaviour {
 	
 	void Awake () {
 		// Only Level1 to Level4 are used; Level5 is never added, so the top level is 4.
-		levels = new List<UpgradeInfo>(4);
+		levels = new List<UpgradeInfo>(GrenadeUpgradeManager.WEAPON_LEVELS);
 		levels.Add (Level1);
 		levels.Add (Level2);
 		levels.Add (Level3);

@@ -721,7 +721,7 @@ public class InGameHud : MonoBehaviour
 
     public void UnPause()
     {
-        Time.timeScale = 1;
+        Time.timeScale = KittensGameController.timeScale;
     }
 
 	public void HideHUD()

@@ -44,9 +44,9 @@ public class InventoryManager : MonoBehaviour
         // still creates the Coins key.
         if (!KeychainPrefs.HasKey(PREFS_INITIALIZED_PREFIX + GameConstants.app_platform)) 
         {
-            AddItemCount(ComsumableType.Coins, 0, TransactionType.Earned);
-            AddItemCount(ComsumableType.TNTs, 100, TransactionType.Earned);
-            AddItemCount(ComsumableType.Focusin, 1, TransactionType.Earned);
+            AddItemCount(ComsumableType.Coins, GameConstants.START_COINS_AMOUNT, TransactionType.Earned);
+            AddItemCount(ComsumableType.TNTs, GameConstants.START_TNT_AMOUNT, TransactionType.Earned);
+            AddItemCount(ComsumableType.Focusin, GameConstants.START_CATNIP_AMOUNT, TransactionType.Earned);
             KeychainPrefs.SetInt(PREFS_INITIALIZED_PREFIX + GameConstants.app_platform, 1);
         }
 
