@@ -734,7 +734,7 @@ namespace GameStart
 				StoreFields(item, "NoAds", "No Ads", 0, 10, StoreManager.CategoryType.InAppCurrency, "NoAds", InventoryManager.ComsumableType.Coins, "no_ads");
 				item.isNoAds = true;
 			}));
-			// truck paint jobs: the one equipable kind of item (A5 equips through the inventory)
+			// truck paint jobs: the one equipable kind of item, equipped through the inventory
 			foreach (var paint in new[] { ("TruckClassic", "Classic Truck", 0, true), ("TruckArmored", "Armored Truck", 500, false) })
 			{
 				Resource("Products/" + paint.Item1, () => Prefab(paint.Item1, go =>

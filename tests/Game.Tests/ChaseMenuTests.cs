@@ -5,9 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The chase game's menus, HUD, dialogs and store (ChaseScene's UI): the jobs A1, A3, A4, A6, A7,
-	/// A9, A10, A14-A20, played through the start program's commands, and the mission rules they
-	/// rest on.
+	/// The chase game's menus, HUD, dialogs and store (ChaseScene's UI), played through the start
+	/// program's commands, and the mission rules they rest on.
 	/// </summary>
 	public class ChaseMenuTests
 	{
@@ -55,10 +54,10 @@ namespace Game.Tests
 		const InventoryManager.ComsumableType Coins = InventoryManager.ComsumableType.Coins;
 		const InventoryManager.ComsumableType Rubies = InventoryManager.ComsumableType.Bucks;
 
-		// ---- A1 main menu ----
+		// ---- main menu ----
 
 		[Fact]
-		public void A1_MainMenuShowsAfterTheSplash()
+		public void MainMenuShowsAfterTheSplash()
 		{
 			ToMainMenu();
 			string screen = Host.Screen();
@@ -69,10 +68,10 @@ namespace Game.Tests
 			Assert.False(Menu.instance.isInGame);
 		}
 
-		// ---- A3 pause, resume, restart, quit, back key ----
+		// ---- pause, resume, restart, quit, back key ----
 
 		[Fact]
-		public void A3_PauseResumeBackKeyRestartAndQuit()
+		public void PauseResumeBackKeyRestartAndQuit()
 		{
 			Play();
 			Host.Click("PauseButton");
@@ -132,10 +131,10 @@ namespace Game.Tests
 			Assert.Equal(1, KeychainPrefs.GetInt("svUse"));
 		}
 
-		// ---- A4 save and resume a run ----
+		// ---- save and resume a run ----
 
 		[Fact]
-		public void A4_RunSavedOnPauseResumesOnTheNextStart()
+		public void RunSavedOnPauseResumesOnTheNextStart()
 		{
 			Play();
 			GameController.instance.ScorePoints(120);
@@ -163,10 +162,10 @@ namespace Game.Tests
 			Assert.Equal(120, GameController.instance.score);
 		}
 
-		// ---- A6 choose a weapon ----
+		// ---- choose a weapon ----
 
 		[Fact]
-		public void A6_WeaponChosenInTheSelectionDialogIsEquippedAndRemembered()
+		public void WeaponChosenInTheSelectionDialogIsEquippedAndRemembered()
 		{
 			Play();
 			Host.Click("WeaponToolbox");
@@ -208,10 +207,10 @@ namespace Game.Tests
 			Assert.Equal(GrenadeManager.GrenadeType.TNT, GrenadeManager.instance.currentWeapon);
 		}
 
-		// ---- A7 buy weapon ammo ----
+		// ---- buy weapon ammo ----
 
 		[Fact]
-		public void A7_AmmoBoughtWithCoinsAndTheStoreWhenShort()
+		public void AmmoBoughtWithCoinsAndTheStoreWhenShort()
 		{
 			Play();
 			Give(Coins, 1000 - Count(Coins));
@@ -239,7 +238,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A7_HudWeaponButtonOpensItsBuyPanelAndBuysAndEquips()
+		public void HudWeaponButtonOpensItsBuyPanelAndBuysAndEquips()
 		{
 			Play();
 			Give(Coins, 1000 - Count(Coins));
@@ -255,10 +254,10 @@ namespace Game.Tests
 			Assert.Equal(GrenadeManager.GrenadeType.Wrench, GrenadeManager.instance.currentWeapon);
 		}
 
-		// ---- A9 upgrade or unlock a weapon with rubies ----
+		// ---- upgrade or unlock a weapon with rubies ----
 
 		[Fact]
-		public void A9_WeaponUpgradedAndUnlockedWithRubies()
+		public void WeaponUpgradedAndUnlockedWithRubies()
 		{
 			Play();
 			Give(Rubies, 30);
@@ -293,10 +292,10 @@ namespace Game.Tests
 			Assert.False(KeychainPrefs.HasKey("UnlockPlunger"));
 		}
 
-		// ---- A10 power-ups ----
+		// ---- power-ups ----
 
 		[Fact]
-		public void A10_PowerupsFromThePowerupDialog()
+		public void PowerupsFromThePowerupDialog()
 		{
 			Play();
 			Give(InventoryManager.ComsumableType.Nukes, 1);
@@ -338,10 +337,10 @@ namespace Game.Tests
 			Assert.False(Shown("UseNukeButton"));
 		}
 
-		// ---- A21 gamepad ----
+		// ---- gamepad ----
 
 		[Fact]
-		public void A21_GamepadTapsTheSplashThrowsPausesAndFiresTheNuke()
+		public void GamepadTapsTheSplashThrowsPausesAndFiresTheNuke()
 		{
 			Host.Start();
 			Host.Do("wait 1.5");
@@ -376,10 +375,10 @@ namespace Game.Tests
 			Assert.Contains("PAUSED", Host.Screen());
 		}
 
-		// ---- A14 missions, XP, player level ----
+		// ---- missions, XP, player level ----
 
 		[Fact]
-		public void A14_FinishedMissionsGiveXPAndALevelWithItsCoins()
+		public void FinishedMissionsGiveXPAndALevelWithItsCoins()
 		{
 			Play();
 			// Score 25 and Finish a game are the first two starter missions; with the hardcoded
@@ -401,10 +400,10 @@ namespace Game.Tests
 			Assert.DoesNotContain("Score 25 points in one game", Host.Screen());
 		}
 
-		// ---- A15 skip a mission with rubies ----
+		// ---- skip a mission with rubies ----
 
 		[Fact]
-		public void A15_MissionSkippedWithRubiesOnTheGameOverPanel()
+		public void MissionSkippedWithRubiesOnTheGameOverPanel()
 		{
 			Play();
 			GameOver();
@@ -421,10 +420,10 @@ namespace Game.Tests
 			Assert.Equal(2, MissionManager.Singleton.XP);
 		}
 
-		// ---- A16 unlock the next bear ----
+		// ---- unlock the next bear ----
 
 		[Fact]
-		public void A16_NextBearUnlockedWithRubies()
+		public void NextBearUnlockedWithRubies()
 		{
 			Play();
 			GameOver();
@@ -443,10 +442,10 @@ namespace Game.Tests
 			Assert.NotEqual(next, NextUnlockManager.instance.GetNextBear());
 		}
 
-		// ---- A17 world select ----
+		// ---- world select ----
 
 		[Fact]
-		public void A17_SecondWorldBoughtWithRubiesThenTravelledTo()
+		public void SecondWorldBoughtWithRubiesThenTravelledTo()
 		{
 			Play();
 			GameOver();
@@ -471,10 +470,10 @@ namespace Game.Tests
 			Assert.True(Menu.instance.isInGame);
 		}
 
-		// ---- A18 rubies to coins ----
+		// ---- rubies to coins ----
 
 		[Fact]
-		public void A18_RubyConvertedToCoinsInTheStore()
+		public void RubyConvertedToCoinsInTheStore()
 		{
 			Play();
 			float speed = Time.timeScale;
@@ -501,10 +500,10 @@ namespace Game.Tests
 			Assert.Equal(speed, Time.timeScale);
 		}
 
-		// ---- A19 hints ----
+		// ---- hints ----
 
 		[Fact]
-		public void A19_SwipeHandAndRunningOutOfTNTAsk()
+		public void SwipeHandAndRunningOutOfTNTAsk()
 		{
 			Play();
 			Host.Do("wait 1");
@@ -530,10 +529,10 @@ namespace Game.Tests
 			Assert.Contains("[WeaponName] TNT", Host.Screen());
 		}
 
-		// ---- A20 options ----
+		// ---- options ----
 
 		[Fact]
-		public void A20_OptionsToggleAndFacebookLogout()
+		public void OptionsToggleAndFacebookLogout()
 		{
 			// Music switched off and Facebook connected in an earlier run.
 			ToMainMenu();

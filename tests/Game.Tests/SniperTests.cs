@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The sniper game (B1–B13): started as `start -- MainMenu`, played through the start program's
+	/// The sniper game: started as `start -- MainMenu`, played through the start program's
 	/// commands; aiming is the player tilting the device (EngineHost.Acceleration).
 	/// </summary>
 	public class SniperTests : IDisposable
@@ -38,7 +38,7 @@ namespace Game.Tests
 			EngineHost.Acceleration = new Vector3(0f, 0f, -1f);
 		}
 
-		// ---- B1 main menu ----
+		// ---- main menu ----
 
 		[Fact]
 		public void MainMenuButtonsShareOpenOffersAndQuit()
@@ -66,7 +66,7 @@ namespace Game.Tests
 			Assert.True(EngineHost.QuitRequested);
 		}
 
-		// ---- B2 world map, level select, level info, load level ----
+		// ---- world map, level select, level info, load level ----
 
 		[Fact]
 		public void WorldMapLevelSelectAndInfoLoadTheLevel()
@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.Contains("[SuccessScore] " + eliteBest, Host.Screen());
 		}
 
-		// ---- B3 buy the required gun ----
+		// ---- buy the required gun ----
 
 		[Fact]
 		public void RequiredGunIsBoughtWithCashButNotWithAnUnpaidPurchase()
@@ -163,7 +163,7 @@ namespace Game.Tests
 			Assert.Contains("[LevelName] Colonel Fang", Host.Screen());
 		}
 
-		// ---- B4 play a level ----
+		// ---- play a level ----
 
 		[Fact]
 		public void ClearingALevelSavesStarsScoreAndPaysThenNextOpensLevelSelect()
@@ -264,7 +264,7 @@ namespace Game.Tests
 			Assert.Equal(0, KeychainPrefs.GetInt("Stars4LvlW1L1Elite", 0));
 		}
 
-		// ---- B5 and B6 daily rewards ----
+		// ---- daily rewards ----
 
 		[Fact]
 		public void DailyBirdOnTheDaysLevelPaysItsCash()
@@ -334,7 +334,7 @@ namespace Game.Tests
 			Assert.Equal(offered, Host.Screen().Contains("Daily Katnip!"));
 		}
 
-		// ---- B7 slow motion ----
+		// ---- slow motion ----
 
 		[Fact]
 		public void KatnipSlowsTimeForItsDuration()
@@ -358,7 +358,7 @@ namespace Game.Tests
 			Assert.Equal(0f, Time.timeScale);
 		}
 
-		// ---- B8 quiz and video gallery ----
+		// ---- quiz and video gallery ----
 
 		[Fact]
 		public void QuizAnswerPaysAndUnlocksItsVideo()
@@ -407,7 +407,7 @@ namespace Game.Tests
 			Assert.False(KeychainPrefs.HasKey(TPMQuiz.RECOVER_QUIZ));
 		}
 
-		// ---- B9 portrait select ----
+		// ---- portrait select ----
 
 		[Fact]
 		public void PortraitChoiceIsSaved()
@@ -423,7 +423,7 @@ namespace Game.Tests
 			Assert.Equal(GameConfig.DEFAULT_PORTRAIT, KeychainPrefs.GetString(GameConfig.PORTRAIT_KEY));
 		}
 
-		// ---- B10 tutorial and fire-on-press ----
+		// ---- tutorial and fire-on-press ----
 
 		[Fact]
 		public void TutorialRunsOnFirstPlayAndSetsFireOnPress()
@@ -454,7 +454,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Tutorial", Host.Screen());
 		}
 
-		// ---- B11 recalibrate aim, pause ----
+		// ---- recalibrate aim, pause ----
 
 		[Fact]
 		public void PauseStopsTimeAndRecalibrateCentersTheAim()
@@ -484,7 +484,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Recalibrate?", Host.Screen());
 		}
 
-		// ---- B12 credits and web links ----
+		// ---- credits and web links ----
 
 		[Fact]
 		public void CreditsLinksOpenTheirPages()
@@ -503,7 +503,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("CreditsText", Host.Screen());
 		}
 
-		// ---- B13 store ----
+		// ---- store ----
 
 		[Fact]
 		public void StoreListsTheProductsAndSellsKatnip()
