@@ -140,7 +140,6 @@ public class MissionManager : MonoBehaviour
 	public AchievementBanner banner;
 
 	private bool forcedLevelUp;
-	private bool recyclingMissions;
 	
 	public void Awake()
 	{
@@ -611,7 +610,7 @@ public class MissionManager : MonoBehaviour
 	/// unfinished active mission (except on the retry after a recycle), and missions whose weapon
 	/// is locked. Returns null for None.
 	/// </summary>
-	public Mission GetRandomMission(int index)
+	public Mission GetRandomMission(int index, bool afterRecycle = false)
 	{
 		Mission.DifficultyType type = Mission.DifficultyType.Easy;
 		switch (index)
@@ -633,7 +632,7 @@ public class MissionManager : MonoBehaviour
 		{
 			if ((activeMission == null)  )
 				continue;
-			if (!activeMission.IsFinished() && !recyclingMissions) {
+			if (!activeMission.IsFinished() && !afterRecycle) {
 				curMissionTypeNames.Add(activeMission.GetType().ToString());
 			}
 		}
@@ -738,12 +737,9 @@ public class MissionManager : MonoBehaviour
 
 			// The retry runs once and ignores the one-per-type rule; if nothing is left even then, no
 			// mission is returned.
-			if (recyclingMissions)
+			if (afterRecycle)
 				return null;
-			recyclingMissions = true;
-			Mission retried = GetRandomMission(index);
-			recyclingMissions = false;
-			return retried;
+			return GetRandomMission(index, true);
 		}
 	}
 	
