@@ -99,9 +99,7 @@ public class FBGiftingPanel : MonoBehaviour
             // Assigns the name to itself, so nothing changes.
             widget.transform.name = widget.transform.name;
             widget.Init(new FBGiftingManager.RequestDetails(), FBRequestWidget.WidgetType.CONNECT, draggablePanel, this);
-            // AddItem already added this object, so it is only added here if missing.
-            if (!addedWidgets.Contains(widget.gameObject))
-                addedWidgets.Add(widget.gameObject);
+            // AddItem already added this object to addedWidgets.
         }
         else
         {
