@@ -269,7 +269,7 @@ public class CoinGoblin : MonoBehaviour
             pastTruckTargetPoint = pastTruckTargetPoint2;
         }
 
-        if (RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.LEFT_ONLY && RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.RIGHT_ONLY)
+        if (TerrainAllowsBothSides())
             spawnPoint = UnityEngine.Random.value < 0.5f ? spawnPoint1 + spawnOffset : spawnPoint2 + spawnOffset;
         speed = (float)GameParameters.truckSpeed + speedDiff;
         hitPoints = startHitPoints;
@@ -291,6 +291,16 @@ public class CoinGoblin : MonoBehaviour
 	}
 
     private float startTurnAtOffset = 0f;
+
+    /// <summary>
+    /// The current terrain lets the vehicle come from either side (neither LEFT_ONLY nor RIGHT_ONLY).
+    /// </summary>
+    bool TerrainAllowsBothSides()
+    {
+        TerrainInfo.SpawnOrigin origin = RoadTileManager.instance.GetCurrTerrainSpawnOrigin();
+        return origin != TerrainInfo.SpawnOrigin.LEFT_ONLY && origin != TerrainInfo.SpawnOrigin.RIGHT_ONLY;
+    }
+
     IEnumerator WaitForIntersection(RoadCollider intersection)
     {
         int waited = 0;
@@ -300,7 +310,7 @@ public class CoinGoblin : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         // The side is picked again here when the terrain allows both sides.
-        if (RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.LEFT_ONLY && RoadTileManager.instance.GetCurrTerrainSpawnOrigin() != TerrainInfo.SpawnOrigin.RIGHT_ONLY)
+        if (TerrainAllowsBothSides())
             spawnPoint = UnityEngine.Random.value < 0.5f ? spawnPoint1 + spawnOffset : spawnPoint2 + spawnOffset;
         isWaiting = false;
         isHovering = false;
