@@ -17,6 +17,7 @@ public class CrateItemPopup : MonoBehaviour {
 	
 	bool waitingForClick;
 	SpinXTimes crateSpin;
+	IEnumerator crateSpriteRoutine;
 
   public void PlayAmmoSound()
   {
@@ -39,7 +40,7 @@ public class CrateItemPopup : MonoBehaviour {
 	
 	public void Reset()
 	{
-		StopCoroutine("MoveCrateSprite");		
+		StopCoroutine(crateSpriteRoutine);		
 		crateSprite.enabled = false;
 		moveOutTween.Reset();
 		scaleTween.Reset();
@@ -340,7 +341,7 @@ public class CrateItemPopup : MonoBehaviour {
 		scaleTween.Reset();
 		spriteVisuals.transform.localScale = Vector3.zero;
 		
-		StartCoroutine(MoveCrateSpriteRoutine(weapon, countToAdd, rightSide, worldSpawnPos, weaponConsumableToAdd));
+		StartCoroutine(crateSpriteRoutine = MoveCrateSpriteRoutine(weapon, countToAdd, rightSide, worldSpawnPos, weaponConsumableToAdd));
 	}
 	
 	IEnumerator MoveCrateSpriteRoutine(	GrenadeManager.GrenadeType weapon,

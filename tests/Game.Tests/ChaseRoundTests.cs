@@ -251,6 +251,16 @@ namespace Game.Tests
 			Host.Do("wait 4");
 			Assert.True(types.Sum(Count) > before, "the crate gave nothing");
 			Assert.False(string.IsNullOrEmpty(Hud.instance.leftToolboxOverride) && string.IsNullOrEmpty(Hud.instance.rightToolboxOverride));
+
+			// a repair kit still flying to its toolbox when the round restarts is not given to the new round
+			int kits = Count(InventoryManager.ComsumableType.RepairKits);
+			Hud.instance.SetCrateSprite(GrenadeManager.GrenadeType.RepairKit, true, crateBear.transform.position, 1, InventoryManager.ComsumableType.RepairKits);
+			Host.Do("wait 1");
+			Host.Do("click PauseButton");
+			Host.Do("click RestartButton");
+			Host.Do("click OkButton");
+			Host.Do("wait 8");
+			Assert.Equal(kits, Count(InventoryManager.ComsumableType.RepairKits));
 		}
 
 		[Fact]

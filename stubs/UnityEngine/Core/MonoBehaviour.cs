@@ -11,6 +11,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) { return Coroutines.StartByName(this, methodName, null, false); }
 		public Coroutine StartCoroutine(string methodName, object value) { return Coroutines.StartByName(this, methodName, value, true); }
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName, null); }
+		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine); }
 		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
 		public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }
