@@ -10,11 +10,10 @@ public class GunButtonDetails : ProductButtonBehavior
 	
 	public override void UpdateButtonBehavior()
 	{
-		// Sets "Silenced" whatever the isSilenced value is; non-gun products leave both labels
-		// unchanged.
+		// Reads "Silenced" only for a silenced gun; non-gun products leave both labels unchanged.
 		if (productButton.product is GunEquippable)
 		{
-			silenced.text = "Silenced";
+			silenced.text = ((GunEquippable)productButton.product).isSilenced ? "Silenced" : "";
 			reload.text = ((GunEquippable)productButton.product).reloadStyle.ToString();
 		}
 	}
