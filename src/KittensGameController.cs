@@ -829,8 +829,8 @@ public class KittensGameController : MonoBehaviour
 			Time.timeScale = FocusTimeScale;
 			isFocusing = true;
 
-			StartCoroutine(HeartBeating());
 			StartCoroutine(FocusTimer((float)GameConfig.slowMoDuration));
+			StartCoroutine(HeartBeating());
 			hud.StartSlowMoCountdown();
 
 			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Focusin, -1, InventoryManager.TransactionType.Spent, true);
@@ -860,8 +860,7 @@ public class KittensGameController : MonoBehaviour
 			}
 		}
 
-		// The volume saved here is read after HeartBeating has lowered it to 0.05, so this restore
-		// sets it back to 0.05.
+		// Puts back the volume saved before HeartBeating lowered it to 0.05.
 		if(SoundManager.instance.musicSource != null) {
 			SoundManager.instance.musicSource.volume = musicVol;
 		}

@@ -342,6 +342,7 @@ namespace Game.Tests
 			StartMenu();
 			OpenWorld1();
 			PlayLevel("W1L1");
+			float music = SoundManager.instance.musicSource.volume;
 			Host.Do("click FocusButton");
 			Assert.Contains("[Title] Katnip", Host.Screen());
 			Host.Do("click OkButton");
@@ -349,8 +350,10 @@ namespace Game.Tests
 			Assert.Equal(0, InventoryManager.GetConsumableCount(InventoryManager.ComsumableType.Focusin));
 			Assert.Contains("[KatnipCount] 0", Host.Screen());
 			Assert.Contains("[SlowMoTime] 4.", Host.Screen());
+			Assert.Equal(0.05f, SoundManager.instance.musicSource.volume, 3);
 			Host.Do("wait 5.5");
 			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(music, SoundManager.instance.musicSource.volume, 3);
 
 			// none left: the store opens instead
 			Host.Do("click FocusButton");
@@ -517,6 +520,7 @@ namespace Game.Tests
 			Assert.Contains("[Name] Sniper Rifle", store);
 			Assert.Contains("[Name] Silenced Sniper", store);
 			Assert.Contains("[Buy] EQUIPPED", store);
+			Assert.Single(store.Split('\n'), line => line.Trim() == "[Silenced] Silenced");
 			Assert.NotNull(EngineHost.FindAnyByName("Product_KatnipPack", true));
 
 			Host.Do("click Product_KatnipPack");
