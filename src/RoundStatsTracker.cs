@@ -30,8 +30,8 @@ public class RoundStatsTracker : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Resuming from the background resets roundTime to zero, so time played before backgrounding
-	/// drops out of the round.
+	/// Time in the background does not count: the time played so far is added on pausing, and the
+	/// clock starts again on resuming.
 	/// </summary>
 	void OnApplicationPause(bool paused)
 	{
@@ -42,7 +42,6 @@ public class RoundStatsTracker : MonoBehaviour
 		else
 		{
 			lastTimeStart = Time.realtimeSinceStartup;
-			roundTime = 0;
 		}
 	}
 	

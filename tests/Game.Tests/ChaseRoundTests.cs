@@ -98,6 +98,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RoundTimeReportedAtGameOverKeepsThePlayBeforeTheAppWentToTheBackground()
+		{
+			StartRound();
+			QuietRoad();
+			Host.Do("wait 31");
+			Host.Do("pause");
+			Host.Do("resume");
+			Host.Do("wait 1");
+			Truck.instance.TakeDamage(100000);
+			Assert.True(WaitUntil(() => GameController.instance.isGameOverState, 5f), "the truck never died");
+			Assert.Equal("31-60", FlurryAndroid.loggedEvents.Last(e => e.name == "GamePlayed").parameters["Time"]);
+		}
+
+		[Fact]
 		public void GameOverKeepsAHigherBestScore()
 		{
 			Host.Start();
