@@ -8,10 +8,10 @@ public class Menu : MonoBehaviour {
     public GameObject[] hideWhenMenuUp;
 	public delegate void GenericCallback();
 	
-	private UIWidget[] hiddenWidgets = new UIWidget[0];
-	private bool[] hiddenWidgetStates = new bool[0];
-	private UITweener[] hiddenWidgetTweens = new UITweener[0];
-	private bool[] hiddenWidgetTweenStates = new bool[0];
+	private List<UIWidget> hiddenWidgets = new List<UIWidget>();
+	private List<bool> hiddenWidgetStates = new List<bool>();
+	private List<UITweener> hiddenWidgetTweens = new List<UITweener>();
+	private List<bool> hiddenWidgetTweenStates = new List<bool>();
 
     private bool firstStart = true;
 	
@@ -319,24 +319,27 @@ public class Menu : MonoBehaviour {
 	{
 		if (!firstRun)
 		{
+			hiddenWidgets.Clear();
+			hiddenWidgetStates.Clear();
+			hiddenWidgetTweens.Clear();
+			hiddenWidgetTweenStates.Clear();
             foreach (GameObject bottomPanel in hideWhenMenuUp)
 			{
                 UIWidget[] widgets = bottomPanel.GetComponentsInChildren<UIWidget>();
-                hiddenWidgetTweens = bottomPanel.GetComponentsInChildren<UITweener>();
-				hiddenWidgets = widgets;
-				hiddenWidgetStates = new bool[widgets.Length];
-				hiddenWidgetTweenStates = new bool[hiddenWidgetTweens.Length];
+                UITweener[] tweens = bottomPanel.GetComponentsInChildren<UITweener>();
+				hiddenWidgets.AddRange(widgets);
+				hiddenWidgetTweens.AddRange(tweens);
 				for (int i = 0; i < widgets.Length; i++)
 				{
-					hiddenWidgetStates[i] = widgets[i].enabled;
+					hiddenWidgetStates.Add(widgets[i].enabled);
 					widgets[i].enabled = false;
 				}
 				
 				// also disable any tweeners that are on the widgets
-				for (int i = 0; i < hiddenWidgetTweens.Length; i++)
+				for (int i = 0; i < tweens.Length; i++)
 				{
-					hiddenWidgetTweenStates[i] = hiddenWidgetTweens[i] ? true : false;
-					hiddenWidgetTweens[i].enabled = false;
+					hiddenWidgetTweenStates.Add(tweens[i].enabled);
+					tweens[i].enabled = false;
 				}
 			}
 		}
@@ -357,12 +360,12 @@ public class Menu : MonoBehaviour {
 	
 	void MenuHidden()
 	{
-        for (int i = 0; i < hiddenWidgets.Length; i++)
+        for (int i = 0; i < hiddenWidgets.Count; i++)
 		{
 			hiddenWidgets[i].enabled = hiddenWidgetStates[i];
 		}
 
-		for (int i = 0; i < hiddenWidgetTweens.Length; i++)
+		for (int i = 0; i < hiddenWidgetTweens.Count; i++)
 		{
 			hiddenWidgetTweens[i].enabled = hiddenWidgetTweenStates[i];
 		}
